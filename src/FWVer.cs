@@ -1,0 +1,9 @@
+namespace VFD_Setup
+{
+    /// <summary>
+    /// An empty class with no members.
+    /// </summary>
+    internal class FWVer
+    {
+    }
+}
