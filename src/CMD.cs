@@ -137,5 +137,20 @@ namespace VFD_Setup
 
         public static Byte[] GetSetting_LM930 = { 0x1d, (byte)'I', 0xee };
         public static Byte[] SetSetting_LM930 = { 0x1d, (byte)'I', 0xef };
+        /// <summary>
+        /// Hex text, sent through My.ToByteArray: asks an LM930 to take a code-page download
+        /// (answered 0xAA).
+        /// </summary>
+        public static string GetFWver_LM930 = "1D49F0";
+
+        /// <summary>
+        /// TD820 media commands as hex text, in the 1D 49 B0 group of the file write 1D 49 B0 02:
+        /// switch to update mode, start a playlist session, open a file for reading, abort a
+        /// transfer.
+        /// </summary>
+        public static string IAP = "1D49B000";
+        public static string PlayList = "1D49B001";
+        public static string cmdOpenFile = "1D49B003";
+        public static string cmdX002 = "1D49B004";
     }
 }

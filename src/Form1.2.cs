@@ -17,7 +17,7 @@ namespace VFD_Setup
             if (sComPort != port)
             {
                 sComPort = port;
-                string[] port_paths = OPOSReg.GetPortInf();
+                string[] port_paths = OPOSReg.GetPortInf() ?? new string[0];
                 int iMaxLen = port_paths.Length;
                 rePortName = reCOMport = rePortPV = rePortSN = null;
                 reCOMport = new string[iMaxLen];

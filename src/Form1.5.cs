@@ -50,7 +50,7 @@ namespace VFD_Setup
 			{
 				// Controls stay disabled for the whole exchange. DoEvents repaints them first,
 				// because the UI thread then blocks in serial reads and sleeps.
-				AllEnabled(enabled: false);
+				AllEnabled(false);
 				Application.DoEvents();
 				// Outside RD mode only the first two tabs are meant to be active, so a later tab
 				// is reset to the first one.
@@ -61,7 +61,7 @@ namespace VFD_Setup
 				// Model is captured before the firmware check. A different selection afterwards
 				// means the check changed the model, and writing is refused.
 				string model = Model_CB.SelectedItem.ToString();
-				if (CKBuad_Firmware(isLock: false) == -1)
+				if (CKBuad_Firmware(bShow: false) == -1)
 				{
 					MessageBox.Show(OSC.Decode(1646));
 					success = false;
@@ -894,7 +894,7 @@ namespace VFD_Setup
 			finally
 			{
 				cSerial.Close();
-				AllEnabled(enabled: true);
+				AllEnabled(true);
 				// The success message is skipped when sender is null, so code that calls this
 				// handler directly does not trigger a dialog.
 				if (sender != null && success)

@@ -59,11 +59,11 @@ namespace VFD_Setup
                                     // The lists are set to null first so that, if a later parse
                                     // throws, no list is left holding an earlier device's values.
                                     iBaudRateList = iScreenModeList = iInterCharList = iCodePageList = iCommandModeList = null;
-                                    iBaudRateList = My.aS2aInt(strVER[1], fsplitText);
-                                    iScreenModeList = My.aS2aInt(strVER[2], fsplitText);
-                                    iInterCharList = My.aS2aInt(strVER[3], fsplitText);
-                                    iCodePageList = My.aS2aInt(strVER[4], fsplitText);
-                                    iCommandModeList = My.aS2aInt(strVER[5], fsplitText);
+                                    iBaudRateList = My.SplitToInts(strVER[1], fsplitText);
+                                    iScreenModeList = My.SplitToInts(strVER[2], fsplitText);
+                                    iInterCharList = My.SplitToInts(strVER[3], fsplitText);
+                                    iCodePageList = My.SplitToInts(strVER[4], fsplitText);
+                                    iCommandModeList = My.SplitToInts(strVER[5], fsplitText);
                                     break;
                                 case "VFD_Flist":
                                     // Each entry starts with a one-character flag followed by one
@@ -82,8 +82,8 @@ namespace VFD_Setup
                                     break;
                                 case "VFD_SandPList":
                                     bAdvSup00 = bAdvSet00 = null;
-                                    bAdvSup00 = My.aS2aInt(strVER[1], fsplitText);
-                                    bAdvSet00 = My.aS2aInt(strVER[2], fsplitText);
+                                    bAdvSup00 = My.SplitToInts(strVER[1], fsplitText);
+                                    bAdvSet00 = My.SplitToInts(strVER[2], fsplitText);
                                     CheckBox[] ckAdvSP = { CK_SP01, CK_SP02, CK_SP03, CK_SP04, CK_SP05, CK_SP06, CK_SP07, CK_SP08 };
                                     int iAdvChk = 0;
                                     for (int iAdv = 0; iAdv < ckAdvSP.Length; iAdv++)
@@ -140,10 +140,10 @@ namespace VFD_Setup
                                 // null.
                                 case "CD-2000B":
                                     iBaudRateList = iScreenModeList = iInterCharList = iCodePageList = iCommandModeList = null;
-                                    iBaudRateList = My.aS2aInt(strVER[1], fsplitText);
-                                    iInterCharList = My.aS2aInt(strVER[2], fsplitText);
-                                    iCodePageList = My.aS2aInt(strVER[3], fsplitText);
-                                    iCommandModeList = My.aS2aInt(strVER[4], fsplitText);
+                                    iBaudRateList = My.SplitToInts(strVER[1], fsplitText);
+                                    iInterCharList = My.SplitToInts(strVER[2], fsplitText);
+                                    iCodePageList = My.SplitToInts(strVER[3], fsplitText);
+                                    iCommandModeList = My.SplitToInts(strVER[4], fsplitText);
                                     break;
                                 default:
                                     break;

@@ -129,7 +129,7 @@ namespace VFD_Setup
 					if (sender == null || MessageBox.Show("請務必先確認ISP選擇正確性! 是否繼續執行下載作業?", "", MessageBoxButtons.YesNo) == DialogResult.Yes)
 					{
 						FUprogressBar.Value = 0;
-						AllEnabled(enable: false);
+						AllEnabled(false);
 						FileStream fileStream = new FileStream(textBox9.Text, FileMode.Open, FileAccess.Read);
 						array3 = new byte[fileStream.Length];
 						fileStream.Read(array3, 0, (int)fileStream.Length);
@@ -217,7 +217,7 @@ namespace VFD_Setup
 													return;
 												}
 												cSerial.ClearComPortBuff();
-												cSerial.SendData(versionCmd, ToHex: false);
+												cSerial.SendData(versionCmd, sendByte: false);
 												int count = cSerial.ReadData(ref reply, reply.Length, 800);
 												cSerial.Close();
 												if (count > 0)
@@ -492,7 +492,7 @@ namespace VFD_Setup
 				GC.Collect();
 				FUprogressBar.Value = (FUprogressBar.Minimum = 0);
 				label10.Text = "";
-				AllEnabled(enable: true);
+				AllEnabled(true);
 				Application.DoEvents();
 			}
 		}
@@ -512,7 +512,7 @@ namespace VFD_Setup
 			string portName = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
 			try
 			{
-				AllEnabled(enable: false);
+				AllEnabled(false);
 				byte b = 0;
 				double num = 0.0;
 				for (int i = 0; i < 5; i++)
@@ -579,14 +579,14 @@ namespace VFD_Setup
 						Console.WriteLine(num);
 						Application.DoEvents();
 					}
-					cSerial.SendData(CMD.ReStart_R, ToHex: false);
+					cSerial.SendData(CMD.ReStart_R, sendByte: false);
 					cSerial.Close();
 					// After the restart the port is opened again and the settings block (257
 					// bytes) is read back. Byte 7 is then set to the current page index and
 					// written to the device.
 					Thread.Sleep(2500);
 					cSerial.Open(portName, My.ToInt(Baudselect_CB.Text));
-					cSerial.SendData(CMD.GetSetting_LM930, ToHex: false);
+					cSerial.SendData(CMD.GetSetting_LM930, sendByte: false);
 					byte[] array4 = new byte[257];
 					if (cSerial.ReadData(ref array4, array4.Length, 2000) < 257)
 					{
@@ -601,7 +601,7 @@ namespace VFD_Setup
 						ComboBox comboBox2 = GB_LM730.Controls.Find("CP" + Current_CodePage_Set.ToString(), searchAllChildren: true)[0] as ComboBox;
 						array4[7] = (byte)(iCodePageList[Current_CodePage_Set]);
 						Console.WriteLine(comboBox2.Items[Current_CodePage_Set]);
-						cSerial.SendData(CMD.SetSetting_LM930, ToHex: false);
+						cSerial.SendData(CMD.SetSetting_LM930, sendByte: false);
 						if (cSerial.Read(ref array3, 1, 500) > 0)
 						{
 							cSerial.ComPortWrite(array4, 1, 256);
@@ -612,7 +612,7 @@ namespace VFD_Setup
 						}
 						label10.Text = "Download codepage completed!!";
 					}
-					cSerial.SendData(CMD.ReStart_R, ToHex: false);
+					cSerial.SendData(CMD.ReStart_R, sendByte: false);
 					cSerial.Close();
 					Thread.Sleep(200);
 					array2 = null;
@@ -631,7 +631,7 @@ namespace VFD_Setup
 				cSerial.Close();
 				FUprogressBar.Value = 0;
 				sStatus = string.Empty;
-				AllEnabled(enable: true);
+				AllEnabled(true);
 				Application.DoEvents();
 				if (flag)
 				{

@@ -1,4 +1,3 @@
-using BT;
 using System;
 using System.Diagnostics;
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Data;
 using System.Data.OleDb;
-using Oregon;
 
 namespace VFD_Setup
 {
@@ -27,7 +25,7 @@ namespace VFD_Setup
         /// <summary>
         /// Code page number used when converting message text.
         /// </summary>
-        System.UInt32 acp = 437;        //Codepage; System.UInt32 byte Size
+        int acp = 437;        //Codepage
         int paste = 0;
         int move = 0;
         Int32 iMsgL = 2;                //Use(1:Msg1,2:Msg2,3:Msg1+Msg2)
@@ -48,7 +46,7 @@ namespace VFD_Setup
         bool brev = true;               //reverse flag
         bool bError = false;            //error flag
         bool badvError = false;            //----
-        string sComPort = string.Empty; //
+        string sComPort = null;         //Port signature of the last list; null until the first one is built
         string otherSet = string.Empty; //
         string reMsg1 = string.Empty;   //
         string reMsg2 = string.Empty;   //
@@ -64,19 +62,24 @@ namespace VFD_Setup
         // AD/LM730/LM830 Models for LINUX
         string[] sADBaudList_L = { "9600", "19200", "38400", "57600", "115200", "230400", "460800", "921600" };
 
-        ComboBoxItem[] sBaudRateList = null; //BaudRate Items List
+        string[] sBaudRateList = null; //BaudRate Items List
 
-        ComboBoxItem[] sScreenModeList = null;    //Screen mode Items List
+        string[] sScreenModeList = null;    //Screen mode Items List
 
-        ComboBoxItem[] sCommandModeList = null;   //Command mode Items List
+        string[] sCommandModeList = null;   //Command mode Items List
 
-        ComboBoxItem[] sStandbyMode = null;       //Standby mode list
+        string[] sStandbyMode = null;       //Standby mode list
        
 
         string[] sUpsideDown = { "Normal", "Upside-down" }; //Options for upside-down
         int Current_CodePage_Set = 0;     //For put proper DotDataA values for new DotDataA.
         int Firmware_type_Number = 0;    //Reason33 For LM730 USB Connection _Firmware_type wasn't loaded because it's value came from set.txt file
         int _Firmware_type = 0;           //__Reason33 For LM730 USB Connection _Firmware_type wasn't loaded because it's value came from set.txt file
+        public int Firmware_type         //Firmware type the display reported, or the loaded settings file gave
+        {
+            get { return _Firmware_type; }
+            set { _Firmware_type = value; }
+        }
         public bool RDmode       //AD Series (true) / LM830 Series(false)
         {
             get { return _RDmode; }
@@ -90,8 +93,10 @@ namespace VFD_Setup
         bool _RDmode = false;
 
         string[] _sInterCharList = null;
+        string[] sInterCharList { get { return _sInterCharList; } set { _sInterCharList = value; } }
 
         string[] _sCodePageList = null; //
+        string[] sCodePageList { get { return _sCodePageList; } set { _sCodePageList = value; } }
 
         string[] CMDTTT = null;       //Download Batch Process
 
@@ -100,7 +105,7 @@ namespace VFD_Setup
         string[] rePortPV = null;           //Return Port P/V
         string[] rePortSN = null;           //Return Serial Number
 
-        byte[] LM930_CodePage_List = null;  //For Convert UTF-8 Message to LM930 CodePage
+        string[] LM930_CodePage_List = null;  //For Convert UTF-8 Message to LM930 CodePage
 
         #endregion
 

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace VFD_Setup
+{
+    internal class CustomProgressBar : ProgressBar
+    {
+    }
+}
