@@ -310,22 +310,23 @@ namespace VFD_Setup
                                     // without "USB" gives -1 + 9 and starts at character 8.
                                     sslot = sPnpdID.Substring(sPnpdID.IndexOf("USB") + 9);
                                     // A PnP ID whose tail holds "MI_" is an interface of a
-                                    // composite device, so its slot collapses to "0"; any other
-                                    // tail is padded or cut to exactly 8 characters, e.g. "12"
+                                    // composite device, so its slot collapses to "0"; the slot is
+                                    // then padded or cut to exactly 8 characters, e.g. "12"
                                     // becomes "12000000" and "ABCDEFGHIJ" becomes "ABCDEFGH".
-                                    sslot = sslot.Contains("MI_") ? "0" : sslot.PadRight(8, '0').Substring(0, 8);
-                                    // Builds "VVVV;PPPP==slot" from the 4 characters after "VID_"
-                                    // and the 4 after "USB\VID_xxxx&PID_", e.g.
-                                    // "USB\VID_1234&PID_5678\12" gives "1234;5678==12000000".
-                                    sPnpdID = sPnpdID.Substring(sPnpdID.IndexOf("VID") + 4, 4) + ";" + sPnpdID.Substring(sPnpdID.IndexOf("USB") + 4, 4) + "==" + sslot;
+                                    sslot = (sslot.Contains("MI_") ? "0" : sslot).PadRight(8, '0').Substring(0, 8);
+                                    // Builds "VVVV;PPPP#slot" from the 4 characters after "VID_"
+                                    // and the 4 after "PID_", e.g. "USB\VID_1234&PID_5678&MI_00\12"
+                                    // gives "1234;5678#00000000"; the readers take the text before
+                                    // '#', then 8 characters, one separator and the port.
+                                    sPnpdID = sPnpdID.Substring(sPnpdID.IndexOf("VID") + 4, 4) + ";" + sPnpdID.Substring(sPnpdID.IndexOf("PID") + 4, 4) + "#" + sslot;
                                 }
                                 else
                                 {
                                     // A non-USB entry that still carries "MI" is dropped from the
                                     // list; any other non-USB COM port is kept under the ID
-                                    // "NotUSB".
+                                    // "NotUSB" with an empty slot.
                                     if (sPnpdID.Contains("MI")) continue;
-                                    else sPnpdID = "NotUSB";
+                                    else sPnpdID = "NotUSB#00000000";
                                 }
                             }
                             catch
