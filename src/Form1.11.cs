@@ -476,6 +476,13 @@ namespace VFD_Setup
         private void Bt_ReCodepage_Click(object sender, EventArgs e)
         {
             Get_Bt_Click(null, null);
+            // The lists Get read into the Basic tab are the ones this tab sends from.
+            CB_Codepage.Items.Clear();
+            CB_Codepage.Items.AddRange(CB_Basic04.Items.Cast<object>().ToArray());
+            CB_Codepage.SelectedIndex = CB_Basic04.SelectedIndex;
+            CB_InterChar.Items.Clear();
+            CB_InterChar.Items.AddRange(CB_Basic03.Items.Cast<object>().ToArray());
+            CB_InterChar.SelectedIndex = CB_Basic03.SelectedIndex;
         }
 
 
@@ -531,7 +538,7 @@ namespace VFD_Setup
                 {
 
                     int MultController = 0;// 0527 一鍵發送多控
-                    if (RDmode && gTSMI_COM != null && gTSMI_COM.Length != 0 & MultController > 0)
+                    if (RDmode && gTSMI_COM != null && gTSMI_COM.Length != 0)
                     {
                         for (int iTSMI_COM = 0; iTSMI_COM < gTSMI_COM.Length; iTSMI_COM++)
                             if (gTSMI_COM[iTSMI_COM].Checked) MultController += 1;

@@ -316,38 +316,30 @@ namespace VFD_Setup
 
         private void Ethernet_CheckChanged(object sender, EventArgs e)
         {
-            // The menu check state is flipped here, so this handler and Ethernet_TSMI_Click each
-            // toggle it; both running on one click leaves it unchanged.
+            // The menu's check follows the check box.
             Ethernet_TSMI.Checked = !Ethernet_TSMI.Checked;
 
             if (Ethernet_TSMI.Checked == true)
             {
                 COMselect_CB.Items.Clear();
+                // The box takes the address typed as "TCP:<ip>:<port> <name>".
                 COMselect_CB.DropDownStyle = ComboBoxStyle.DropDown;
-                // Selecting index 0 right after Items.Clear() leaves no item to select, so this
-                // throws.
-                COMselect_CB.SelectedIndex = 0;
             }
             else
             {
                 COMselect_CB.DropDownStyle = ComboBoxStyle.DropDownList;
                 COMselect_CB.Enabled = true;
+                // The port list was cleared, so it is built again.
+                sComPort = null;
                 COMselect_CB_DropDown(null, null);
             }
         }
 
         private void Ethernet_TSMI_Click(object sender, EventArgs e)
         {
-            Ethernet_TSMI.Checked = !Ethernet_TSMI.Checked;
-
-            if (Ethernet_TSMI.Checked == true)
-            {
-                COMselect_CB.Enabled = false;
-                COMselect_CB.Items.Clear();
-
-                COMselect_CB.Items.Add("Ethernet");
-                COMselect_CB.SelectedIndex = 0;
-            }
+            // The menu item switches Ethernet mode through the check box, whose handler keeps
+            // the menu's check in step.
+            Ethernet_Check.Checked = !Ethernet_Check.Checked;
         }
 
         private void button1_Click(object sender, EventArgs e)
