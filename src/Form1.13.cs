@@ -234,13 +234,6 @@ namespace VFD_Setup
                 if (FI.Exists) File.Delete(FI.FullName);
             }
 
-            // Every file in the startup folder is deleted, not only the listed media.
-            DirectoryInfo dir = new DirectoryInfo(path);//本地文件路径
-            foreach (FileInfo fInfo in dir.GetFiles())//遍历删除路径中所有文件
-            {
-                fInfo.Delete();
-            }
-
             Bt_mediaAddbtn.Enabled = true;
             Bt_mediaDwnBtn.Enabled = true;
             mediaList.Items.Clear();

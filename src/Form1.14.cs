@@ -106,7 +106,7 @@ namespace VFD_Setup
                 for (int no = 0; no < pendMediaCount; no++)
                 {
                     string pcFile = "A:\\" + (string)args[3 + no];
-                    string mediaPath = pubProDir+"media\\" + (string)args[3 + no];
+                    string mediaPath = pubProDir + (string)args[3 + no];
                     // Name block for the device: byte 0 is the UTF-8 length plus 1, then the path
                     // bytes, then one trailing zero byte. For "A:\\a.mp4" (8 bytes) it is 0x09,
                     // the 8 bytes, 0x00, so 10 bytes in all.
@@ -361,7 +361,7 @@ namespace VFD_Setup
                 {
                     if (size - nextadd < ramsram)
                     {
-                        serial.ReadData(ref propertydata, size, nextadd, 1000);
+                        serial.ReadData(ref propertydata, size - nextadd, nextadd, 1000);
                         nextadd += (size - nextadd);
                     }
                     else

@@ -43,7 +43,7 @@ namespace VFD_Setup
         int pubLan = 1;
 
         string Down_advSetFilesPath = Application.StartupPath + "\\ISP_FILES";  //<model>_advSet-*.txt beside the ISP files
-        string pubProDir = Application.StartupPath + "\\";                       //Program folder
+        string pubProDir = Application.StartupPath + "\\";                       //Program folder, where the media tab keeps its files
 
         const int SB_HORZ = 0;
         const int SB_VERT = 1;

@@ -308,10 +308,10 @@ namespace VFD_Setup
                     Current_CodePage_Set = CB_Basic[3].SelectedIndex;
                     if(Firmware_type == 10) {
                         for(int i = 0; i < CB_Basic[3].Items.Count; i++){
-                            // Each code page item needs a matching cb_CodePage<i> control in
+                            // Each code page item needs a matching CP<i> control in
                             // GB_LM730. If one is missing, Find returns an empty array, and
                             // indexing it throws into the error handler.
-                            ComboBox _temp = GB_LM730.Controls.Find("cb_CodePage" + i, true)[0] as ComboBox;
+                            ComboBox _temp = GB_LM730.Controls.Find(UiText.ComboBoxNamePrefix + i, true)[0] as ComboBox;
                             _temp.SelectedIndex = _temp.FindString((string)CB_Basic[3].Items[i]);
                         }
                     }

@@ -117,7 +117,7 @@ namespace VFD_Setup
         /// 320 × 32 dots is the full display image. BWShow holds one byte per dot (10,240 bytes),
         /// and BWcode holds one bit per dot (10,240 / 8 = 1,280 bytes).
         /// </summary>
-        Bitmap pic = new Bitmap(320, 32);   //source bitmap of downloading    ;
+        Bitmap pic = new Bitmap(320, 32, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);   //source bitmap of downloading, one byte per dot;
 
         Bitmap oBitmap = null;              //(system.Drawing)   using bWrite32;
 
@@ -211,6 +211,9 @@ namespace VFD_Setup
                 this.GB_LM730.Controls.Add(combobox);
             }
             #endregion
+
+            // The five LM730 code-page lists that the code-page download and Get read by name.
+            create_LM730CP_CB(GB_LM730);
 
             #region  impliment SelectIndex
             iBaudRateList = new int[] { 0, 1, 2 };

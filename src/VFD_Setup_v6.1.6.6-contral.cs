@@ -486,10 +486,10 @@ namespace VFD_Setup
             TX_duration.Enabled = false;
             HideHorizontalScrollBar();
             TD820DownloadTotalSize = 0;
-            var split1 = new[] { "><" };
+            var split1 = new[] { Environment.NewLine };
             var split2 = new[] { "->-" };
-            // Saved entries are separated by "><" and their fields by "->-"; the playlist file is
-            // read only when the setting holds no entries.
+            // Saved entries are one per line and their fields are separated by "->-"; the playlist
+            // file is read only when the setting holds no entries.
             string[] MericleFile_List = Properties.Settings.Default.playList.Split(split1, StringSplitOptions.RemoveEmptyEntries);
 
             if (MericleFile_List.Length == 0)
@@ -519,8 +519,8 @@ namespace VFD_Setup
             {
                 var arrayitem = MericleFile_List[i].Split(split2, StringSplitOptions.RemoveEmptyEntries);
                 // An entry is kept only with exactly 4 fields (order, name, duration, size) whose
-                // file exists in the Data folder.
-                if (arrayitem.Length == 4 && System.IO.File.Exists(Application.StartupPath + "\\Data\\" + arrayitem[1]))
+                // file exists beside the program, where the media tab keeps its files.
+                if (arrayitem.Length == 4 && System.IO.File.Exists(pubProDir + arrayitem[1]))
                 {
                     ListViewItem row = new ListViewItem(arrayitem[0]);
                     row.SubItems.Add(arrayitem[1]);
@@ -612,9 +612,7 @@ namespace VFD_Setup
             StringBuilder longstring = new StringBuilder();
             for (int i = 0; i < mediaList.Items.Count; i++)
             {
-                // Rows are written one per line with "->-" between fields, but the reader splits
-                // on "><"; text saved here comes back as a single entry, and its line breaks end
-                // up inside the fields.
+                // Rows are written one per line with "->-" between fields.
                 string stringWrite = mediaList.Items[i].SubItems[0].Text + split2 +
                                      mediaList.Items[i].SubItems[1].Text + split2 +
                                      mediaList.Items[i].SubItems[2].Text + split2 +

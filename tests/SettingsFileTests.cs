@@ -1,0 +1,76 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace VFD_Setup.Tests
+{
+    /// <summary>
+    /// Loading a settings file (dropped on the form or picked by Load) and saving one.
+    /// </summary>
+    public class SettingsFileTests
+    {
+        const string Settings = "0,CD5220,1,0,1,1,0,1,1,0\"\"Line one\"\"Line two<bk>"
+            + "9600^*!!*^19200<#>ANSI<#>USA^*!!*^GERMAN<#>437^*!!*^850<#>FLP1<#>Off^*!!*^On";
+
+        static void Drop(Form1 f, string path)
+        {
+            Ui.Raise(f, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { path }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+        }
+
+        [Fact]
+        public void DroppedSettingsFileFillsListsChoicesAndMessages()
+        {
+            string file = Path.GetTempFileName() + ".txt";
+            File.WriteAllText(file, Settings);
+            using (Form1 f = new Form1(""))
+            using (new Dialogs(f))
+            {
+                Drop(f, file);
+                Assert.Equal("19200", Ui.Find<ComboBox>(f, "CB_Basic01").Text);
+                Assert.Equal("GERMAN", Ui.Find<ComboBox>(f, "CB_Basic03").Text);
+                Assert.Equal("On", Ui.Find<ComboBox>(f, "CB_Basic06").Text);
+                Assert.Equal("Line one".PadRight(20), Ui.Find<TextBox>(f, "TX_Msg01").Text);
+                Assert.True(Ui.Find<CheckBox>(f, "Scroll_CK1").Checked);
+                Assert.False(Ui.Find<CheckBox>(f, "Scroll_CK2").Checked);
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void LoadRefusesAFileThatIsNoSettingsFile()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "not settings");
+            using (Form1 f = new Form1(""))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                dialogs.Files.Enqueue(file);
+                Ui.Click(f, "Load_Bt");
+                Assert.Equal(new[] { "Setting file read Error." }, dialogs.Messages);
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void SaveWritesChoicesMessagesAndLists()
+        {
+            string file = Path.GetTempFileName() + ".txt";
+            File.WriteAllText(file, Settings);
+            string saved = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            using (Form1 f = new Form1(""))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                Drop(f, file);
+                dialogs.Files.Enqueue(saved);
+                Ui.Click(f, "Save_Bt");
+            }
+            string[] lines = File.ReadAllLines(saved);
+            Assert.Equal("0,CD5220,1,0,1,1,0,1,Y,N,-1", lines[0]);
+            Assert.Equal(new[] { "Line one", "Line two" }, lines.Skip(1).Take(2).Select(l => l.TrimEnd()));
+            Assert.Equal("SetComboList#9600,19200#ANSI#USA,GERMAN#437,850#FLP1#Off,On#Normal,Upside-down", lines[3]);
+            File.Delete(file);
+            File.Delete(saved);
+        }
+    }
+}
