@@ -13,6 +13,18 @@ namespace VFD_Setup.Properties
         }
 
         /// <summary>
+        /// Mono's store writes a user setting that was not assigned in this run as empty, so each
+        /// one is assigned its own value before the save.
+        /// </summary>
+        public override void Save()
+        {
+            foreach (System.Configuration.SettingsProperty p in Properties)
+                if (p.Attributes[typeof(System.Configuration.UserScopedSettingAttribute)] != null)
+                    this[p.Name] = this[p.Name];
+            base.Save();
+        }
+
+        /// <summary>
         /// The 16 custom colours of the colour dialogs, as comma-separated integers.
         /// </summary>
         [System.Configuration.UserScopedSetting]

@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Display;
+using Xunit;
+
+namespace VFD_Setup.Tests
+{
+    /// <summary>
+    /// Read, default and test jobs against the display stand-in, through Form1 as the program
+    /// builds it. Type 6 is the profile the program detects without a hidden string.
+    /// </summary>
+    public class DisplayJobTests
+    {
+        [Fact]
+        public void GetReadsTheDisplayThroughThePortPickedAtStart()
+        {
+            using (DisplayStandIn dev = new DisplayStandIn("type6") { Quiet = true })
+            {
+                dev.StartSerial("COM7", Directory.GetCurrentDirectory());
+                using (Form1 f = new Form1(""))
+                using (Dialogs dialogs = new Dialogs(f))
+                {
+                    Assert.StartsWith("COM7-", Ui.Find<ComboBox>(f, "COMselect_CB").Text);
+                    Ui.Click(f, "Get_Bt");
+                    Assert.Empty(dialogs.Messages);
+                    Assert.Equal("VFD_Driver", Ui.Find<ComboBox>(f, "Model_CB").SelectedItem);
+                    lock (dev.Sync)
+                    {
+                        Assert.Equal(dev.State.Lists[DisplayState.Baud].CurrentIndex, Ui.Find<ComboBox>(f, "CB_Basic01").SelectedIndex);
+                        Assert.Equal(Encoding.ASCII.GetString(dev.State.Messages[0].Text).PadRight(20), Ui.Find<TextBox>(f, "TX_Msg01").Text);
+                        Assert.Equal(dev.State.Messages[1].Scroll, Ui.Find<CheckBox>(f, "Scroll_CK2").Checked);
+                    }
+                }
+            }
+        }
+        [Fact]
+        public void ResetToDefaultReadsTheDisplayThenPutsTheModelsDefaultsInTheForm()
+        {
+            using (DisplayStandIn dev = new DisplayStandIn("type6") { Quiet = true })
+            using (Form1 f = Connected(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                Ui.Click(f, "SetDef_Bt");
+                Assert.Empty(dialogs.Messages);
+                Assert.NotEmpty(dev.Frames("GetSetting_HP220"));
+                Assert.True(Ui.Find<CheckBox>(f, "Scroll_CK1").Checked && Ui.Find<CheckBox>(f, "Scroll_CK2").Checked);
+                Assert.Equal("customer", Ui.Find<TextBox>(f, "TX_Msg01").Text.Split(',')[2].Substring(0, 8));
+            }
+        }
+
+        [Fact]
+        public void DroppedBatchFileRunsItsLinesOnTheDownloadButton()
+        {
+            string bat = Path.GetTempFileName() + ".bat";
+            File.WriteAllText(bat, "B G\r\nP100\r\nB G\r\n");
+            using (DisplayStandIn dev = new DisplayStandIn("type6") { Quiet = true })
+            using (Form1 f = Connected(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                Ui.Raise(f, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { bat }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+                Button download = f.Controls.Find("MyButtonDynamic2", true).Cast<Button>().Single(b => b.Text == "Download");
+                Ui.Raise(download, "OnClick");
+                Assert.Equal(new[] { "Done" }, dialogs.Messages);
+                // Each Get asks for the settings block twice: to detect the type and to read it.
+                Assert.Equal(4, dev.Frames("GetSetting_HP220").Count);
+            }
+            File.Delete(bat);
+        }
+
+        /// <summary>
+        /// The display on 127.0.0.1, reached in Ethernet mode by the address typed into the COM box.
+        /// </summary>
+        static Form1 Connected(DisplayStandIn dev)
+        {
+            int port = dev.StartTcp();
+            Form1 f = new Form1("");
+            Ui.Find<CheckBox>(f, "Ethernet_Check").Checked = true;
+            Ui.Find<ComboBox>(f, "COMselect_CB").Text = "TCP:127.0.0.1:" + port + " display";
+            return f;
+        }
+
+        [Fact]
+        public void EthernetModeReadsTheDisplayAtTheTypedAddressAndUncheckingGivesThePortsBack()
+        {
+            using (DisplayStandIn dev = new DisplayStandIn("type6") { Quiet = true })
+            using (Form1 f = Connected(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                Ui.Click(f, "Get_Bt");
+                Assert.Empty(dialogs.Messages);
+                Assert.Equal("VFD_Driver", Ui.Find<ComboBox>(f, "Model_CB").SelectedItem);
+                Ui.Find<CheckBox>(f, "Ethernet_Check").Checked = false;
+                ComboBox com = Ui.Find<ComboBox>(f, "COMselect_CB");
+                Assert.Equal(ComboBoxStyle.DropDownList, com.DropDownStyle);
+                Assert.Equal("Auto", com.Items[com.Items.Count - 1]);
+            }
+        }
+    }
+}
