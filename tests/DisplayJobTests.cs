@@ -98,5 +98,31 @@ namespace VFD_Setup.Tests
                 Assert.Equal("Auto", com.Items[com.Items.Count - 1]);
             }
         }
+        [Fact]
+        public void TestingTabSendsTheCodePageCharactersOnceTheListsAreRead()
+        {
+            string file = Path.GetTempFileName() + ".txt";
+            File.WriteAllText(file, SettingsFileTests.Settings + "^*!!*^5 min^*!!*^10 min");
+            using (DisplayStandIn dev = new DisplayStandIn("type6") { Quiet = true })
+            using (Form1 f = Connected(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                SettingsFileTests.Drop(f, file);
+                Ui.Click(f, "Bt_Text");
+                ComboBox codepage = Ui.Find<ComboBox>(f, "CB_Codepage");
+                Ui.Raise(codepage, "OnDropDown");
+                Assert.Equal(new[] { "437", "850" }, codepage.Items.Cast<object>().Select(o => o.ToString()));
+                Ui.Click(f, "Bt_Codepage01");
+                Assert.Empty(dialogs.Messages);
+                byte[] row = Enumerable.Range(0x80, 16).Select(b => (byte)b).ToArray();
+                Assert.Contains(dev.Log, r => Hex(r.Rx).Contains(Hex(row)));
+            }
+            File.Delete(file);
+        }
+
+        static string Hex(byte[] b)
+        {
+            return BitConverter.ToString(b);
+        }
     }
 }

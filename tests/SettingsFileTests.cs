@@ -10,10 +10,10 @@ namespace VFD_Setup.Tests
     /// </summary>
     public class SettingsFileTests
     {
-        const string Settings = "0,CD5220,1,0,1,1,0,1,1,0\"\"Line one\"\"Line two<bk>"
+        internal const string Settings = "0,CD5220,1,0,1,1,0,1,1,0\"\"Line one\"\"Line two<bk>"
             + "9600^*!!*^19200<#>ANSI<#>USA^*!!*^GERMAN<#>437^*!!*^850<#>FLP1<#>Off^*!!*^On";
 
-        static void Drop(Form1 f, string path)
+        internal static void Drop(Form1 f, string path)
         {
             Ui.Raise(f, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { path }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
         }

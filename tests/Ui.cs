@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -45,13 +46,15 @@ namespace VFD_Setup.Tests
 
     /// <summary>
     /// Answers the modal dialogs a job opens, as a user would: message boxes get Yes/OK and
-    /// their texts are kept; file dialogs get the next queued path (or Cancel when none).
+    /// their texts are kept; file dialogs get the next queued path (or Cancel when none); a
+    /// colour dialog gets the next queued colour (or keeps its own) and OK.
     /// </summary>
     sealed class Dialogs : IDisposable
     {
         readonly Timer timer = new Timer { Interval = 50 };
         public readonly List<string> Messages = new List<string>();
         public readonly Queue<string> Files = new Queue<string>();
+        public readonly Queue<Color> Colors = new Queue<Color>();
 
         public Dialogs(Form main)
         {
@@ -73,13 +76,27 @@ namespace VFD_Setup.Tests
                         ((ComboBox)Field(typeof(FileDialog), "fileNameComboBox", dlg)).Text = Files.Dequeue();
                         ((Button)Field(typeof(FileDialog), "openSaveButton", dlg)).PerformClick();
                     }
-                    else if (owner != null)
+                    else if (owner != null && owner.GetValue(f) is FileDialog)
                     {
                         ((Button)Field(typeof(FileDialog), "cancelButton", owner.GetValue(f))).PerformClick();
+                    }
+                    else if (owner != null && owner.GetValue(f) is ColorDialog colour)
+                    {
+                        if (Colors.Count > 0) colour.Color = Colors.Dequeue();
+                        Buttons(f).First(b => b.Text == "OK").PerformClick();
                     }
                 }
             };
             timer.Start();
+        }
+
+        static IEnumerable<Button> Buttons(Control c)
+        {
+            foreach (Control x in c.Controls)
+            {
+                if (x is Button b) yield return b;
+                foreach (Button y in Buttons(x)) yield return y;
+            }
         }
 
         static object Field(Type t, string name, object o)
