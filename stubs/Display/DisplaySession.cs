@@ -304,6 +304,14 @@ namespace Display
                     return C(9, "GetAdvSettings", f => new byte[] { S.AdvSet, S.AdvSupported, 0x00 });
                 }
                 case 0xAA:
+                    // After 1C BC / 1C BD xx a lone AA starts the .dat loader (button11_Click):
+                    // one AA answers it and one more says the table may come.
+                    if (S.SelectedTable != null)
+                        return C(1, ".dat loader start (AA)", f =>
+                        {
+                            StartCharPages(S.SelectedTable, false);
+                            return new byte[] { 0xAA, 0xAA };
+                        });
                     return C(1, "continue (AA)", None);
             }
             return NoMatch;

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Display;
+using Xunit;
+
+namespace VFD_Setup.Tests
+{
+    /// <summary>
+    /// Firmware, font, code-page and logo downloads through Form1's buttons against the display
+    /// stand-in on the serial pty. The firmware type and model come from a settings file dropped
+    /// on the form, as a user gets them without a Get.
+    /// </summary>
+    public class BulkTransferTests
+    {
+        [Fact]
+        public void FirmwareUpdateFlashesTheLm730ImageThroughTheBootLoader()
+        {
+            byte[] image = new byte[131072];
+            new Random(7).NextBytes(image);
+            Encoding.ASCII.GetBytes("LM730").CopyTo(image, 100);
+            Encoding.ASCII.GetBytes("Firmware: V30000").CopyTo(image, 10240);
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".ISP");
+            File.WriteAllBytes(file, image);
+            using (DisplayStandIn dev = new DisplayStandIn("cd2000b") { Quiet = true })
+            using (Form1 f = Open(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                List<string> progress = Track(f);
+                dialogs.Files.Enqueue(file);
+                Ui.Click(f, "LoadISP_Bt");
+                Assert.Equal(file, Ui.Find<TextBox>(f, "textBox9").Text);
+                Ui.Click(f, "DownISP_Bt");
+                Assert.Equal(new[] { "請務必先確認ISP選擇正確性! 是否繼續執行下載作業?", "ISP下載完成" }, dialogs.Messages);
+                // label10's caption around the percentage is hidden text.
+                Assert.Contains(progress, p => p.Contains("100") && p.EndsWith(" 344/344"));
+                lock (dev.Sync)
+                {
+                    // The boot loader takes 10240..0x17FFF, written from the top down.
+                    Assert.Equal(image.Take(0x18000).Skip(10240), dev.State.FlashImage(0x18000).Skip(10240));
+                    Assert.Equal(new[] { 1, 1, 1 }, new[] { dev.State.BootEntries, dev.State.EraseCount, dev.State.IspEndCount });
+                    Assert.False(dev.State.BootMode);
+                }
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void FontDownloadSendsTheBuiltInFontToAnLcm()
+        {
+            using (DisplayStandIn dev = new DisplayStandIn("type4") { Quiet = true })
+            using (Form1 f = Open(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                Load(f, "4,LCM960");
+                List<string> progress = Track(f);
+                Ui.Click(f, "DownFont_Bt");
+                Assert.Empty(dialogs.Messages);
+                Assert.Contains("Code 100.00%  8192/8192", progress);
+                lock (dev.Sync)
+                    Assert.True(Resource("LCM_Unicode_16x16_110").SequenceEqual(dev.State.FontImage()));
+            }
+        }
+
+        [Fact]
+        public void CodePageDownloadWritesTheFiveTablesIntoTheLm930Flash()
+        {
+            using (DisplayStandIn dev = new DisplayStandIn("lm930flash") { Quiet = true })
+            using (Form1 f = Open(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                Load(f, "0,LM-930");
+                List<string> progress = Track(f);
+                Ui.Click(f, "DownCW_Bt");
+                Assert.Empty(dialogs.Messages);
+                Assert.Contains("Code 100% CP128... 848/848", progress);
+                lock (dev.Sync)
+                {
+                    Assert.Equal(Resource("Codepage_107"), Flash(dev, 0x10000, 0x50));
+                    Assert.Equal(Resource("CP950"), Flash(dev, 0x30000, 0xC0));
+                    Assert.Equal(Resource("CP936"), Flash(dev, 0x3C000, 0xC0));
+                    Assert.Equal(Resource("CP949"), Flash(dev, 0x48000, 0xC0));
+                    Assert.Equal(Resource("CP932"), Flash(dev, 0x54000, 0xC0));
+                }
+            }
+        }
+
+        [Fact]
+        public void Lm730CodePageDownloadSendsTheFivePagesItBuilds()
+        {
+            using (DisplayStandIn dev = new DisplayStandIn("cd2000b") { Quiet = true })
+            using (Form1 f = Open(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                Load(f, "10,LM730");
+                List<string> progress = Track(f);
+                Ui.Click(f, "DownCW_Bt");
+                Assert.Empty(dialogs.Messages);
+                Assert.Contains("Downloading codepage... 100% 88/88", progress);
+                lock (dev.Sync)
+                {
+                    // 5 headers of 32 bytes in the first 2048, then 4096 bytes of glyphs per page.
+                    Assert.Equal(2048 + 5 * 4096, dev.State.CharTable("LM730").Length);
+                    Assert.Equal(2, dev.Frames("ReStart_R").Count);
+                }
+            }
+        }
+
+        [Fact]
+        public void DatFontDownloadSendsTheCodePageAndTheFourFonts()
+        {
+            using (DisplayStandIn dev = new DisplayStandIn("type0") { Quiet = true })
+            using (Form1 f = Open(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                List<string> progress = Track(f);
+                Ui.Click(f, "button8");
+                Assert.Empty(dialogs.Messages);
+                Assert.Contains("Font Data Downloading , 100%SHIFT-JIS 830/830", progress);
+                lock (dev.Sync)
+                {
+                    Assert.Equal(Resource("Codepage_107").Take(62 * 256), dev.State.CharTable("BC"));
+                    Assert.Equal(Resource("CP950"), dev.State.CharTable("BD F1"));
+                    Assert.Equal(Resource("CP936"), dev.State.CharTable("BD F2"));
+                    Assert.Equal(Resource("CP949"), dev.State.CharTable("BD F3"));
+                    Assert.Equal(Resource("CP932"), dev.State.CharTable("BD F4"));
+                }
+            }
+        }
+
+        [Fact]
+        public void LogoDownStoresTheAddedLogoAndShowImageSendsIt()
+        {
+            using (DisplayStandIn dev = new DisplayStandIn("n30d") { Quiet = true })
+            using (Form1 f = Open(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                // The preview before any image is loaded: 320 x 32 black dots, one bit each.
+                byte[] logo = Enumerable.Repeat((byte)0xFF, 1280).ToArray();
+                Ui.Click(f, "Bt_Gadd");
+                Assert.Single(Ui.Find<ListBox>(f, "LxB_G").Items);
+                Ui.Find<TextBox>(f, "TX_Gsec").Text = "5";
+                Ui.Find<CheckBox>(f, "CK_MsgLogo").Checked = true;
+                Ui.Click(f, "Bt_GDown");
+                lock (dev.Sync)
+                {
+                    Assert.Equal(logo, dev.State.Logos[1]);
+                    Assert.Equal(new byte[] { 1, 5, 1 }, new[] { dev.State.LogoEnd, dev.State.LogoSeconds, dev.State.MessageType });
+                }
+                dev.ClearLog();
+                Ui.Click(f, "Bt_ShowImage");
+                // The frame's header and trailer are hidden text; the 1280 bytes between them arrive.
+                Assert.True(dev.WaitFor(d => BitConverter.ToString(d.Log.SelectMany(r => r.Rx).ToArray()).Contains(BitConverter.ToString(logo)), 2000));
+            }
+        }
+
+        /// <summary>The stand-in on COM7, which the form lists and picks at start.</summary>
+        static Form1 Open(DisplayStandIn dev)
+        {
+            dev.StartSerial("COM7", Directory.GetCurrentDirectory());
+            return new Form1("");
+        }
+
+        /// <summary>Drops a settings file on the form: it gives the firmware type and the model.</summary>
+        static void Load(Form1 f, string typeAndModel)
+        {
+            string file = Path.GetTempFileName() + ".txt";
+            File.WriteAllText(file, typeAndModel + ",0,0,0,0,0,0,0,0\"\"Line one\"\"Line two<bk>9600<#>2x20<#>USA<#>437<#>EPSON<#>Off");
+            Ui.Raise(f, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+            File.Delete(file);
+        }
+
+        /// <summary>label10's texts with the progress bar's value and maximum at each change.</summary>
+        static List<string> Track(Form1 f)
+        {
+            var seen = new List<string>();
+            Label label = Ui.Find<Label>(f, "label10");
+            ProgressBar bar = Ui.Find<ProgressBar>(f, "FUprogressBar");
+            label.TextChanged += (s, e) => seen.Add(label.Text + " " + bar.Value + "/" + bar.Maximum);
+            return seen;
+        }
+
+        static byte[] Resource(string name)
+        {
+            using (Stream s = typeof(Form1).Assembly.GetManifestResourceStream("VFD_Setup.Resources." + name + ".bin"))
+            using (MemoryStream m = new MemoryStream())
+            {
+                s.CopyTo(m);
+                return m.ToArray();
+            }
+        }
+
+        static byte[] Flash(DisplayStandIn dev, int address, int pages)
+        {
+            return Enumerable.Range(0, pages).SelectMany(i => dev.State.SpiFlash.TryGetValue(address + 256 * i, out byte[] p) ? p : new byte[0]).ToArray();
+        }
+    }
+}
