@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 using System.Drawing.Imaging;
 using System.Linq;
 
@@ -14,7 +15,8 @@ namespace VFD_Setup
             ImageCodecInfo jpeg = ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == ImageFormat.Jpeg.Guid);
             EncoderParameters parameters = new EncoderParameters(1);
             parameters.Param[0] = new EncoderParameter(Encoder.Quality, 100L);
-            img.Save(path, jpeg, parameters);
+            using (FileStream file = File.Create(path))
+                img.Save(file, jpeg, parameters);
         }
     }
 }

@@ -572,9 +572,9 @@ namespace VFD_Setup
 
             if (TX_duration.Text.Length > 0)
             {
-                // Only JPG entries take a duration from the box; other files keep their stored
-                // value.
-                if (mediaList.SelectedItems[0].SubItems[1].Text.ToUpper().Contains(".JPG"))
+                // Only pictures (saved as .bmp) take a duration from the box; videos keep their
+                // stored value.
+                if (mediaList.SelectedItems[0].SubItems[1].Text.ToUpper().Contains(".BMP"))
                 {
                     mediaList.BeginUpdate();
                     mediaList.SelectedItems[0].SubItems[2].Text = TX_duration.Text;
@@ -640,6 +640,7 @@ namespace VFD_Setup
             else
             {
                 TextWriter playlisttwrite = new StreamWriter(playlistFile);
+                fi.Refresh();   //fi was read before the file existed (Mono keeps that state)
                 fi.Attributes = FileAttributes.Hidden;
                 playlisttwrite.Write(longstring.ToString());
                 playlisttwrite.Close();
