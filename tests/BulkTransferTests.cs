@@ -169,7 +169,7 @@ namespace VFD_Setup.Tests
         {
             string file = Path.GetTempFileName() + ".txt";
             File.WriteAllText(file, typeAndModel + ",0,0,0,0,0,0,0,0\"\"Line one\"\"Line two<bk>9600<#>2x20<#>USA<#>437<#>EPSON<#>Off");
-            Ui.Raise(f, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+            Ui.Drop(f, file);
             File.Delete(file);
         }
 

@@ -36,6 +36,7 @@ namespace VFD_Setup.Tests
                 }
             }
         }
+
         [Fact]
         public void ResetToDefaultReadsTheDisplayThenPutsTheModelsDefaultsInTheForm()
         {
@@ -60,7 +61,7 @@ namespace VFD_Setup.Tests
             using (Form1 f = Connected(dev))
             using (Dialogs dialogs = new Dialogs(f))
             {
-                Ui.Raise(f, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { bat }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+                Ui.Drop(f, bat);
                 Button download = f.Controls.Find("MyButtonDynamic2", true).Cast<Button>().Single(b => b.Text == "Download");
                 Ui.Raise(download, "OnClick");
                 Assert.Equal(new[] { "Done" }, dialogs.Messages);
@@ -98,6 +99,7 @@ namespace VFD_Setup.Tests
                 Assert.Equal("Auto", com.Items[com.Items.Count - 1]);
             }
         }
+
         [Fact]
         public void TestingTabSendsTheCodePageCharactersOnceTheListsAreRead()
         {
@@ -107,7 +109,7 @@ namespace VFD_Setup.Tests
             using (Form1 f = Connected(dev))
             using (Dialogs dialogs = new Dialogs(f))
             {
-                SettingsFileTests.Drop(f, file);
+                Ui.Drop(f, file);
                 Ui.Click(f, "Bt_Text");
                 ComboBox codepage = Ui.Find<ComboBox>(f, "CB_Codepage");
                 Ui.Raise(codepage, "OnDropDown");

@@ -93,7 +93,7 @@ namespace VFD_Setup.Tests
                 using (Form1 f = new Form1(""))
                 using (new Dialogs(f))
                 {
-                    Drop(f, t.SettingsFile);
+                    Ui.Drop(f, t.SettingsFile);
                     ListViewItem item = Ui.Find<ListView>(f, "mediaList").Items.Cast<ListViewItem>().Single();
                     Assert.Equal(row.Take(4).Concat(new[] { "OK" }), item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
                     Assert.Equal("1->-vfdpic.bmp->-3->-" + row[3] + NL, Properties.Settings.Default.playList);
@@ -141,11 +141,6 @@ namespace VFD_Setup.Tests
             }
         }
 
-        static void Drop(Form1 f, string path)
-        {
-            Ui.Raise(f, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { path }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
-        }
-
         static string Run(string exe, string args)
         {
             ProcessStartInfo psi = new ProcessStartInfo(exe, args) { UseShellExecute = false, RedirectStandardError = true };
@@ -181,7 +176,7 @@ namespace VFD_Setup.Tests
                 File.WriteAllText(SettingsFile, Settings);
                 Form = new Form1("");
                 Dialogs = new Dialogs(Form);
-                Drop(Form, SettingsFile);
+                Ui.Drop(Form, SettingsFile);
                 Assert.Equal("UD205-FD209-F60A-N30D", Ui.Find<ComboBox>(Form, "Model_CB").SelectedItem);
                 Ui.Click(Form, "Bt_tdGraphic");
                 DateTime shown = DateTime.MaxValue;

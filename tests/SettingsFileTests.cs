@@ -13,11 +13,6 @@ namespace VFD_Setup.Tests
         internal const string Settings = "0,CD5220,1,0,1,1,0,1,1,0\"\"Line one\"\"Line two<bk>"
             + "9600^*!!*^19200<#>ANSI<#>USA^*!!*^GERMAN<#>437^*!!*^850<#>FLP1<#>Off^*!!*^On";
 
-        internal static void Drop(Form1 f, string path)
-        {
-            Ui.Raise(f, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { path }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
-        }
-
         [Fact]
         public void DroppedSettingsFileFillsListsChoicesAndMessages()
         {
@@ -26,7 +21,7 @@ namespace VFD_Setup.Tests
             using (Form1 f = new Form1(""))
             using (new Dialogs(f))
             {
-                Drop(f, file);
+                Ui.Drop(f, file);
                 Assert.Equal("19200", Ui.Find<ComboBox>(f, "CB_Basic01").Text);
                 Assert.Equal("GERMAN", Ui.Find<ComboBox>(f, "CB_Basic03").Text);
                 Assert.Equal("On", Ui.Find<ComboBox>(f, "CB_Basic06").Text);
@@ -61,7 +56,7 @@ namespace VFD_Setup.Tests
             using (Form1 f = new Form1(""))
             using (Dialogs dialogs = new Dialogs(f))
             {
-                Drop(f, file);
+                Ui.Drop(f, file);
                 dialogs.Files.Enqueue(saved);
                 Ui.Click(f, "Save_Bt");
             }

@@ -38,6 +38,14 @@ namespace VFD_Setup.Tests
             m.Invoke(c, new object[] { e ?? EventArgs.Empty });
         }
 
+        /// <summary>
+        /// Drops a file on the form as Explorer does.
+        /// </summary>
+        public static void Drop(Form1 f, string path)
+        {
+            Raise(f, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { path }), 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+        }
+
         public static void Click(Form1 f, string button)
         {
             Raise(Find<Control>(f, button), "OnClick");
