@@ -11,15 +11,24 @@ namespace VFD_Setup
 
         /// <summary>
         /// Sends the command line as hex text, or in text mode as the text in the code page of
-        /// Codepage_num; CK_AddString appends Codepage_String's hex. Each command and the display's
-        /// reply go to Record_TX. In repeat mode it sends again every RepeatSpeed_num ms until
-        /// repeat is unchecked or paused from the menu.
+        /// Codepage_num (437 when the system lacks it); CK_AddString appends Codepage_String's hex.
+        /// Each command and the display's reply go to Record_TX. In repeat mode it sends again every
+        /// RepeatSpeed_num ms until repeat is unchecked or paused from the menu.
         /// </summary>
         private void SendCmd_Bt_Click(object sender, EventArgs e)
         {
             do
             {
-                string data = CK_TEXTmode.Checked ? BitConverter.ToString(Encoding.GetEncoding(My.ToInt(Codepage_num.Text)).GetBytes(TX_CMD.Text)).Replace("-", "") : TX_CMD.Text;
+                Encoding en = null;
+                // A code page the system lacks falls back to 437, as on the Testing tab (Text_show).
+                if (CK_TEXTmode.Checked)
+                    try { en = Encoding.GetEncoding(My.ToInt(Codepage_num.Text)); }
+                    catch
+                    {
+                        MessageBox.Show("編碼頁" + Codepage_num.Text + " !!!不支持，將顯示英文437!!!");
+                        en = Encoding.GetEncoding(437);
+                    }
+                string data = CK_TEXTmode.Checked ? BitConverter.ToString(en.GetBytes(TX_CMD.Text)).Replace("-", "") : TX_CMD.Text;
                 if (CK_AddString.Checked) data += Codepage_String.Text;
                 byte[] reply = Send(data, 1);
                 Record_TX.AppendText(">> " + data + "\r\n<< " + BitConverter.ToString(reply).Replace("-", " ") + "\r\n");

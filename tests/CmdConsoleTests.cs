@@ -16,7 +16,7 @@ namespace VFD_Setup.Tests
         {
             using (DisplayStandIn dev = new DisplayStandIn("type0") { Quiet = true })
             using (Form1 f = new Form1(""))
-            using (new Dialogs(f))
+            using (Dialogs d = new Dialogs(f))
             {
                 f.RDmode = true;
                 f.Show();
@@ -37,7 +37,13 @@ namespace VFD_Setup.Tests
                 Ui.Raise(cmd, "OnKeyDown", new KeyEventArgs(Keys.Enter));
                 Assert.Single(dev.Frames("GetPID"));
 
+                // The code-page box as it starts names no code page the system has: 437 is used.
                 Ui.Find<CheckBox>(f, "CK_TEXTmode").Checked = true;
+                cmd.Text = "Hello";
+                Ui.Click(f, "SendCmd_Bt");
+                Assert.Single(d.Messages, m => m.Contains("437"));
+                Assert.Contains(dev.Log, r => r.Rx.SequenceEqual(new byte[] { 0x48, 0x65, 0x6C, 0x6C, 0x6F }));
+
                 Ui.Find<TextBox>(f, "Codepage_num").Text = "437";
                 cmd.Text = "AB";
                 Ui.Click(f, "SendCmd_Bt");

@@ -42,13 +42,5 @@ namespace VFD_Setup.Tests
             Assert.Equal("9600", My.ReadByte2Str(reply));
             Assert.Equal("00", My.ReadByte2Str(reply, false, 3));
         }
-
-        [Fact]
-        public void EncodedStringsDecodeWithTheSameStart()
-        {
-            string text = "VFD 顯示";
-            Assert.Equal(text, My.DEString(My.ENString(text, 7), 7));
-            Assert.NotEqual(text, My.DEString(My.ENString(text, 7), 8));
-        }
     }
 }

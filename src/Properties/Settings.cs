@@ -36,7 +36,7 @@ namespace VFD_Setup.Properties
         }
 
         /// <summary>
-        /// The media list of the TD graphic tab (entries "><", fields "->-").
+        /// The media list of the TD graphic tab (one entry per line, fields "->-").
         /// </summary>
         [System.Configuration.UserScopedSetting]
         [System.Configuration.DefaultSettingValue("")]
