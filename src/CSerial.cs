@@ -187,10 +187,9 @@ namespace VFD_Setup
                 {
                     stream.Write(Buff, Offset, BuffSize);
                 }
-                catch { }
+                catch { return false; }
                 // Waits about 2 ms per byte for packets longer than 12 bytes and a fixed 50 ms
-                // otherwise, e.g. 100 bytes wait 200 ms. This paces the device, since write errors
-                // are ignored and true is returned in every case.
+                // otherwise, e.g. 100 bytes wait 200 ms. This paces the device after each write.
                 int temp = Buff.Length > 12 ? Buff.Length * 2 : 50;
                 Thread.Sleep(temp);
                 return true;
@@ -211,7 +210,7 @@ namespace VFD_Setup
                 {
                     stream.Write(Buff, 0, Buff.Length);
                 }
-                catch { }
+                catch { return false; }
                 int temp = Buff.Length > 12 ? Buff.Length * 2 : 50;
                 Thread.Sleep(temp);
                 return true;
@@ -231,7 +230,7 @@ namespace VFD_Setup
                 {
                     stream.Write(Buff, 0, Buff.Length);
                 }
-                catch { }
+                catch { return false; }
                 int temp = Buff.Length > 12 ? Buff.Length * 2 : 50;
                 Thread.Sleep(temp);
                 return true;
@@ -298,7 +297,9 @@ namespace VFD_Setup
                         buffer[i] = (byte)stream.ReadByte();
                     else
                     {
-                        CheckComPortBuffSize(Buffsize, TimeOut);
+                        // Waits for the next byte; once a wait has run out, the rest reads as 0
+                        // without waiting again.
+                        if (!CheckComPortBuffSize(1, TimeOut)) TimeOut = 0;
                         if (stream.DataAvailable) buffer[i] = (byte)stream.ReadByte();
                         else buffer[i] = 0;
                     }
@@ -307,10 +308,8 @@ namespace VFD_Setup
             }
             else
             {
-                // The return value of SerialPort.Read is ignored, so fewer bytes than asked for
-                // can come back while Buffsize is still reported.
-                serialPort.Read(buffer, 0, Buffsize);
-                return Buffsize;
+                // Fewer bytes than asked for can come back; the count read is reported.
+                return serialPort.Read(buffer, 0, Buffsize);
             }
         }
 
@@ -327,7 +326,9 @@ namespace VFD_Setup
                             buffer[i] = (byte)stream.ReadByte();
                         else
                         {
-                            CheckComPortBuffSize(Buffsize, TimeOut);
+                            // Waits for the next byte; once a wait has run out, the rest reads
+                            // as 0 without waiting again.
+                            if (!CheckComPortBuffSize(1, TimeOut)) TimeOut = 0;
                             if (stream.DataAvailable) buffer[i] = (byte)stream.ReadByte();
                             else buffer[i] = 0;
                         }
@@ -354,8 +355,15 @@ namespace VFD_Setup
         {
             try
             {
-                // Always uses the serial port, even when the link is TCP; an exception there is
-                // caught and gives 0.
+                // On TCP the bytes are read as above and copied in at offset; on the serial port
+                // an exception is caught and gives 0.
+                if (bEthernet)
+                {
+                    byte[] part = new byte[Buffsize];
+                    Buffsize = ReadData(ref part, Buffsize, TimeOut);
+                    Array.Copy(part, 0, buffer, offset, Buffsize);
+                    return Buffsize;
+                }
                 if ((serialPort.BytesToRead >= Buffsize) ||
                     (CheckComPortBuffSize(Buffsize, TimeOut)))
                 {
@@ -384,7 +392,9 @@ namespace VFD_Setup
                             buffer[i] = (byte)stream.ReadByte();
                         else
                         {
-                            CheckComPortBuffSize(Buffsize, TimeOut);
+                            // Waits for the next byte; once a wait has run out, the rest reads
+                            // as 0 without waiting again.
+                            if (!CheckComPortBuffSize(1, TimeOut)) TimeOut = 0;
                             if (stream.DataAvailable) buffer[i] = (byte)stream.ReadByte();
                             else buffer[i] = 0;
                         }
@@ -509,9 +519,9 @@ namespace VFD_Setup
 
                     if (stop != 0 && tot3 > 0 && sBuffer[tot3 - 1] != stop)
                     {
-                        // If the stop byte has not arrived, the method calls itself to read more.
-                        // The nested call drops limit and falls back to 999.
-                        Byte[] moreData = TransferComplete(stop);
+                        // If the stop byte has not arrived, the method calls itself to read more,
+                        // up to what is left of limit.
+                        Byte[] moreData = TransferComplete(stop, limit - tot3);
                         Byte[] trueData = new Byte[sBuffer.Length + moreData.Length];
                         Array.Copy(sBuffer, 0, trueData, 0, sBuffer.Length);
                         Array.Copy(moreData, 0, trueData, sBuffer.Length, moreData.Length);
@@ -596,7 +606,9 @@ namespace VFD_Setup
             }
             catch
             {
-                // Every failure, including parse errors, ends up as this one exception.
+                // Every failure, including parse errors, ends up as this one exception; the
+                // socket is closed first so that IsOpen reports no link.
+                Close();
                 throw new Exception("PRINT_TEST_14");
             }
 

@@ -65,7 +65,7 @@ namespace VFD_Setup
                 {
                     // The key is reopened after creation because the writable handle is needed for
                     // SetValue.
-                    Registry.LocalMachine.CreateSubKey(sDeviceReg);
+                    Registry.LocalMachine.CreateSubKey(sDeviceReg).Close();
                     Key = Registry.LocalMachine.OpenSubKey(sDeviceReg, true);
                 }
                 if (Key != null)
@@ -92,7 +92,7 @@ namespace VFD_Setup
                 RegistryKey Key = Registry.LocalMachine.OpenSubKey(sDeviceReg, true);
                 if (Key == null)
                 {
-                    Registry.LocalMachine.CreateSubKey(sDeviceReg);
+                    Registry.LocalMachine.CreateSubKey(sDeviceReg).Close();
                     Key = Registry.LocalMachine.OpenSubKey(sDeviceReg, true);
                 }
                 if (Key != null)
@@ -135,9 +135,9 @@ namespace VFD_Setup
             try
             {
                 // Expects sVidPid of at least 8 characters with the VID first and the PID last,
-                // e.g. "VID_1234&PID_5678" would be read from its first 4 and last 4 characters
-                // only; shorter input throws and gives 0.
-                string DevReg = @"SYSTEM\CurrentControlSet\Enum\USB\" + sVidPid.Substring(0,4) + "&" + sVidPid.Substring(sVidPid.Length-4,4);
+                // e.g. "1234;5678" names the key "VID_1234&PID_5678"; shorter input throws and
+                // gives 0.
+                string DevReg = @"SYSTEM\CurrentControlSet\Enum\USB\VID_" + sVidPid.Substring(0,4) + "&PID_" + sVidPid.Substring(sVidPid.Length-4,4);
                 RegistryKey Key = Registry.LocalMachine.OpenSubKey(DevReg);
                 if(Key!=null)
                 {
@@ -161,7 +161,7 @@ namespace VFD_Setup
         {
             try
             {
-                string DevReg = @"SYSTEM\CurrentControlSet\Enum\USB\" + sVidPid.Substring(0, 4) + "&" + sVidPid.Substring(sVidPid.Length - 4, 4);
+                string DevReg = @"SYSTEM\CurrentControlSet\Enum\USB\VID_" + sVidPid.Substring(0, 4) + "&PID_" + sVidPid.Substring(sVidPid.Length - 4, 4);
                 RegistryKey Key = Registry.LocalMachine.OpenSubKey(DevReg);
                 if (Key != null)
                 {
@@ -202,7 +202,11 @@ namespace VFD_Setup
                         string str = (string)Key.GetValue(PortNames[i]);
                         // Returns the number after the first three characters, e.g. "COM7" gives
                         // 7; a missing port, a missing key or an unparsable number gives 0.
-                        if (str == Port) return Convert.ToInt32(str.Substring(3));
+                        if (str == Port)
+                        {
+                            Key.Close();
+                            return Convert.ToInt32(str.Substring(3));
+                        }
                     }
                     Key.Close();
                 }
@@ -305,10 +309,10 @@ namespace VFD_Setup
                                 if (sPnpdID.Contains("VID"))
                                 {
                                     if (sPnpdID.Contains("MI")) sCdc = "(CDC)";
-                                    // The slot text starts 9 characters past "USB", which skips
-                                    // the "USB\VID_" prefix and the "xxxx&" VID field, so a PnP ID
-                                    // without "USB" gives -1 + 9 and starts at character 8.
-                                    sslot = sPnpdID.Substring(sPnpdID.IndexOf("USB") + 9);
+                                    // The slot text starts 9 characters past "PID", which skips
+                                    // the "PID_xxxx" field and the character after it, so for a
+                                    // plain device the slot is the instance's serial.
+                                    sslot = sPnpdID.Substring(sPnpdID.IndexOf("PID") + 9);
                                     // A PnP ID whose tail holds "MI_" is an interface of a
                                     // composite device, so its slot collapses to "0"; the slot is
                                     // then padded or cut to exactly 8 characters, e.g. "12"
@@ -397,7 +401,7 @@ namespace VFD_Setup
                         {
                             string desc = port.Properties["PNPDeviceID"].Value.ToString().ToUpper();
                             if (desc.Contains("VID") && desc.Contains("USB"))
-                                return desc.Substring(desc.IndexOf("VID"), desc.IndexOf("USB") - desc.IndexOf("VID") + 8);
+                                return desc.Substring(desc.IndexOf("VID"), desc.IndexOf("PID") - desc.IndexOf("VID") + 8);
                         }
                     }
                     catch 
@@ -472,7 +476,7 @@ namespace VFD_Setup
                             
                             w = w.Substring(w.IndexOf("(COM"));
                             if (desc.Contains("VID") && desc.Contains("USB") && w.Contains(")"))
-                                str += w.Substring(0, w.IndexOf(")")) + "-" + desc.Substring(desc.IndexOf("VID") + 4, 4).ToLower() + "_" + desc.Substring(desc.IndexOf("USB") + 4, 4).ToLower() + ";";
+                                str += w.Substring(0, w.IndexOf(")")) + "-" + desc.Substring(desc.IndexOf("VID") + 4, 4).ToLower() + "_" + desc.Substring(desc.IndexOf("PID") + 4, 4).ToLower() + ";";
                         }
                     }
                     catch
@@ -535,15 +539,18 @@ namespace VFD_Setup
                                 Key = Registry.LocalMachine.OpenSubKey(strKeyPorts + @"\" + s + @"\" + i + @"\Device Parameters");
                                 if (Key != null)
                                 {
-                                    // Instances without a PortName value are skipped; this
-                                    // continue leaves that key open.
-                                    if (Key.GetValue("PortName") == null) continue;
+                                    // Instances without a PortName value are skipped.
+                                    if (Key.GetValue("PortName") == null)
+                                    {
+                                        Key.Close();
+                                        continue;
+                                    }
                                     com = (string)Key.GetValue("PortName");
 
                                     for (int j = 0; j < Ports.Length; j++)
                                     {
                                         if (com == Ports[j])
-                                            str += Ports[j] + "-" + s.Substring(4, 4).ToLower() + "_" + s.Substring(s.IndexOf("&") + 4, 4).ToLower() + ";";
+                                            str += Ports[j] + "-" + s.Substring(4, 4).ToLower() + "_" + s.Substring(s.IndexOf("&") + 5, 4).ToLower() + ";";
                                     }
 
                                     Key.Close();
@@ -589,7 +596,11 @@ namespace VFD_Setup
                                 {
                                     // Returns the slot name, such as "VID_vvvv&PID_pppp", of the
                                     // first instance whose PortName equals Port.
-                                    if (Port == (string)Key.GetValue("PortName")) return s;
+                                    if (Port == (string)Key.GetValue("PortName"))
+                                    {
+                                        Key.Close();
+                                        return s;
+                                    }
                                     Key.Close();
                                 }
                             }
