@@ -689,8 +689,8 @@ namespace VFD_Setup
                 {
                     string gPath = Application.StartupPath + "\\Graphic\\";
                     string[] bmplist = Directory.GetFiles(gPath, "*.bmp");
-                    gPath += "BMP\\";
-                    for (int k = 0; k < bmplist.Length; k++) bmplist[k] = bmplist[k].Replace(".bmp", "").Substring(gPath.Length);
+                    // Each list item is the file name without the folder and ".bmp".
+                    for (int k = 0; k < bmplist.Length; k++) bmplist[k] = Path.GetFileName(bmplist[k]).Replace(".bmp", "");
                     LxB_G.Items.Clear();
                     LxB_G.Items.AddRange(bmplist);
                 }
@@ -722,7 +722,7 @@ namespace VFD_Setup
                 {
                     my.SendData(CMD.GetMsgType, false);
                     byte[] tm1 = my.TransferComplete(170, 999);
-                    CK_MsgLogo.Checked = (tm1[0] == 1);
+                    CK_MsgLogo.Checked = (tm1.Length > 0 && tm1[0] == 1);
                     // A message type reply shorter than four bytes means the unit has no graphic
                     // message support.
                     if (tm1.Length < 4) Bt_Graphic.Visible = false;

@@ -571,7 +571,7 @@ namespace VFD_Setup
 						byte[] setting = new byte[256];
 						// Read, modify, write: the device's 256-byte block is fetched and only the
 						// chosen fields are changed. If there is no first byte at all, nothing is
-						// written and success is still reported.
+						// written and the write fails.
 						if (cSerial.Read(ref buff, 1, 1000) > 0)
 						{
 							if (buff[0] == 170)
@@ -720,6 +720,10 @@ namespace VFD_Setup
 							{
 								throw new Exception(OSC.Decode(1914));
 							}
+						}
+						else
+						{
+							throw new Exception(OSC.Decode(1914));
 						}
 						break;
 					}

@@ -260,7 +260,7 @@ namespace VFD_Setup
         /// </summary>
         private void Form1_Load(Object sender, EventArgs e) //2015/08/11 Delete ";string[] cmd"
         {
-            this.Text = " Ver." + ProductVersion; //product version
+            this.Text += " Ver." + ProductVersion; //product version
 
             // ColorSet must be a comma-separated list of integers. Any empty or non-numeric entry
             // throws FormatException from Convert.ToInt32 during Load.
@@ -297,15 +297,14 @@ namespace VFD_Setup
             for (Int32 i = 0; i < fileNames.Length; i++)
             {
                 String fileFullName = fileNames[i];
-                // Extension tests are case-sensitive, so ".JPG" or ".TXT" falls through and the
-                // file is ignored.
-                if ((fileFullName.EndsWith(".jpg") || fileFullName.EndsWith(".png")))
+                // Extension tests ignore case, so ".JPG" or ".TXT" is taken too.
+                if ((fileFullName.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || fileFullName.EndsWith(".png", StringComparison.OrdinalIgnoreCase)))
                 {
                     Bt_Basic_Click(Bt_ISP, null);
 
                     textBox9.Text = fileFullName;
                 }
-                else if (fileFullName.EndsWith(".txt"))
+                else if (fileFullName.EndsWith(".txt", StringComparison.OrdinalIgnoreCase))
                 {
                     // Controls stay disabled while the settings text is parsed. Settingfile is
                     // recorded even when test2set rejects the file.
@@ -322,7 +321,7 @@ namespace VFD_Setup
 
                     AllEnabled(true);
                 }
-                else if (fileFullName.EndsWith(".bat"))
+                else if (fileFullName.EndsWith(".bat", StringComparison.OrdinalIgnoreCase))
                 {
                     // Both dynamic buttons get the same name, "MyButtonDynamic2". This lets
                     // Controls.Find return the pair together in the two click handlers.
@@ -397,7 +396,7 @@ namespace VFD_Setup
                     // Batch format: a line starting with 'B' picks its action by its third
                     // character (G, I, C, F, S, L). A line starting with 'P' is a pause. Any other
                     // first letter is skipped. A 'B' line shorter than three characters throws,
-                    // and the empty catch then ends the batch without showing "Done".
+                    // and the catch then ends the batch with the error's message instead of "Done".
                     switch (CMDTTT[i][0])
                     {
                         case 'B':
@@ -473,7 +472,10 @@ namespace VFD_Setup
                 GC.Collect();
                 MessageBox.Show("Done");
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
             finally
             {
                 try
@@ -587,7 +589,7 @@ namespace VFD_Setup
         /// <param name="sAssign">COM Number</param>
         private void SelectCom(string sAssign = "")
         {
-            int x = 0;
+            int x = -1;
             if (sAssign == "")
             {
                 // With no port given, the first port whose P/V is not "P004" is chosen.
@@ -608,10 +610,11 @@ namespace VFD_Setup
                     }
             }
 
-            // x is still 0 both when index 0 matched and when nothing matched. Either way, ports
-            // are then probed one by one.
-            if (x == 0)
+            // x is still -1 when nothing matched. Ports are then probed one by one, and the first
+            // one is taken when none holds DSR.
+            if (x == -1)
             {
+                x = 0;
                 #region Prolific USB-to-Serial Comm Port (COM3)  (Convert the COM Names to Int)
 
                 CSerial SerialPort = new CSerial();

@@ -41,6 +41,8 @@ namespace VFD_Setup
                 all_result = all_result.Replace(serCM.Itm.U721.CopyModeOK, "");
             }
             string[] result = all_result.Split(sp_result, StringSplitOptions.RemoveEmptyEntries);
+            // Every entry of the reply, kept because the filters below may show only some.
+            string[] sp_all = result;
 
             CB.Items.Clear();
             int[] CBdt;
@@ -72,10 +74,11 @@ namespace VFD_Setup
                     }
 
                     // On firmware type 12 the first reply byte maps straight to the code page
-                    // index: 244 selects 2, 1 selects 1, and anything else selects 0.
-                    if (re[0] == 244) CB.SelectedIndex = 2;
-                    else if (re[0] == 01) CB.SelectedIndex = 1;
-                    else CB.SelectedIndex = 0;
+                    // index: 244 selects 2, 1 selects 1, and anything else selects 0, as far as
+                    // the box holds that many items.
+                    if (re[0] == 244 && CB.Items.Count > 2) CB.SelectedIndex = 2;
+                    else if (re[0] == 01 && CB.Items.Count > 1) CB.SelectedIndex = 1;
+                    else if (CB.Items.Count > 0) CB.SelectedIndex = 0;
 
                 }
                 else if (CMD_S == CMD.GetInterCharlist)
@@ -88,8 +91,8 @@ namespace VFD_Setup
                         }
                     }
 
-                    if (re[0] == 08) CB.SelectedIndex = 1;
-                    else CB.SelectedIndex = 0;
+                    if (re[0] == 08 && CB.Items.Count > 1) CB.SelectedIndex = 1;
+                    else if (CB.Items.Count > 0) CB.SelectedIndex = 0;
                 }
                 else if (CMD_S == CMD.GetCommandModelist)
                 {
@@ -131,20 +134,29 @@ namespace VFD_Setup
                 case (0x05): sCommandModeList = null; sCommandModeList = result; break;
             }
 
-            CBdt = new int[CB.Items.Count];
+            int[] allCode = new int[sp_all.Length];
             // Slot 0 holds the code of the first entry. With more than one entry that code is
             // re[1], because re[0] carries the current setting. With a single entry re[0] is used,
             // so the lone item always matches the current setting.
-            CBdt[0] = CB.Items.Count > 1 ? re[1] : re[0];
+            if (allCode.Length > 0) allCode[0] = allCode.Length > 1 ? re[1] : re[0];
             re0 = re[0];
 
             // Each later entry's code is the byte right after a 0x0A. For example, re = {0x02,
-            // 0x01, ..., 0x0A, 0x02, ..., 0x0A, 0x03, ...} gives CBdt = {1, 2, 3}, and the current
-            // value 0x02 selects index 1. Codes beyond the item count are ignored, and missing
+            // 0x01, ..., 0x0A, 0x02, ..., 0x0A, 0x03, ...} gives codes {1, 2, 3}, and the current
+            // value 0x02 selects index 1. Codes beyond the entry count are ignored, and missing
             // ones stay 0.
-            for (int i = 0, j = 1; i < re.Length && j < CBdt.Length; i++)
+            for (int i = 0, j = 1; i < re.Length && j < allCode.Length; i++)
                 if (i != 0 && re[i] == 0x0A)
-                    CBdt[j++] = re[++i];
+                    allCode[j++] = re[++i];
+
+            // The box holds the entries in reply order, some perhaps left out, so each item takes
+            // the code of its own entry. An empty box gives no codes.
+            CBdt = new int[CB.Items.Count];
+            for (int i = 0, j = 0; i < CBdt.Length; i++, j++)
+            {
+                while (sp_all[j] != CB.Items[i].ToString()) j++;
+                CBdt[i] = allCode[j];
+            }
 
             // The entry whose code equals the current value re[0] becomes the selection. This can
             // override the fixed index chosen above for firmware type 12.
@@ -155,9 +167,9 @@ namespace VFD_Setup
                     break;
                 }
 
-            // When no code matched, the first entry is selected, so the box is never left without
-            // a selection.
-            if (CB.SelectedIndex < 0)
+            // When no code matched, the first entry is selected, so the box is left without a
+            // selection only when it is empty.
+            if (CB.SelectedIndex < 0 && CB.Items.Count > 0)
             {
                 CB.SelectedIndex = 0;
             }

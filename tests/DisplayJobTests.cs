@@ -17,22 +17,66 @@ namespace VFD_Setup.Tests
         [Fact]
         public void GetReadsTheDisplayThroughThePortPickedAtStart()
         {
-            using (DisplayStandIn dev = new DisplayStandIn("type6") { Quiet = true })
+            // Logos kept in the Graphic folder beside the program are listed by name.
+            string graphic = Path.Combine(Application.StartupPath, "Graphic");
+            Directory.CreateDirectory(graphic);
+            File.WriteAllBytes(Path.Combine(graphic, "logo001.bmp"), new byte[62]);
+            try
             {
-                dev.StartSerial("COM7", Directory.GetCurrentDirectory());
-                using (Form1 f = new Form1(""))
-                using (Dialogs dialogs = new Dialogs(f))
+                using (DisplayStandIn dev = new DisplayStandIn("type6") { Quiet = true })
                 {
-                    Assert.StartsWith("COM7-", Ui.Find<ComboBox>(f, "COMselect_CB").Text);
-                    Ui.Click(f, "Get_Bt");
-                    Assert.Empty(dialogs.Messages);
-                    Assert.Equal("VFD_Driver", Ui.Find<ComboBox>(f, "Model_CB").SelectedItem);
-                    lock (dev.Sync)
+                    dev.StartSerial("COM7", Directory.GetCurrentDirectory());
+                    using (Form1 f = new Form1(""))
+                    using (Dialogs dialogs = new Dialogs(f))
                     {
-                        Assert.Equal(dev.State.Lists[DisplayState.Baud].CurrentIndex, Ui.Find<ComboBox>(f, "CB_Basic01").SelectedIndex);
-                        Assert.Equal(Encoding.ASCII.GetString(dev.State.Messages[0].Text).PadRight(20), Ui.Find<TextBox>(f, "TX_Msg01").Text);
-                        Assert.Equal(dev.State.Messages[1].Scroll, Ui.Find<CheckBox>(f, "Scroll_CK2").Checked);
+                        Assert.StartsWith("COM7-", Ui.Find<ComboBox>(f, "COMselect_CB").Text);
+                        Ui.Click(f, "Get_Bt");
+                        Assert.Empty(dialogs.Messages);
+                        Assert.Equal("VFD_Driver", Ui.Find<ComboBox>(f, "Model_CB").SelectedItem);
+                        Assert.Equal(new object[] { "logo001" }, Ui.Find<ListBox>(f, "LxB_G").Items.Cast<object>());
+                        lock (dev.Sync)
+                        {
+                            Assert.Equal(dev.State.Lists[DisplayState.Baud].CurrentIndex, Ui.Find<ComboBox>(f, "CB_Basic01").SelectedIndex);
+                            Assert.Equal(Encoding.ASCII.GetString(dev.State.Messages[0].Text).PadRight(20), Ui.Find<TextBox>(f, "TX_Msg01").Text);
+                            Assert.Equal(dev.State.Messages[1].Scroll, Ui.Find<CheckBox>(f, "Scroll_CK2").Checked);
+                        }
                     }
+                }
+            }
+            finally
+            {
+                Directory.Delete(graphic, true);
+            }
+
+            // A type 12 display, which only a hidden string lets detection pick: the form is given
+            // the type detection gives and reads the lists from the stand-in as Get does. Type 12
+            // shows only some entries of the code-page, character-set and command-mode lists. (The
+            // stand-in's entries arrive as one item here: the line marker between them is hidden.)
+            using (DisplayStandIn dev = new DisplayStandIn("type12") { Quiet = true })
+            using (Form1 f = new Form1(""))
+            {
+                CSerial serial = new CSerial();
+                f.Firmware_type = 12;
+                Assert.True(serial.Open("TCP:127.0.0.1:" + dev.StartTcp(), 9600));
+                lock (dev.Sync)
+                {
+                    dev.State.Lists[DisplayState.CodePage].Current = 244;
+                    dev.State.Lists[DisplayState.CommandMode].Entries.RemoveAt(0);
+                }
+                try
+                {
+                    // The current code page, 949 (code 244), is not the third entry shown.
+                    ComboBox box = Ui.Find<ComboBox>(f, "CB_Basic04");
+                    Assert.Equal(new[] { 244 }, (int[])Ui.Call(f, "CBsetting", serial, CMD.GetCodePagelist, box, (byte)11, "USERV1"));
+                    Assert.Contains("949", (string)box.SelectedItem);
+                    // A command-mode list without FLP1 leaves the box empty.
+                    box = Ui.Find<ComboBox>(f, "CB_Basic05");
+                    Assert.Empty((int[])Ui.Call(f, "CBsetting", serial, CMD.GetCommandModelist, box, (byte)11, "USERV1"));
+                    Assert.Empty(box.Items);
+                }
+                finally
+                {
+                    serial.Close();
                 }
             }
         }

@@ -43,8 +43,17 @@ namespace VFD_Setup.Tests
                 dialogs.Files.Enqueue(file);
                 Ui.Click(f, "Load_Bt");
                 Assert.Equal(new[] { "Setting file read Error." }, dialogs.Messages);
+                // A batch's silent reload of that file once it is gone says so too, and gives the
+                // controls back.
+                File.Delete(file);
+                string bat = Path.GetTempFileName() + ".bat";
+                File.WriteAllText(bat, "B L\r\n");
+                Ui.Drop(f, bat);
+                Ui.Raise(f.Controls.Find("MyButtonDynamic2", true).Cast<Button>().Single(b => b.Text == "Download"), "OnClick");
+                File.Delete(bat);
+                Assert.Equal(new[] { "Setting file read Error.", "Setting file read Error.", "Done" }, dialogs.Messages);
+                Assert.True(Ui.Find<Button>(f, "Get_Bt").Enabled);
             }
-            File.Delete(file);
         }
 
         [Fact]
