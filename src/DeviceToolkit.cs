@@ -1053,9 +1053,9 @@ namespace VFD_Setup
         /// <summary>
         /// Flashes Bin in 256-byte blocks, highest address first, and reports through Doing: -2
         /// while getting into boot mode, -1 during the boot handshake, then 0 to 99 per block.
-        /// Returns false if the port won't open or a block fails three times. Bin must hold at
-        /// least 0x80000 bytes; a shorter array throws out of the copy loop, and the finally block
-        /// still closes the port.
+        /// Returns false if the port won't open, the unit doesn't reach boot mode or a block fails
+        /// three times. Bin must hold at least 0x80000 bytes; a shorter array throws out of the
+        /// copy loop, and the finally block still closes the port.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool UpdateLCM960(byte[] Bin, CSerial serial, string iPort, int iBund, ref int Doing)
@@ -1093,6 +1093,7 @@ namespace VFD_Setup
                 Doing = -1;
                 // && short-circuits, so this boot packet is only sent while O is still true.
                 O = O && serial.Check_return(CHK7712Boot, 0xAA, 5);
+                if (!O) return false;
                 // Packet layout is 01 55 AA, a 24-bit big-endian address, then 256 data bytes, 262
                 // bytes in all.
                 var TmpBin = new byte[262];
@@ -1166,7 +1167,8 @@ namespace VFD_Setup
                     O = serial.Check_return(CHK7702Boot, 0xAA);
                 }
                 Doing = -1;
-                O = serial.Check_return(CHK7712Boot, 0xAA);
+                O = O && serial.Check_return(CHK7712Boot, 0xAA);
+                if (!O) return false;
                 var TmpBin = new byte[262];
                 TmpBin[0] = 0x01;
                 TmpBin[1] = 0x55;

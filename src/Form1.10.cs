@@ -392,9 +392,9 @@ namespace VFD_Setup
                 FUProgressBar.Value = fUprogressBar;
                 ProgressCount = checked(FUprogressBar.Maximum - FUprogressBar.Minimum);
                 RomAdd = 0x2000;
-                // Blocks run upward from 0x2000, and the last one sent starts at 0x7E00, which is
-                // 95 blocks of 256 bytes.
-                while (RomAdd < 0x7f00)
+                // Blocks run upward from 0x2000, and the last one sent starts at 0x7F00, which is
+                // 96 blocks of 256 bytes.
+                while (RomAdd < 0x8000)
                 {
                     // set Basedata
                     for (int i = 0; i <= 255; ++i) Basedata[(int)checked(i + 6)] = Bin[checked(RomAdd + i)];
@@ -629,6 +629,8 @@ namespace VFD_Setup
                     return false;
                 label10.Text = TextTable.GetString(24068);
                 BootPass = BootPass && oSerial.Check_return(PassWord, 170, 5);
+                if (BootPass == false)
+                    return false;
 
                 byte[] data = new byte[262];
                 data[0] = 0x01;
@@ -760,6 +762,8 @@ namespace VFD_Setup
                     return false;
                 label10.Text = TextTable.GetString(24068);
                 BootPass = BootPass && oSerial.Check_return(PassWord, 170, 5);
+                if (BootPass == false)
+                    return false;
 
                 byte[] data = new byte[262];
                 data[0] = 0x01;

@@ -171,7 +171,7 @@ namespace VFD_Setup
                     reByte = myComPortTool.ReadByte(1, 200);
 
                     // A reply of 0 means the device accepted the header. Any other reply skips the
-                    // transfer and falls through.
+                    // transfer and closes the port, so the update ends as failed.
                     if (reByte[0] == (0))
                     {
                         byte[] pDataBuffer = new byte[BaudNum];
@@ -247,6 +247,8 @@ namespace VFD_Setup
                             }
                         }
                     }
+                    else
+                        myComPortTool.Close();
 
                     // The port is only still open when every step succeeded. So the restart is
                     // sent and true returned only then. All other paths reach the false return
@@ -262,6 +264,7 @@ namespace VFD_Setup
                 }
                 catch (Exception)
                 {
+                    myComPortTool.Close();
                     return false;
                 }
 
@@ -311,7 +314,7 @@ namespace VFD_Setup
         {
             string data = string.Empty;
             // With nothing selected, WordCode is empty. ToInt then decides the encoding, and a
-            // failure falls back to 437.
+            // failure falls back to 437; no code-page command goes out.
             var WordCode = CB_Codepage.SelectedIndex > -1 ? CB_Codepage.SelectedItem.ToString().ToUpper() : "";
             Encoding en;
             try
@@ -329,7 +332,7 @@ namespace VFD_Setup
             //取得內文
             data = BitConverter.ToString(en.GetBytes(Text_T.Text)).Replace("-", "") + 0;
             //加上編碼頁命令
-            data = "1D490B" + string.Format("{0:X2}", iCodePageList[CB_Codepage.SelectedIndex]) + data;
+            if (CB_Codepage.SelectedIndex > -1) data = "1D490B" + string.Format("{0:X2}", iCodePageList[CB_Codepage.SelectedIndex]) + data;
             //判斷是否要反白
             if (Ck_R.Checked) data = "1B70000F" + data + "1B7401";
             //判斷是否要閃爍
@@ -373,7 +376,7 @@ namespace VFD_Setup
                     Text_C.Text = "1";
                 }
 
-                string sVFDKind = CB_Basic05.SelectedItem.ToString().ToUpper();
+                string sVFDKind = CB_Basic05.Text.ToUpper();
 
                 // The model text decides the cursor command layout. Some models take column then
                 // row, others row then column, and 22A/22B use flag 00 instead of 01.
@@ -428,22 +431,22 @@ namespace VFD_Setup
             }
             catch
             {
-                // This is the fallback when no list entry is selected or the index is out of
-                // range.
-                codep = "amp";
+                // With no list entry selected, or the index out of range, no code page or
+                // character set byte goes out.
+                codep = "";
             }
 
             //取得內文
             string data = BitConverter.ToString(page).Replace("-", "");
 
             //開始判斷行與角
-            string Kind_data = CB_Basic05.SelectedItem.ToString().ToUpper();
+            string Kind_data = CB_Basic05.Text.ToUpper();
 
             //開始定義發送端命令
             string RData = string.Empty;
 
             //添加命令字裡
-            string Tool = _sCodePageList.Length > 1 ? "1D490B" + codep : "";
+            string Tool = _sCodePageList != null && _sCodePageList.Length > 1 && codep.Length > 0 ? "1D490B" + codep : "";
 
             if (GB_Codepage.Text == my_Text[2])
             {
@@ -620,8 +623,9 @@ namespace VFD_Setup
 
                 return reByte;
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
             finally
             {

@@ -49,6 +49,33 @@ namespace VFD_Setup.Tests
         }
 
         [Fact]
+        public void FirmwareUpdateFlashesTheLm293ImageUpToItsLastPage()
+        {
+            byte[] image = new byte[32768];
+            new Random(8).NextBytes(image);
+            Encoding.ASCII.GetBytes("LM293").CopyTo(image, 100);
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".ISP");
+            File.WriteAllBytes(file, image);
+            using (DisplayStandIn dev = new DisplayStandIn("cd2000b") { Quiet = true })
+            using (Form1 f = Open(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                List<string> progress = Track(f);
+                Ui.Find<TextBox>(f, "textBox9").Text = file;
+                Ui.Click(f, "DownISP_Bt");
+                Assert.Equal(new[] { "請務必先確認ISP選擇正確性! 是否繼續執行下載作業?", "ISP下載完成" }, dialogs.Messages);
+                Assert.Contains(progress, p => p.Contains("100") && p.EndsWith(" 96/96"));
+                lock (dev.Sync)
+                {
+                    // The boot loader takes 0x2000..0x7FFF, 96 pages written from the bottom up.
+                    Assert.Equal(image.Skip(0x2000), dev.State.FlashImage(0x8000).Skip(0x2000));
+                    Assert.Equal(new[] { 1, 1, 1 }, new[] { dev.State.BootEntries, dev.State.EraseCount, dev.State.IspEndCount });
+                }
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
         public void FontDownloadSendsTheBuiltInFontToAnLcm()
         {
             using (DisplayStandIn dev = new DisplayStandIn("type4") { Quiet = true })

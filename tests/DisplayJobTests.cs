@@ -109,14 +109,23 @@ namespace VFD_Setup.Tests
             using (Form1 f = Connected(dev))
             using (Dialogs dialogs = new Dialogs(f))
             {
-                Ui.Drop(f, file);
                 Ui.Click(f, "Bt_Text");
+                // Before a Read, with no code page or model picked, Enter and the row/column button
+                // send the text with no code-page command, and a code-page button sends its rows
+                // with none. (The text's own send stops at the hidden pad, README's known limits.)
+                Ui.Raise(Ui.Find<TextBox>(f, "Text_T"), "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                Ui.Click(f, "Bt_Text02");
+                Ui.Click(f, "Bt_Codepage01");
+                byte[] row = Enumerable.Range(0x80, 16).Select(b => (byte)b).ToArray();
+                Assert.Contains(dev.Log, r => Hex(r.Rx).Contains(Hex(row)));
+                dialogs.Messages.Clear();
+                dev.ClearLog();
+                Ui.Drop(f, file);
                 ComboBox codepage = Ui.Find<ComboBox>(f, "CB_Codepage");
                 Ui.Raise(codepage, "OnDropDown");
                 Assert.Equal(new[] { "437", "850" }, codepage.Items.Cast<object>().Select(o => o.ToString()));
                 Ui.Click(f, "Bt_Codepage01");
                 Assert.Empty(dialogs.Messages);
-                byte[] row = Enumerable.Range(0x80, 16).Select(b => (byte)b).ToArray();
                 Assert.Contains(dev.Log, r => Hex(r.Rx).Contains(Hex(row)));
             }
             File.Delete(file);
