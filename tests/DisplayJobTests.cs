@@ -117,7 +117,7 @@ namespace VFD_Setup.Tests
                 Ui.Click(f, "Bt_Text02");
                 Ui.Click(f, "Bt_Codepage01");
                 byte[] row = Enumerable.Range(0x80, 16).Select(b => (byte)b).ToArray();
-                Assert.Contains(dev.Log, r => Hex(r.Rx).Contains(Hex(row)));
+                Assert.True(dev.WaitFor(d => d.Log.Any(r => Hex(r.Rx).Contains(Hex(row))), 2000));
                 dialogs.Messages.Clear();
                 dev.ClearLog();
                 Ui.Drop(f, file);
