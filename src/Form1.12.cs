@@ -68,6 +68,7 @@ namespace VFD_Setup
           size.Width = scaled.Width;
         }
         Bitmap sized = new Bitmap(scaled, size);
+        scaled.Dispose();
         // Locking as 24bpp fixes the layout at 3 bytes per pixel in blue, green, red order,
         // whatever the source format was.
         BitmapData bitmapData = sized.LockBits(new Rectangle(0, 0, sized.Width, sized.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
@@ -116,6 +117,7 @@ namespace VFD_Setup
         // display.
         this.hScrollBar1.Maximum = sized.Width > 320 ? sized.Width - 320 : 0;
         this.vScrollBar1.Maximum = sized.Height > 32 ? sized.Height - 32 : 0;
+        sized.Dispose();
         // Rethresholding also redraws the preview, so the scroll reset above shows at once.
         this.TB_ImageThreshold_Scroll(null, null);
       }
@@ -147,7 +149,10 @@ namespace VFD_Setup
       int rowWidth = this.WBitmap >= 320 ? this.WBitmap : 320;
       int right = left + 320;
       int target = 0;
-      for (int row = top; row < this.HBitmap; ++row)
+      // An image fitted to the width and shorter than 32 rows was centred down by a top offset
+      // into the white-filled buffer, so its rows reach down to row 32.
+      int bottom = this.WBitmap == 320 && this.HBitmap < 32 ? 32 : this.HBitmap;
+      for (int row = top; row < bottom; ++row)
       {
         int rowStart = row * rowWidth;
         // The target bound stops the copy after 320x32 pixels, even for taller images.
@@ -258,12 +263,12 @@ namespace VFD_Setup
     private void Bt_ShowImage_Click(object sender, EventArgs e)
     {
       this.AllEnabled(false);
+      CSerial serial = new CSerial();
       try
       {
         try
         {
           this.GetBW2();
-          CSerial serial = new CSerial();
           // The port name is the text before the first space in the combo entry. The entry must
           // contain a space, or Substring throws.
           string port = this.COMselect_CB.Text.Substring(0, this.COMselect_CB.Text.IndexOf(' '));
@@ -284,12 +289,14 @@ namespace VFD_Setup
           serial.SendData(My.ToByteArray(StringTable.Get(26308)), false);
           serial.Close();
         }
-        catch
+        catch (Exception ex)
         {
+          MessageBox.Show(ex.Message);
         }
       }
       finally
       {
+        serial.Close();
         this.AllEnabled(true);
       }
     }
@@ -297,6 +304,7 @@ namespace VFD_Setup
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void button12_Click(object sender, EventArgs e)
     {
+      CSerial serial = new CSerial();
       try
       {
         try
@@ -306,7 +314,6 @@ namespace VFD_Setup
             byte[] showMsgLogNo = CMD.ShowMsgLogNo;
             // Logo slots on the device are numbered from 1, while list indexes start at 0.
             showMsgLogNo[4] = (byte) (this.comboBox8.SelectedIndex + 1);
-            CSerial serial = new CSerial();
             string port = this.COMselect_CB.Text.Substring(0, this.COMselect_CB.Text.IndexOf(' '));
             if (!serial.Open(port, My.ToInt(this.Baudselect_CB.Text)))
               return;
@@ -316,12 +323,14 @@ namespace VFD_Setup
             serial.Close();
           }
         }
-        catch
+        catch (Exception ex)
         {
+          MessageBox.Show(ex.Message);
         }
       }
       finally
       {
+        serial.Close();
         this.AllEnabled(true);
       }
     }
@@ -400,7 +409,13 @@ namespace VFD_Setup
         return;
       string str = Application.StartupPath + StringTable.Get(26372);
       File.Delete(str + this.LxB_G.SelectedItem.ToString());
-      this.gbNo[this.LxB_G.SelectedIndex] = false;
+      // Frees the slot whose number the name carries, as Bt_Gadd_Click named it; the list
+      // position is not the slot once an earlier entry has been deleted.
+      for (int index = 0; index < this.gbNo.Length; ++index)
+      {
+        if (this.LxB_G.SelectedItem.ToString() == StringTable.Get(26316) + (index + 1).ToString().PadLeft(3, '0'))
+          this.gbNo[index] = false;
+      }
       this.LxB_G.Items.Remove(this.LxB_G.SelectedItem);
     }
 
@@ -439,7 +454,8 @@ namespace VFD_Setup
             if (!csSerial.Open(port, My.ToInt(this.Baudselect_CB.Text)))
               return;
             csSerial.ClearComPortBuff();
-            this.LogoDown(csSerial, true);
+            if (!this.LogoDown(csSerial, true))
+              throw new Exception(StringTable.Get(1914));
             csSerial.Close();
             // The pause gives the device time to restart before its settings are read back on the
             // other models.
@@ -447,8 +463,9 @@ namespace VFD_Setup
             if (this.Model_CB.SelectedItem.ToString() != StringTable.Get(190))
               this.Get_Bt_Click(null, null);
           }
-          catch
+          catch (Exception ex)
           {
+            MessageBox.Show(ex.Message);
           }
         }
         finally
@@ -600,10 +617,10 @@ namespace VFD_Setup
       };
       this.AllEnabled(false);
       string settings = string.Empty;
-      // Only the last four characters are sent for the first two fields, so those boxes need at
-      // least four characters or Substring throws.
-      settings = settings + (this.checkBox01.Checked ? this.textBox01.Text.Substring(this.textBox01.Text.Length - 4) : "") + StringTable.Get(26530);
-      settings = settings + (this.checkBox02.Checked ? this.textBox02.Text.Substring(this.textBox02.Text.Length - 4) : "") + StringTable.Get(26530);
+      // Only the last four characters are sent for the first two fields; a shorter text is sent
+      // whole.
+      settings = settings + (this.checkBox01.Checked ? this.textBox01.Text.Substring(Math.Max(0, this.textBox01.Text.Length - 4)) : "") + StringTable.Get(26530);
+      settings = settings + (this.checkBox02.Checked ? this.textBox02.Text.Substring(Math.Max(0, this.textBox02.Text.Length - 4)) : "") + StringTable.Get(26530);
       // Each field is followed by the separator even when it is empty, so Down_advSet always finds
       // five positions.
       for (int index = 2; index < checkBoxArray.Length; ++index)

@@ -64,6 +64,9 @@ namespace VFD_Setup
             Bitmap tempImg = new Bitmap (filePath);
             if (tempImg != null)
                 {
+                // The bitmap of the previous load is released before it is replaced.
+                if (oBitmap != null)
+                    oBitmap.Dispose ();
                 oBitmap = new Bitmap (tempImg);
                 tempImg.Dispose ();                 // 手动释放原始图片资源
                 }
@@ -119,6 +122,7 @@ namespace VFD_Setup
                 // maximum stays 0 when the image is smaller.
                 hScrollBar1.Maximum = oBitmap2.Width > 1280 ? oBitmap2.Width - 1280 : 0;
                 vScrollBar1.Maximum = oBitmap2.Height > 480 ? oBitmap2.Height - 480 : 0;
+                oBitmap2.Dispose ();
                 // Draws the first preview immediately rather than waiting for a scroll event.
                 ScrollBar_Scroll (null, null);
                 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -154,6 +156,35 @@ namespace VFD_Setup.Tests
                 Ui.Click(f, "Bt_ShowImage");
                 // The frame's header and trailer are hidden text; the 1280 bytes between them arrive.
                 Assert.True(dev.WaitFor(d => BitConverter.ToString(d.Log.SelectMany(r => r.Rx).ToArray()).Contains(BitConverter.ToString(logo)), 2000));
+
+                // A black 640x32 logo fitted to the width is 320x16, centred 8 rows down: each
+                // column's bytes (rows 31-24, 23-16, 15-8, 7-0) are 00 FF FF 00.
+                ListBox list = Ui.Find<ListBox>(f, "LxB_G");
+                using (Bitmap wide = new Bitmap(640, 32))
+                {
+                    using (Graphics g = Graphics.FromImage(wide))
+                        g.Clear(Color.Black);
+                    wide.Save(Resources2.ResourceKeys.GetString(26336) + list.Items[0] + Resources2.ResourceKeys.GetString(2050), ImageFormat.Bmp);
+                }
+                // The aspect correction's listed values are hidden text; 1000 keeps the width.
+                Ui.Find<ComboBox>(f, "CB_fix").Text = "1000";
+                Ui.Find<ComboBox>(f, "CB_ImageSetting01").SelectedIndex = 2;
+                Ui.Click(f, "Bt_GDown");
+                lock (dev.Sync)
+                    Assert.Equal(Enumerable.Repeat(new byte[] { 0, 0xFF, 0xFF, 0 }, 320).SelectMany(b => b), dev.State.Logos[1]);
+
+                // Deleting the first and then the last of three logos frees their two slots, and
+                // two adds take them again without touching the logo left in the list.
+                Ui.Click(f, "Bt_Gadd");
+                Ui.Click(f, "Bt_Gadd");
+                string[] names = list.Items.Cast<string>().ToArray();
+                list.SelectedIndex = 0;
+                Ui.Click(f, "Bt_GDelete");
+                list.SelectedIndex = 1;
+                Ui.Click(f, "Bt_GDelete");
+                Ui.Click(f, "Bt_Gadd");
+                Ui.Click(f, "Bt_Gadd");
+                Assert.Equal(new[] { names[1], names[0], names[2] }, list.Items.Cast<string>());
             }
         }
 

@@ -122,6 +122,22 @@ namespace VFD_Setup.Tests
             File.Delete(file);
         }
 
+        [Fact]
+        public void RdIdentityWriteSendsAVidShorterThanFourCharactersAndEnablesTheFormAgain()
+        {
+            using (DisplayStandIn dev = new DisplayStandIn("type6") { Quiet = true })
+            using (Form1 f = Connected(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                Ui.Find<CheckBox>(f, "checkBox01").Checked = true;
+                Ui.Find<TextBox>(f, "textBox01").Text = "483";
+                Ui.Click(f, "button2");
+                // The write's terminator is hidden text (key 2264), so the VID frame ends there.
+                Assert.True(dev.WaitFor(d => d.State.Vid == "483", 3000));
+                Assert.True(Ui.Find<Button>(f, "Get_Bt").Enabled);
+            }
+        }
+
         static string Hex(byte[] b)
         {
             return BitConverter.ToString(b);
