@@ -48,16 +48,16 @@ namespace VFD_Setup
 
                         string outputpath = "";
                         Point config = new System.Drawing.Point(this.Location.X + 10, this.Location.Y + 50);
-                        // When the name is already taken, numbered files 1 to 98 are tried in a
-                        // subfolder named after the file. If all are taken, outputpath stays
-                        // empty.
+                        // When the name is already taken, the numbered names name_1 to name_98
+                        // are tried beside it, where the list, delete and download look for the
+                        // file. If all are taken, outputpath stays empty.
                         if (System.IO.File.Exists(Application.StartupPath + "\\" + s_filename + ".bmp"))
                         {
                             for (int i = 1; i < 99; i++)
                             {
-                                if (!System.IO.File.Exists(Application.StartupPath + "\\" + s_filename + "\\" + i.ToString() + ".bmp"))
+                                if (!System.IO.File.Exists(Application.StartupPath + "\\" + s_filename + "_" + i.ToString() + ".bmp"))
                                 {
-                                    outputpath = Application.StartupPath + "\\" + s_filename + "\\" + i.ToString() + ".bmp";
+                                    outputpath = Application.StartupPath + "\\" + s_filename + "_" + i.ToString() + ".bmp";
                                     break;
                                 }
                             }
@@ -111,9 +111,9 @@ namespace VFD_Setup
                         {
                             for (int i = 1; i < 99; i++)
                             {
-                                if (!System.IO.File.Exists(Application.StartupPath + "\\" + s_filename + "\\" + i.ToString() + ".mp4"))
+                                if (!System.IO.File.Exists(Application.StartupPath + "\\" + s_filename + "_" + i.ToString() + ".mp4"))
                                 {
-                                    outputpath = Application.StartupPath + "\\" + s_filename + "\\" + i.ToString() + ".mp4";
+                                    outputpath = Application.StartupPath + "\\" + s_filename + "_" + i.ToString() + ".mp4";
                                     break;
                                 }
                             }
@@ -209,11 +209,6 @@ namespace VFD_Setup
 
         private void mediaClear_click(object sender, EventArgs e)
         {
-            LB_tlsize.Text = "0MB";
-            LB_tlsize.ForeColor = Color.Black;
-            // The total is reset before the port is opened, so if the open fails the local list is
-            // kept but the counter shows zero.
-            TD820DownloadTotalSize = 0;
             string serialPort_combit = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
             int serialPort_combaud = My.ToInt(Baudselect_CB.Text);
             CSerial serial = new CSerial();
@@ -234,6 +229,10 @@ namespace VFD_Setup
                 if (FI.Exists) File.Delete(FI.FullName);
             }
 
+            // The total is reset with the list, so a failed open keeps both.
+            LB_tlsize.Text = "0MB";
+            LB_tlsize.ForeColor = Color.Black;
+            TD820DownloadTotalSize = 0;
             Bt_mediaAddbtn.Enabled = true;
             Bt_mediaDwnBtn.Enabled = true;
             mediaList.Items.Clear();
@@ -289,9 +288,8 @@ namespace VFD_Setup
         private void duration_result(object sender, KeyEventArgs e)
         {
             TextBox tx = (TextBox)sender;
-            // Empty or zero input falls back to 3 seconds. Input too long for an int makes
-            // Convert.ToInt32 throw.
-            if ((tx.TextLength == 0) || Convert.ToInt32(tx.Text) == 0)
+            // Empty, zero or too long input falls back to 3 seconds.
+            if ((tx.TextLength == 0) || !int.TryParse(tx.Text, out int seconds) || seconds == 0)
             {
                 tx.Text = "3";
             }
@@ -404,8 +402,8 @@ namespace VFD_Setup
                         else
                         {
                             MessageBox.Show("无新增媒体，确定媒体都在且名字正确！");
+                            AllEnabled(true);
                         }
-                        AllEnabled(true);
                     }
 
                 }

@@ -214,6 +214,8 @@ namespace VFD_Setup
 
 
                             }
+                            else
+                                break; // a block was not acknowledged; the other files are not tried
 
                         }
                         else

@@ -432,6 +432,9 @@ namespace VFD_Setup
             Point cp = mediaList.PointToClient(new Point(e.X, e.Y));
 
             var dragToItem = mediaList.GetItemAt(cp.X, cp.Y);
+            // Rows dropped on one of themselves stay where they are.
+            if (dragToItem != null && dragToItem.Selected)
+                return;
 
             var simpleArray = new List<ListViewItem>();
             foreach (ListViewItem item in mediaList.SelectedItems)

@@ -158,16 +158,19 @@ namespace VFD_Setup
         private void performStep(int percent)
         {
             pbComplete = percent;
-            // Redraws the whole bar into the same bitmap on each progress update.
+            // Redraws the whole bar into the same bitmap on each progress update, with a new
+            // Graphics in place of the previous one, which is released.
+            g.Dispose();
             g = Graphics.FromImage(bmp);
             g.Clear(Color.LightSeaGreen);
             g.FillRectangle(Brushes.DarkSeaGreen, new Rectangle(0, 0, (int)(pbComplete * pbUnit), pbHEIGHT));
 
             string str = " %";
-            g.DrawString("최대 진행률 : " + pbComplete + str, new Font("돋움", 16), Brushes.Black, new PointF(pbWIDTH / 2 - 120, 3));
+            using (Font font = new Font("돋움", 16))
+                g.DrawString("최대 진행률 : " + pbComplete + str, font, Brushes.Black, new PointF(pbWIDTH / 2 - 120, 3));
             pB_progressbar.Image = bmp;
 
-            // The Graphics object is disposed only once the value passes 100.
+            // The Graphics object is also disposed at once when the value passes 100.
             if (pbComplete > 100)
             {
                 g.Dispose();
@@ -287,8 +290,8 @@ namespace VFD_Setup
         public async Task StartConverting(string inputfilePath, string outputfilePath, int videoConverType, int cropWidth, int cropHeight, int rectX, int rectY)
         {
             Console.WriteLine("start Convert process!");
-            // When the input file does not exist, nothing is converted and the form stays
-            // disabled.
+            // When the input file does not exist, nothing is converted and the form is enabled
+            // again.
             if (File.Exists(inputfilePath))
             {
                 performStep(0);
@@ -347,6 +350,8 @@ namespace VFD_Setup
                 await ffmpeg.ConvertAsync(inputFile, outputFile, options);
 
             }
+            else
+                Enabled = true;
         }
 
         private void OnProgress(object sender, ConversionProgressEventArgs e)
@@ -357,7 +362,10 @@ namespace VFD_Setup
 
             // Percent done, truncated. For example, 30 s processed of 120 s total gives 25.
             int progresSet = (int)(e.ProcessedDuration.TotalSeconds / e.TotalDuration.TotalSeconds * 100);
-            performStep(progresSet);
+            // The engine raises progress on its own thread; the bar is drawn on the UI thread.
+            Invoke((MethodInvoker)delegate {
+                performStep(progresSet);
+            });
         }
         private void OnData(object sender, ConversionDataEventArgs e)
         {
@@ -376,9 +384,8 @@ namespace VFD_Setup
             Invoke((MethodInvoker)delegate {
                 Enabled = true;
 
-                // 134217728 is 128 * 1024 * 1024 bytes. An oversized output is deleted and
-                // returnOutputName and returnOutputLength stay unset, yet the dialog still returns
-                // OK, so callers must check those values.
+                // 134217728 is 128 * 1024 * 1024 bytes. An oversized output is deleted,
+                // returnOutputName and returnOutputLength stay unset and the dialog returns Cancel.
                 if (outFile.FileInfo.Length > 134217728)//128MB 
                 { 
                     if (File.Exists(outFile.FileInfo.FullName))
@@ -391,7 +398,7 @@ namespace VFD_Setup
                     returnOutputLength = outFile.FileInfo.Length.ToString();
                 }
 
-                DialogResult = DialogResult.OK;
+                DialogResult = returnOutputName != null ? DialogResult.OK : DialogResult.Cancel;
                 Close();
             });
         }

@@ -46,6 +46,12 @@ namespace VFD_Setup.Tests
                 string entry = "1->-vfdpic.bmp->-3->-" + size + NL;
                 Assert.Equal(entry, File.ReadAllText(Path.Combine(Application.StartupPath, "device.xml")));
                 Assert.Equal(entry, Properties.Settings.Default.playList);
+
+                // The same name again is saved beside the first under a numbered name.
+                t.Dialogs.Files.Enqueue(t.Picture("vfdpic", 640, 480));
+                Ui.Click(t.Form, "Bt_mediaAddbtn");
+                string again = Path.Combine(Application.StartupPath, "vfdpic_1.bmp");
+                Assert.Equal(new[] { "2", "vfdpic_1.bmp", "3", new FileInfo(again).Length.ToString(), "未下载" }, t.Rows()[1]);
                 Assert.Empty(t.Dialogs.Messages);
             }
         }
@@ -53,13 +59,19 @@ namespace VFD_Setup.Tests
         [Fact]
         public void AddingAVideoConvertsItWithFfmpeg()
         {
-            using (MediaTab t = new MediaTab())
+            // The dialog's controls are touched only on its own thread, as a debugger checks.
+            using (MediaTab t = new MediaTab { CheckThreads = true })
             {
                 t.Add(t.Video("vfdvid"));
                 FileInfo saved = new FileInfo(Path.Combine(Application.StartupPath, "vfdvid.mp4"));
                 Assert.Equal(new[] { new[] { "1", "vfdvid.mp4", "2", saved.Length.ToString(), "未下载" } }, t.Rows());
                 Assert.Equal("ftyp", Encoding.ASCII.GetString(File.ReadAllBytes(saved.FullName), 4, 4));
                 Assert.Contains("Video: h264", Run("ffmpeg", "-hide_banner -i \"" + saved.FullName + "\""));
+
+                // The same name again is converted beside the first under a numbered name.
+                t.Add(t.Video("vfdvid"));
+                FileInfo again = new FileInfo(Path.Combine(Application.StartupPath, "vfdvid_1.mp4"));
+                Assert.Equal(new[] { "2", "vfdvid_1.mp4", "2", again.Length.ToString(), "未下载" }, t.Rows()[1]);
                 Assert.Empty(t.Dialogs.Messages);
             }
         }
@@ -84,19 +96,38 @@ namespace VFD_Setup.Tests
         }
 
         [Fact]
+        public void DroppingARowMovesItAheadOfTheRowDroppedOn()
+        {
+            using (MediaTab t = new MediaTab())
+            {
+                t.Add(t.Video("vfdvid"));
+                t.Add(t.Picture("vfdpic", 320, 240));
+                t.Form.Show();
+                t.Drop(1, 0);
+                Assert.Equal(new[] { "1 vfdpic.bmp", "2 vfdvid.mp4" }, t.Rows().Select(r => r[0] + " " + r[1]));
+                // A row dropped on itself stays where it is.
+                t.Drop(1, 1);
+                Assert.Equal(new[] { "1 vfdpic.bmp", "2 vfdvid.mp4" }, t.Rows().Select(r => r[0] + " " + r[1]));
+                Assert.StartsWith("1->-vfdpic.bmp->-3->-", File.ReadAllText(Path.Combine(Application.StartupPath, "device.xml")));
+            }
+        }
+
+        [Fact]
         public void PlaylistFileBringsTheListBackWhenTheTabStartsAgain()
         {
             using (MediaTab t = new MediaTab())
             {
+                t.Add(t.Video("vfdvid"));
                 t.Add(t.Picture("vfdpic", 320, 240));
-                string[] row = t.Rows()[0];
+                string[][] rows = t.Rows();
                 using (Form1 f = new Form1(""))
-                using (new Dialogs(f))
+                using (Dialogs dialogs = new Dialogs(f))
                 {
                     Ui.Drop(f, t.SettingsFile);
-                    ListViewItem item = Ui.Find<ListView>(f, "mediaList").Items.Cast<ListViewItem>().Single();
-                    Assert.Equal(row.Take(4).Concat(new[] { "OK" }), item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
-                    Assert.Equal("1->-vfdpic.bmp->-3->-" + row[3] + NL, Properties.Settings.Default.playList);
+                    Assert.Equal(rows.Select(r => r.Take(4).Concat(new[] { "OK" })),
+                        Ui.Find<ListView>(f, "mediaList").Items.Cast<ListViewItem>().Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text)));
+                    Assert.Equal("1->-vfdvid.mp4->-2->-" + rows[0][3] + NL + "2->-vfdpic.bmp->-3->-" + rows[1][3] + NL, Properties.Settings.Default.playList);
+                    Assert.Empty(dialogs.Messages);
                 }
             }
         }
@@ -168,6 +199,13 @@ namespace VFD_Setup.Tests
             readonly string playList = Properties.Settings.Default.playList;
             readonly bool hadTemp = Directory.Exists("temp");
             readonly Timer configForms = new Timer { Interval = 50 };
+            readonly bool checkThreads = Control.CheckForIllegalCrossThreadCalls;
+
+            /// <summary>Makes a control touched from another thread than its own throw.</summary>
+            public bool CheckThreads
+            {
+                set { Control.CheckForIllegalCrossThreadCalls = value; }
+            }
 
             public MediaTab()
             {
@@ -187,7 +225,12 @@ namespace VFD_Setup.Tests
                     foreach (Form f in open)
                     {
                         if (DateTime.Now - shown > TimeSpan.FromSeconds(30))
-                            f.Close(); // a form that never gets ready fails the test instead of hanging it
+                        {
+                            // A form that never gets ready fails the test instead of hanging it;
+                            // a disabled form ignores Close.
+                            f.Enabled = true;
+                            f.Close();
+                        }
                         else if (f.Enabled && (f is PictureConfigForm || Field<Label>(f, "videoW_Lb").Text != ""))
                             Field<Button>(f, "conv_Bt").PerformClick();
                     }
@@ -244,6 +287,16 @@ namespace VFD_Setup.Tests
                 return box;
             }
 
+            /// <summary>Drags a row with the mouse and drops it on another (or the same) row.</summary>
+            public void Drop(int row, int onRow)
+            {
+                ListView list = Ui.Find<ListView>(Form, "mediaList");
+                list.Items[row].Selected = true;
+                Rectangle r = list.Items[onRow].Bounds;
+                Point p = list.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
+                Ui.Raise(list, "OnDragDrop", new DragEventArgs(new DataObject(list.SelectedItems), 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.Move));
+            }
+
             public string[][] Rows()
             {
                 return Ui.Find<ListView>(Form, "mediaList").Items.Cast<ListViewItem>()
@@ -252,6 +305,7 @@ namespace VFD_Setup.Tests
 
             public void Dispose()
             {
+                Control.CheckForIllegalCrossThreadCalls = checkThreads;
                 configForms.Dispose();
                 Dialogs.Dispose();
                 Form.Dispose();
