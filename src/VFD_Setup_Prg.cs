@@ -440,7 +440,7 @@ namespace VFD_Setup
                             string desc = port.Properties["PNPDeviceID"].Value.ToString().ToUpper();
                             string str = port.Properties["Name"].Value.ToString();
                             if (desc.Contains("VID") && desc.Contains("USB") && desc.Contains(VID) && desc.Contains(PID))
-                                return str.Substring(str.IndexOf("(COM"), str.IndexOf(")") - str.IndexOf("(COM"));
+                                return str.Substring(str.IndexOf("(COM") + 1, str.IndexOf(")") - str.IndexOf("(COM") - 1);
                         }
                     }
                     catch
@@ -474,7 +474,7 @@ namespace VFD_Setup
                             string desc = port.Properties["PNPDeviceID"].Value.ToString().ToUpper();
                             string w = port.Properties["Name"].Value.ToString();
                             
-                            w = w.Substring(w.IndexOf("(COM"));
+                            w = w.Substring(w.IndexOf("(COM") + 1);
                             if (desc.Contains("VID") && desc.Contains("USB") && w.Contains(")"))
                                 str += w.Substring(0, w.IndexOf(")")) + "-" + desc.Substring(desc.IndexOf("VID") + 4, 4).ToLower() + "_" + desc.Substring(desc.IndexOf("PID") + 4, 4).ToLower() + ";";
                         }

@@ -49,7 +49,8 @@ namespace VFD_Setup.Tests
             try
             {
                 Assert.Equal("VID_1234&PID_5678", OPOSReg.GetPortID("COM7"));
-                Assert.Equal("(COM7-1234_5678;", OPOSReg.GetIDandPort_PnP());
+                Assert.Equal("COM7-1234_5678;", OPOSReg.GetIDandPort_PnP());
+                Assert.Equal("COM7", OPOSReg.GetIDPort("1234;5678"));
                 Assert.Equal("COM7-1234_5678;", OPOSReg.GetIDandPort_REG());
                 Assert.Equal(1, OPOSReg.USBDriverNum("1234;5678"));
                 string serial = null, port = null;
