@@ -18,8 +18,16 @@ namespace VFD_Setup
             // ResumeLayout.
             addGB.SuspendLayout();
             // Controls left from an earlier fill are removed first, so calling this again does not
-            // stack duplicates.
+            // stack duplicates. The lists among them are disposed, which frees their handles.
+            for (int index = addGB.Controls.Count - 1; index >= 0; --index)
+            {
+                if (addGB.Controls[index] is ComboBox)
+                    addGB.Controls[index].Dispose();
+            }
             addGB.Controls.Clear();
+            // The handler is removed before it is attached, so a second fill does not run the
+            // download twice per click.
+            this.DownCW_Bt.Click -= new EventHandler(this.DownLM730CP_Bt_Click);
             this.DownCW_Bt.Click += new EventHandler(this.DownLM730CP_Bt_Click);
             addGB.Controls.Add((Control)this.DownCW_Bt);
             int num1 = 0;

@@ -343,11 +343,13 @@ namespace VFD_Setup
 						}
 						else if (text == "LM930")
 						{
-							flag = UpdateLM930(array);
+							// A file of another length or without the marker left the buffer empty,
+							// so it is not flashed and the update counts as failed.
+							flag = array3.Length == 131072 && flag2 && UpdateLM930(array);
 						}
 						else if (text == "LM730")
 						{
-							flag = UpdateLM730(array2);
+							flag = array3.Length == 131072 && flag2 && UpdateLM730(array2);
 						}
 						else if (text == "IFD920")
 						{
@@ -405,6 +407,15 @@ namespace VFD_Setup
 						}
 						else if (text == "LD960")
 						{
+							for (int num18 = 0; num18 < 10; num18++)
+							{
+								// The LD960 image is read as at least 58870 bytes long; a shorter
+								// file throws IndexOutOfRangeException from this loop.
+								CP_bytes[num18] = array3[58860 + num18];
+							}
+							// A number above 100 at that offset sets code to 5: a type-5 display
+							// then takes the V2 update, and no advanced settings are sent.
+							code = ((My.ToInt(CP_bytes) > 100) ? 5 : 0);
 							if (Firmware_type == 0)
 							{
 								flag = UpdateLD960(array3);
@@ -425,15 +436,6 @@ namespace VFD_Setup
 							}
 							else if (Firmware_type == 5)
 								flag = UpdateLD960_V2(array3);
-							for (int num18 = 0; num18 < 10; num18++)
-							{
-								// The LD960 image is read as at least 58870 bytes long; a shorter
-								// file throws IndexOutOfRangeException from this loop.
-								CP_bytes[num18] = array3[58860 + num18];
-							}
-							// A number above 100 at that offset sets code to 5, and then no
-							// advanced settings are sent.
-							code = ((My.ToInt(CP_bytes) > 100) ? 5 : 0);
 							if (flag && code == 0)
 							{
 								Thread.Sleep(6000);
@@ -509,7 +511,9 @@ namespace VFD_Setup
 			byte[] array2 = new byte[22528];
 			byte[] array3 = new byte[1];
 			CSerial cSerial = new CSerial();
-			string portName = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
+			// The port name is the text before the first space; an entry without one, such as
+			// "Auto", is taken whole and fails to open.
+			string portName = COMselect_CB.Text.Split(' ')[0];
 			try
 			{
 				AllEnabled(false);

@@ -99,9 +99,9 @@ namespace VFD_Setup
 
                 for (int k = 0; k < 5; k++)
                 {                    
-                    // The port name is the combo text up to the first space, so the text must
-                    // contain a space.
-                    string strComdev = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
+                    // The port name is the combo text up to the first space; an entry without one,
+                    // such as "Auto", is taken whole and fails to open.
+                    string strComdev = COMselect_CB.Text.Split(' ')[0];
                     string sModelname = Model_CB.SelectedItem.ToString();
 
                     Application.DoEvents();
@@ -269,7 +269,8 @@ namespace VFD_Setup
                         Serial.ComPortWrite(bData, 256 * i, 256);
                         bCprg_Ret = Serial.ReadByte(1, 1000)[0];
                         // 0xBB from the unit ends the current table early with no error. Any reply
-                        // other than 0xAA or 0xBB marks the whole download as failed.
+                        // other than 0xAA or 0xBB fails the whole download, and no further table
+                        // is sent.
                         if (bCprg_Ret == 0xBB)
                         {
                             break;
@@ -277,7 +278,7 @@ namespace VFD_Setup
                         else if (bCprg_Ret != 0xAA)
                         {
                             bFailed = true;
-                            break;
+                            return;
                         }
                         else
                         {
@@ -337,6 +338,7 @@ namespace VFD_Setup
         private void DownFont_Bt_Click(object sender, EventArgs e)
         {
             bool bFailed = false;
+            bool bSent = false;
             byte[] bData = null;
             CSerial Serial = new CSerial();
 
@@ -383,10 +385,18 @@ namespace VFD_Setup
                 uint Address_End = 0x300000; 
                 Thread.Sleep(500);
                 Application.DoEvents();
-                string strComdev = this.COMselect_CB.Text.Substring(0, this.COMselect_CB.Text.IndexOf(' '));
-                Serial.Open(strComdev, My.ToInt(this.Baudselect_CB.Text));
+                // An entry without a space, such as "Auto", is taken whole and fails to open.
+                string strComdev = this.COMselect_CB.Text.Split(' ')[0];
+                if (!Serial.Open(strComdev, My.ToInt(this.Baudselect_CB.Text)))
+                {
+                    bFailed = true;
+                    return;
+                }
                 if(Model_CB.SelectedItem.ToString() == "LM-930")
                 {
+                    // A 1 MB font is 0x1000 blocks of 256 bytes; any other size is sent as 0x2000.
+                    if (bData.Length == 0x100000)
+                        FUprogressBar.Maximum = 0x1000;
                     byte[] bErase = new byte[] { 0x1D, (byte)'I', 0xA0, 0xD8, 0x00, 0x00, 0x00 };
                     // Erases 64 KB blocks from 0x100000 up to 0x300000, which is 32 commands
                     // covering 2 MB. That matches 0x2000 blocks × 256 bytes.
@@ -439,8 +449,7 @@ namespace VFD_Setup
                 byte[] bDptr = new byte[] { 0x1D, (byte)'I', 0xA0, 0x02, 0x00, 0x00, 0x00 };
 
                 uint Address_temp = Address;
-                // The loop bound is the progress bar maximum. For LM-930 this stays at 0x2000, as
-                // set before the try block.
+                // The loop bound is the progress bar maximum, set from the font's size above.
                 for (int i = 0; i < FUprogressBar.Maximum; ++i)
                 {
                     if (Model_CB.SelectedItem.ToString() == "LM-930")
@@ -463,6 +472,7 @@ namespace VFD_Setup
                     Application.DoEvents();
                 }
                 label10.Text = "Finish...";
+                bSent = true;
                 Application.DoEvents();
             }
             finally
@@ -480,9 +490,10 @@ namespace VFD_Setup
                 }
                 else
                 {
-                    if(Model_CB.SelectedItem.ToString() == "LM-930")
+                    if(bSent && Model_CB.SelectedItem.ToString() == "LM-930")
                     {
-                        // The BIDI table is written only after a font download that did not fail.
+                        // The BIDI table is written only after a font download that was sent and
+                        // did not fail, so not after a cancelled file dialog.
                         LM930_BIID_Update();
                     }
                 }
@@ -547,6 +558,7 @@ namespace VFD_Setup
             }
             catch
             {
+                Download_Failed = true;
                 return false;
             }
             finally

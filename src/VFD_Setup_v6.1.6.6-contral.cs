@@ -81,9 +81,9 @@ namespace VFD_Setup
 
                 for (int pathidx = 0; pathidx < 5; pathidx++)
                 {
-                    // The port name is the text before the first space in the combo entry, so an
-                    // entry with no space throws here.
-                    string sPort = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf((char)32));
+                    // The port name is the text before the first space in the combo entry; an entry
+                    // with no space, such as "Auto", is taken whole and fails to open.
+                    string sPort = COMselect_CB.Text.Split((char)32)[0];
                     string sModel = Model_CB.SelectedItem.ToString();
 
                     Application.DoEvents();
@@ -202,8 +202,8 @@ namespace VFD_Setup
 
                     byte _readBuf = 0;
                     // Each 256-byte block waits up to 1000 ms for a one-byte reply: 0xAA sends the
-                    // next block, 0xBB ends this font early without error, anything else stops it
-                    // and flags failure.
+                    // next block, 0xBB ends this font early without error, anything else ends the
+                    // whole download with the reset message.
                     for (int j = 0; j < EndIdx; j++)
                     {
                         // Blocks are read from offset 256 * j, so buf must hold at least EndIdx *
@@ -219,7 +219,7 @@ namespace VFD_Setup
                         else if (_readBuf != (byte)0xAA)
                         {
                             bResult = true;
-                            break;
+                            return;
                         }
 
                         FUprogressBar.Value++;

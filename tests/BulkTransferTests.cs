@@ -44,12 +44,30 @@ namespace VFD_Setup.Tests
                     Assert.Equal(new[] { 1, 1, 1 }, new[] { dev.State.BootEntries, dev.State.EraseCount, dev.State.IspEndCount });
                     Assert.False(dev.State.BootMode);
                 }
+
+                // An LM730 file without the "Firmware" marker, or an LM930 file of another length,
+                // is not flashed (as an empty image) but reported as a failed update.
+                const string failed = "ISP更新未完成! ISP與產品不匹配或是已在更新模式下(請Power Off/On)，請更換ISP再重試";
+                byte[] lm930 = new byte[65536];
+                new Random(8).NextBytes(lm930);
+                Encoding.ASCII.GetBytes("_LM930").CopyTo(lm930, 100);
+                Encoding.ASCII.GetBytes("Xirmware").CopyTo(image, 10240);
+                File.WriteAllBytes(file, image);
+                dialogs.Messages.Clear();
+                Ui.Click(f, "DownISP_Bt");
+                Assert.Equal(new[] { "請務必先確認ISP選擇正確性! 是否繼續執行下載作業?", failed }, dialogs.Messages);
+                File.WriteAllBytes(file, lm930);
+                dialogs.Messages.Clear();
+                Ui.Click(f, "DownISP_Bt");
+                Assert.Equal(new[] { "請務必先確認ISP選擇正確性! 是否繼續執行下載作業?", "韌體版本不符合", failed }, dialogs.Messages);
+                lock (dev.Sync)
+                    Assert.Equal(new[] { 1, 1, 1 }, new[] { dev.State.BootEntries, dev.State.EraseCount, dev.State.IspEndCount });
             }
             File.Delete(file);
         }
 
         [Fact]
-        public void FontDownloadSendsTheBuiltInFontToAnLcm()
+        public void FontDownloadSendsTheFontToAnLcmOrAnLm930()
         {
             using (DisplayStandIn dev = new DisplayStandIn("type4") { Quiet = true })
             using (Form1 f = Open(dev))
@@ -62,7 +80,54 @@ namespace VFD_Setup.Tests
                 Assert.Contains("Code 100.00%  8192/8192", progress);
                 lock (dev.Sync)
                     Assert.True(Resource("LCM_Unicode_16x16_110").SequenceEqual(dev.State.FontImage()));
+
+                // The port list's "Auto" entry names no port: the download fails with a message.
+                dev.ClearLog();
+                Ui.Find<ComboBox>(f, "COMselect_CB").SelectedItem = "Auto";
+                Ui.Click(f, "DownFont_Bt");
+                Assert.Equal(new[] { "Please check file or connection." }, dialogs.Messages);
+                Assert.Empty(dev.Log);
             }
+
+            // On an LM-930 the font comes from the file dialog, which shows when a Customized
+            // folder sits beside the program.
+            string custom = Path.Combine(Application.StartupPath, "Customized");
+            bool hadCustom = Directory.Exists(custom);
+            string file = Path.Combine(Path.GetTempPath(), "Font_" + Path.GetRandomFileName() + ".bin");
+            byte[] font = new byte[0x100000];
+            new Random(9).NextBytes(font);
+            File.WriteAllBytes(file, font);
+            using (DisplayStandIn dev = new DisplayStandIn("lm930flash") { Quiet = true })
+            using (Form1 f = Open(dev))
+            using (Dialogs dialogs = new Dialogs(f))
+            {
+                Load(f, "0,LM-930");
+                Directory.CreateDirectory(custom);
+                try
+                {
+                    // A cancelled dialog sends nothing, not even the BIDI table.
+                    Ui.Click(f, "DownFont_Bt");
+                    lock (dev.Sync)
+                        Assert.Empty(dev.State.SpiErased);
+                    // A 1 MB font is written as 0x1000 blocks from 0x100000, then the BIDI table.
+                    List<string> progress = Track(f);
+                    dialogs.Files.Enqueue(file);
+                    Ui.Click(f, "DownFont_Bt");
+                    Assert.Empty(dialogs.Messages);
+                    Assert.Contains("Code 100.00%  4096/4096", progress);
+                    lock (dev.Sync)
+                    {
+                        Assert.Equal(font, Flash(dev, 0x100000, 0x1000));
+                        Assert.Equal(Resource("BIDI"), Flash(dev, 0xE0000, 0x100));
+                    }
+                }
+                finally
+                {
+                    if (!hadCustom)
+                        Directory.Delete(custom);
+                }
+            }
+            File.Delete(file);
         }
 
         [Fact]
@@ -85,6 +150,13 @@ namespace VFD_Setup.Tests
                     Assert.Equal(Resource("CP949"), Flash(dev, 0x48000, 0xC0));
                     Assert.Equal(Resource("CP932"), Flash(dev, 0x54000, 0xC0));
                 }
+
+                // The port list's "Auto" entry names no port: the download fails with a message.
+                dev.ClearLog();
+                Ui.Find<ComboBox>(f, "COMselect_CB").SelectedItem = "Auto";
+                Ui.Click(f, "DownCW_Bt");
+                Assert.Equal(new[] { "Please check file or connection." }, dialogs.Messages);
+                Assert.Empty(dev.Log);
             }
         }
 
@@ -106,6 +178,20 @@ namespace VFD_Setup.Tests
                     Assert.Equal(2048 + 5 * 4096, dev.State.CharTable("LM730").Length);
                     Assert.Equal(2, dev.Frames("ReStart_R").Count);
                 }
+
+                // The lists filled once more still leave one download per click.
+                dev.ClearLog();
+                Ui.Call(f, "create_LM730CP_CB", Ui.Find<GroupBox>(f, "GB_LM730"));
+                Ui.Click(f, "DownCW_Bt");
+                lock (dev.Sync)
+                    Assert.Equal(2, dev.Frames("ReStart_R").Count);
+
+                // The port list's "Auto" entry names no port: the download fails with a message.
+                dev.ClearLog();
+                Ui.Find<ComboBox>(f, "COMselect_CB").SelectedItem = "Auto";
+                Ui.Click(f, "DownCW_Bt");
+                Assert.Equal(new[] { "Fail to download code page!!" }, dialogs.Messages);
+                Assert.Empty(dev.Log);
             }
         }
 
@@ -128,6 +214,13 @@ namespace VFD_Setup.Tests
                     Assert.Equal(Resource("CP949"), dev.State.CharTable("BD F3"));
                     Assert.Equal(Resource("CP932"), dev.State.CharTable("BD F4"));
                 }
+
+                // The port list's "Auto" entry names no port: the download fails with a message.
+                dev.ClearLog();
+                Ui.Find<ComboBox>(f, "COMselect_CB").SelectedItem = "Auto";
+                Ui.Click(f, "button8");
+                Assert.Equal(new[] { "Please reset the power or factory reset and try again." }, dialogs.Messages);
+                Assert.Empty(dev.Log);
             }
         }
 
