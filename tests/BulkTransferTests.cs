@@ -89,20 +89,17 @@ namespace VFD_Setup.Tests
                 Assert.Empty(dev.Log);
             }
 
-            // On an LM-930 the font comes from the file dialog, which shows when a Customized
-            // folder sits beside the program.
-            string custom = Path.Combine(Application.StartupPath, "Customized");
-            bool hadCustom = Directory.Exists(custom);
-            string file = Path.Combine(Path.GetTempPath(), "Font_" + Path.GetRandomFileName() + ".bin");
+            // On an LM-930 the font comes from the file dialog, which shows when a .bin file sits
+            // beside the program; the test's font is put there for the two downloads.
+            string file = Path.Combine(Application.StartupPath, "Font_" + Path.GetRandomFileName() + ".bin");
             byte[] font = new byte[0x100000];
             new Random(9).NextBytes(font);
-            File.WriteAllBytes(file, font);
             using (DisplayStandIn dev = new DisplayStandIn("lm930flash") { Quiet = true })
             using (Form1 f = Open(dev))
             using (Dialogs dialogs = new Dialogs(f))
             {
                 Load(f, "0,LM-930");
-                Directory.CreateDirectory(custom);
+                File.WriteAllBytes(file, font);
                 try
                 {
                     // A cancelled dialog sends nothing, not even the BIDI table.
@@ -123,11 +120,9 @@ namespace VFD_Setup.Tests
                 }
                 finally
                 {
-                    if (!hadCustom)
-                        Directory.Delete(custom);
+                    File.Delete(file);
                 }
             }
-            File.Delete(file);
         }
 
         [Fact]
