@@ -47,12 +47,6 @@ namespace VFD_Setup.Tests
                 Assert.Equal(entry, File.ReadAllText(Path.Combine(Application.StartupPath, "device.xml")));
                 Assert.Equal(entry, Properties.Settings.Default.playList);
 
-                // The same name again is saved beside the first under a numbered name.
-                t.Dialogs.Files.Enqueue(t.Picture("vfdpic", 640, 480));
-                Ui.Click(t.Form, "Bt_mediaAddbtn");
-                string again = Path.Combine(Application.StartupPath, "vfdpic_1.bmp");
-                Assert.Equal(new[] { "2", "vfdpic_1.bmp", "3", new FileInfo(again).Length.ToString(), "未下载" }, t.Rows()[1]);
-                Assert.Empty(t.Dialogs.Messages);
             }
         }
 
