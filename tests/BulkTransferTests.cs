@@ -110,12 +110,7 @@ namespace VFD_Setup.Tests
                 lock (dev.Sync)
                     Assert.True(Resource("LCM_Unicode_16x16_110").SequenceEqual(dev.State.FontImage()));
 
-                // The port list's "Auto" entry names no port: the download fails with a message.
-                dev.ClearLog();
-                Ui.Find<ComboBox>(f, "COMselect_CB").SelectedItem = "Auto";
-                Ui.Click(f, "DownFont_Bt");
-                Assert.Equal(new[] { "Please check file or connection." }, dialogs.Messages);
-                Assert.Empty(dev.Log);
+                FailsOnAuto(f, dev, dialogs, "DownFont_Bt", "Please check file or connection.");
             }
 
             // On an LM-930 the font comes from the file dialog, which shows when a .bin file sits
@@ -175,12 +170,7 @@ namespace VFD_Setup.Tests
                     Assert.Equal(Resource("CP932"), Flash(dev, 0x54000, 0xC0));
                 }
 
-                // The port list's "Auto" entry names no port: the download fails with a message.
-                dev.ClearLog();
-                Ui.Find<ComboBox>(f, "COMselect_CB").SelectedItem = "Auto";
-                Ui.Click(f, "DownCW_Bt");
-                Assert.Equal(new[] { "Please check file or connection." }, dialogs.Messages);
-                Assert.Empty(dev.Log);
+                FailsOnAuto(f, dev, dialogs, "DownCW_Bt", "Please check file or connection.");
             }
         }
 
@@ -210,12 +200,7 @@ namespace VFD_Setup.Tests
                 lock (dev.Sync)
                     Assert.Equal(2, dev.Frames("ReStart_R").Count);
 
-                // The port list's "Auto" entry names no port: the download fails with a message.
-                dev.ClearLog();
-                Ui.Find<ComboBox>(f, "COMselect_CB").SelectedItem = "Auto";
-                Ui.Click(f, "DownCW_Bt");
-                Assert.Equal(new[] { "Fail to download code page!!" }, dialogs.Messages);
-                Assert.Empty(dev.Log);
+                FailsOnAuto(f, dev, dialogs, "DownCW_Bt", "Fail to download code page!!");
             }
         }
 
@@ -239,12 +224,7 @@ namespace VFD_Setup.Tests
                     Assert.Equal(Resource("CP932"), dev.State.CharTable("BD F4"));
                 }
 
-                // The port list's "Auto" entry names no port: the download fails with a message.
-                dev.ClearLog();
-                Ui.Find<ComboBox>(f, "COMselect_CB").SelectedItem = "Auto";
-                Ui.Click(f, "button8");
-                Assert.Equal(new[] { "Please reset the power or factory reset and try again." }, dialogs.Messages);
-                Assert.Empty(dev.Log);
+                FailsOnAuto(f, dev, dialogs, "button8", "Please reset the power or factory reset and try again.");
             }
         }
 
@@ -301,6 +281,19 @@ namespace VFD_Setup.Tests
                 Ui.Click(f, "Bt_Gadd");
                 Assert.Equal(new[] { names[1], names[0], names[2] }, list.Items.Cast<string>());
             }
+        }
+
+        /// <summary>
+        /// The port list's "Auto" entry names no port: the download behind the button fails with
+        /// its message and sends nothing.
+        /// </summary>
+        static void FailsOnAuto(Form1 f, DisplayStandIn dev, Dialogs dialogs, string button, string message)
+        {
+            dev.ClearLog();
+            Ui.Find<ComboBox>(f, "COMselect_CB").SelectedItem = "Auto";
+            Ui.Click(f, button);
+            Assert.Equal(new[] { message }, dialogs.Messages);
+            Assert.Empty(dev.Log);
         }
 
         /// <summary>The stand-in on COM7, which the form lists and picks at start.</summary>
