@@ -195,7 +195,7 @@ namespace Display
 
         // ---- LM930 block (1D 49 EE / EF): 256 bytes, sent after an AA. ----
 
-        /// <summary>The LM930 settings block from the state (layout of Form1.3/Form1.5 types 9-11).</summary>
+        /// <summary>The LM930 settings block from the state (layout of Form1.GetSettings/Form1.SetSettings types 9-11).</summary>
         public byte[] BuildLm930Block()
         {
             byte[] b = (byte[])Lm930Block.Clone();

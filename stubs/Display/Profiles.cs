@@ -177,7 +177,7 @@ namespace Display
             s.AdvSet = 0x01;
         }
 
-        // The visible VID text of the type-0 displays VFD_Setup accepts (Form1.7.cs:294).
+        // The visible VID text of the type-0 displays VFD_Setup accepts (Form1.Messages.cs:294).
         const string CaldalioVid = "0 Caldalio Dot matrix --XON/XOFF--";
 
         // ---- profiles VFD_Setup tells apart without a hidden string ----

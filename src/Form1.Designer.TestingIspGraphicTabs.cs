@@ -754,7 +754,7 @@ namespace VFD_Setup
 			button9.Text = "button9";
 			button9.UseVisualStyleBackColor = true;
 			button9.Visible = false;
-			// button11_Click (VFD_Setup_v6.1.6.6-contral.cs) downloads the .dat code page and fonts
+			// button11_Click (Form1.ControlHandlers.cs) downloads the .dat code page and fonts
 			// reading CK_Auto_C_F/DownCW_CK of groupBox2 and reporting through label10/FUprogressBar of groupBox1.
 			button8.Location = new Point(10, 272);
 			button8.Name = "button8";
@@ -787,7 +787,7 @@ namespace VFD_Setup
 			DownCW_CK.TabIndex = 3;
 			DownCW_CK.Text = "Code page only";
 			DownCW_CK.UseVisualStyleBackColor = true;
-			// Model_Def (Form1_2.cs) wires DownCW_Bt's Click and moves it between groupBox2 (73, 20)
+			// Model_Def (Form1.Models.cs) wires DownCW_Bt's Click and moves it between groupBox2 (73, 20)
 			// and GB_LM730 (360, 80).
 			DownCW_Bt.Location = new Point(73, 20);
 			DownCW_Bt.Name = "DownCW_Bt";
