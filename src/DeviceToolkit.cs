@@ -152,7 +152,7 @@ namespace VFD_Setup
             for (int i = 0; i < sData.Length; i++)
             {
                 iStr = (int)sData[i];
-                sResult += (iStr + start).ToString() + ResourceKeys.ol99ukmDA(1740);
+                sResult += (iStr + start).ToString() + ResourceKeys.GetString(1740);
             }
             return sResult;
         }
@@ -165,7 +165,7 @@ namespace VFD_Setup
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string DEString(string sData, int start)
         {
-            string[] strSp = { ResourceKeys.ol99ukmDA(1740) };
+            string[] strSp = { ResourceKeys.GetString(1740) };
             var tmpA = sData.Split(strSp,StringSplitOptions.RemoveEmptyEntries);
             int iStr = 0;
             string tStr = string.Empty;
@@ -228,9 +228,9 @@ namespace VFD_Setup
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static byte[] ToByteArray(string HexString)
         {
-            HexString = HexString.Replace(ResourceKeys.ol99ukmDA(1726), "");
+            HexString = HexString.Replace(ResourceKeys.GetString(1726), "");
             var TNum = new byte[(HexString.Length + 1) / 2];
-            if (HexString.Length % 2 == 1) HexString += ResourceKeys.ol99ukmDA(2854);
+            if (HexString.Length % 2 == 1) HexString += ResourceKeys.GetString(2854);
             for (var i = 0; i < HexString.Length; i++)
             {
                 TNum[i / 2] = (byte)((HexDigitValue(HexString[i]) << 4) + HexDigitValue(HexString[++i]));
@@ -374,13 +374,13 @@ namespace VFD_Setup
                 // of marking a line.
                 if (T[i] == 0x0A && i != 0)
                 {
-                    str += ResourceKeys.ol99ukmDA(40866);
+                    str += ResourceKeys.GetString(40866);
                     i++;
                 }
                 else if (show && T[i] == 0x0D && i != 0)
                 {
                     tC[0] = T[i - 1];
-                    str = str + BitConverter.ToString(tC) + ResourceKeys.ol99ukmDA(1746);
+                    str = str + BitConverter.ToString(tC) + ResourceKeys.GetString(1746);
                 }
                 else if ((i < T.Length - 1) && (T[i + 1] == 0x0D))
                 {
@@ -389,7 +389,7 @@ namespace VFD_Setup
                 else if (!(T[i] < 0x20 || T[i] == 0xaa))
                     str += Convert.ToChar(T[i]).ToString();
             }
-            return str.Replace(ResourceKeys.ol99ukmDA(42994), ResourceKeys.ol99ukmDA(40866)).Replace(ResourceKeys.ol99ukmDA(40866), ResourceKeys.ol99ukmDA(1486));
+            return str.Replace(ResourceKeys.GetString(42994), ResourceKeys.GetString(40866)).Replace(ResourceKeys.GetString(40866), ResourceKeys.GetString(1486));
         }
 
         /// <summary>
@@ -415,44 +415,44 @@ namespace VFD_Setup
         public static string CheckDeviceModel(string strDeviceName)
         {
             string _DeviceName = strDeviceName;
-            if (_DeviceName == ResourceKeys.ol99ukmDA(176) || _DeviceName == ResourceKeys.ol99ukmDA(43002) || _DeviceName == ResourceKeys.ol99ukmDA(43016)
-                || _DeviceName == ResourceKeys.ol99ukmDA(22566) || _DeviceName == ResourceKeys.ol99ukmDA(43030) || _DeviceName == ResourceKeys.ol99ukmDA(43044)
-                || _DeviceName == ResourceKeys.ol99ukmDA(43058) || _DeviceName == ResourceKeys.ol99ukmDA(43100) || _DeviceName == ResourceKeys.ol99ukmDA(43142)
-                || _DeviceName == ResourceKeys.ol99ukmDA(43164))
-                return ResourceKeys.ol99ukmDA(176);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(204) || _DeviceName == ResourceKeys.ol99ukmDA(43186) || _DeviceName == ResourceKeys.ol99ukmDA(43200)
-                || _DeviceName == ResourceKeys.ol99ukmDA(43238) || _DeviceName == ResourceKeys.ol99ukmDA(43272))
-                return ResourceKeys.ol99ukmDA(204);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(190) || _DeviceName == ResourceKeys.ol99ukmDA(43294) || _DeviceName == ResourceKeys.ol99ukmDA(43308)
-                || _DeviceName == ResourceKeys.ol99ukmDA(43322) || _DeviceName == ResourceKeys.ol99ukmDA(43362) || _DeviceName == ResourceKeys.ol99ukmDA(43402)
-                || _DeviceName == ResourceKeys.ol99ukmDA(43424))
-                return ResourceKeys.ol99ukmDA(190);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(220) || _DeviceName == ResourceKeys.ol99ukmDA(43446) || _DeviceName == ResourceKeys.ol99ukmDA(43462)
-                || _DeviceName == ResourceKeys.ol99ukmDA(1934) || _DeviceName == ResourceKeys.ol99ukmDA(43478) || _DeviceName == ResourceKeys.ol99ukmDA(43492)
-                || _DeviceName == ResourceKeys.ol99ukmDA(43506) || _DeviceName == ResourceKeys.ol99ukmDA(43520) || _DeviceName == ResourceKeys.ol99ukmDA(43556)
-                || _DeviceName == ResourceKeys.ol99ukmDA(43594) || _DeviceName == ResourceKeys.ol99ukmDA(43632) || _DeviceName == ResourceKeys.ol99ukmDA(43666)
-                || _DeviceName == ResourceKeys.ol99ukmDA(43698) || _DeviceName == ResourceKeys.ol99ukmDA(43720) || _DeviceName == ResourceKeys.ol99ukmDA(43742))
-                return ResourceKeys.ol99ukmDA(220);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(362) || _DeviceName == ResourceKeys.ol99ukmDA(43764))
-                return ResourceKeys.ol99ukmDA(362);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(236))
-                return ResourceKeys.ol99ukmDA(236);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(320))
-                return ResourceKeys.ol99ukmDA(320);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(43780) || _DeviceName == ResourceKeys.ol99ukmDA(334))
-                return ResourceKeys.ol99ukmDA(334);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(250))
-                return ResourceKeys.ol99ukmDA(250);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(348))
-                return ResourceKeys.ol99ukmDA(348);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(264) || _DeviceName == ResourceKeys.ol99ukmDA(43796) || _DeviceName == ResourceKeys.ol99ukmDA(43812)
-                || _DeviceName == ResourceKeys.ol99ukmDA(43826))
-                return ResourceKeys.ol99ukmDA(264);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(292) || _DeviceName == ResourceKeys.ol99ukmDA(43842) || _DeviceName == ResourceKeys.ol99ukmDA(43856)
-                || _DeviceName == ResourceKeys.ol99ukmDA(43872))
-                return ResourceKeys.ol99ukmDA(292);
-            if (_DeviceName == ResourceKeys.ol99ukmDA(278) || _DeviceName == ResourceKeys.ol99ukmDA(43888))
-                return ResourceKeys.ol99ukmDA(278);
+            if (_DeviceName == ResourceKeys.GetString(176) || _DeviceName == ResourceKeys.GetString(43002) || _DeviceName == ResourceKeys.GetString(43016)
+                || _DeviceName == ResourceKeys.GetString(22566) || _DeviceName == ResourceKeys.GetString(43030) || _DeviceName == ResourceKeys.GetString(43044)
+                || _DeviceName == ResourceKeys.GetString(43058) || _DeviceName == ResourceKeys.GetString(43100) || _DeviceName == ResourceKeys.GetString(43142)
+                || _DeviceName == ResourceKeys.GetString(43164))
+                return ResourceKeys.GetString(176);
+            if (_DeviceName == ResourceKeys.GetString(204) || _DeviceName == ResourceKeys.GetString(43186) || _DeviceName == ResourceKeys.GetString(43200)
+                || _DeviceName == ResourceKeys.GetString(43238) || _DeviceName == ResourceKeys.GetString(43272))
+                return ResourceKeys.GetString(204);
+            if (_DeviceName == ResourceKeys.GetString(190) || _DeviceName == ResourceKeys.GetString(43294) || _DeviceName == ResourceKeys.GetString(43308)
+                || _DeviceName == ResourceKeys.GetString(43322) || _DeviceName == ResourceKeys.GetString(43362) || _DeviceName == ResourceKeys.GetString(43402)
+                || _DeviceName == ResourceKeys.GetString(43424))
+                return ResourceKeys.GetString(190);
+            if (_DeviceName == ResourceKeys.GetString(220) || _DeviceName == ResourceKeys.GetString(43446) || _DeviceName == ResourceKeys.GetString(43462)
+                || _DeviceName == ResourceKeys.GetString(1934) || _DeviceName == ResourceKeys.GetString(43478) || _DeviceName == ResourceKeys.GetString(43492)
+                || _DeviceName == ResourceKeys.GetString(43506) || _DeviceName == ResourceKeys.GetString(43520) || _DeviceName == ResourceKeys.GetString(43556)
+                || _DeviceName == ResourceKeys.GetString(43594) || _DeviceName == ResourceKeys.GetString(43632) || _DeviceName == ResourceKeys.GetString(43666)
+                || _DeviceName == ResourceKeys.GetString(43698) || _DeviceName == ResourceKeys.GetString(43720) || _DeviceName == ResourceKeys.GetString(43742))
+                return ResourceKeys.GetString(220);
+            if (_DeviceName == ResourceKeys.GetString(362) || _DeviceName == ResourceKeys.GetString(43764))
+                return ResourceKeys.GetString(362);
+            if (_DeviceName == ResourceKeys.GetString(236))
+                return ResourceKeys.GetString(236);
+            if (_DeviceName == ResourceKeys.GetString(320))
+                return ResourceKeys.GetString(320);
+            if (_DeviceName == ResourceKeys.GetString(43780) || _DeviceName == ResourceKeys.GetString(334))
+                return ResourceKeys.GetString(334);
+            if (_DeviceName == ResourceKeys.GetString(250))
+                return ResourceKeys.GetString(250);
+            if (_DeviceName == ResourceKeys.GetString(348))
+                return ResourceKeys.GetString(348);
+            if (_DeviceName == ResourceKeys.GetString(264) || _DeviceName == ResourceKeys.GetString(43796) || _DeviceName == ResourceKeys.GetString(43812)
+                || _DeviceName == ResourceKeys.GetString(43826))
+                return ResourceKeys.GetString(264);
+            if (_DeviceName == ResourceKeys.GetString(292) || _DeviceName == ResourceKeys.GetString(43842) || _DeviceName == ResourceKeys.GetString(43856)
+                || _DeviceName == ResourceKeys.GetString(43872))
+                return ResourceKeys.GetString(292);
+            if (_DeviceName == ResourceKeys.GetString(278) || _DeviceName == ResourceKeys.GetString(43888))
+                return ResourceKeys.GetString(278);
             return "";
         }
 
@@ -464,16 +464,16 @@ namespace VFD_Setup
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string ReCheckDeviceModel(string sName)
         {
-            if (sName.Contains(ResourceKeys.ol99ukmDA(176)) || sName.Contains(ResourceKeys.ol99ukmDA(43002)) || sName.Contains(ResourceKeys.ol99ukmDA(43016)) || sName.Contains(ResourceKeys.ol99ukmDA(22566)) || sName.Contains(ResourceKeys.ol99ukmDA(43030)) || sName.Contains(ResourceKeys.ol99ukmDA(43044)) || sName.Contains(ResourceKeys.ol99ukmDA(43904))) return ResourceKeys.ol99ukmDA(176);
-            if (sName.Contains(ResourceKeys.ol99ukmDA(204))) return ResourceKeys.ol99ukmDA(204);
-            if (sName.Contains(ResourceKeys.ol99ukmDA(190)) || sName.Contains(ResourceKeys.ol99ukmDA(43294)) || sName.Contains(ResourceKeys.ol99ukmDA(43960))) return ResourceKeys.ol99ukmDA(190);
-            if (sName.Contains(ResourceKeys.ol99ukmDA(220)) || sName.Contains(ResourceKeys.ol99ukmDA(43462)) || sName.Contains(ResourceKeys.ol99ukmDA(1934)) || sName.Contains(ResourceKeys.ol99ukmDA(43492)) || sName.Contains(ResourceKeys.ol99ukmDA(43478)) || sName.Contains(ResourceKeys.ol99ukmDA(43446)) || sName.Contains(ResourceKeys.ol99ukmDA(43308))) return ResourceKeys.ol99ukmDA(220);
-            if (sName.Contains(ResourceKeys.ol99ukmDA(250))) return ResourceKeys.ol99ukmDA(250);
-            if (sName.Contains(ResourceKeys.ol99ukmDA(264)) || sName.Contains(ResourceKeys.ol99ukmDA(43812))) return ResourceKeys.ol99ukmDA(264);
-            if (sName.Contains(ResourceKeys.ol99ukmDA(278))) return ResourceKeys.ol99ukmDA(278);
-            if (sName.Contains(ResourceKeys.ol99ukmDA(306)) || sName.Contains(ResourceKeys.ol99ukmDA(292))) return ResourceKeys.ol99ukmDA(292);
-            if (sName.Contains(ResourceKeys.ol99ukmDA(43992))) return sName.Contains(ResourceKeys.ol99ukmDA(22286)) ? ResourceKeys.ol99ukmDA(176) : ResourceKeys.ol99ukmDA(204);
-            if (sName.Contains(ResourceKeys.ol99ukmDA(44002)) || sName.Contains(ResourceKeys.ol99ukmDA(44012)) || sName.Contains(ResourceKeys.ol99ukmDA(44022))) return sName.Contains(ResourceKeys.ol99ukmDA(22286)) ? ResourceKeys.ol99ukmDA(190) : ResourceKeys.ol99ukmDA(220);
+            if (sName.Contains(ResourceKeys.GetString(176)) || sName.Contains(ResourceKeys.GetString(43002)) || sName.Contains(ResourceKeys.GetString(43016)) || sName.Contains(ResourceKeys.GetString(22566)) || sName.Contains(ResourceKeys.GetString(43030)) || sName.Contains(ResourceKeys.GetString(43044)) || sName.Contains(ResourceKeys.GetString(43904))) return ResourceKeys.GetString(176);
+            if (sName.Contains(ResourceKeys.GetString(204))) return ResourceKeys.GetString(204);
+            if (sName.Contains(ResourceKeys.GetString(190)) || sName.Contains(ResourceKeys.GetString(43294)) || sName.Contains(ResourceKeys.GetString(43960))) return ResourceKeys.GetString(190);
+            if (sName.Contains(ResourceKeys.GetString(220)) || sName.Contains(ResourceKeys.GetString(43462)) || sName.Contains(ResourceKeys.GetString(1934)) || sName.Contains(ResourceKeys.GetString(43492)) || sName.Contains(ResourceKeys.GetString(43478)) || sName.Contains(ResourceKeys.GetString(43446)) || sName.Contains(ResourceKeys.GetString(43308))) return ResourceKeys.GetString(220);
+            if (sName.Contains(ResourceKeys.GetString(250))) return ResourceKeys.GetString(250);
+            if (sName.Contains(ResourceKeys.GetString(264)) || sName.Contains(ResourceKeys.GetString(43812))) return ResourceKeys.GetString(264);
+            if (sName.Contains(ResourceKeys.GetString(278))) return ResourceKeys.GetString(278);
+            if (sName.Contains(ResourceKeys.GetString(306)) || sName.Contains(ResourceKeys.GetString(292))) return ResourceKeys.GetString(292);
+            if (sName.Contains(ResourceKeys.GetString(43992))) return sName.Contains(ResourceKeys.GetString(22286)) ? ResourceKeys.GetString(176) : ResourceKeys.GetString(204);
+            if (sName.Contains(ResourceKeys.GetString(44002)) || sName.Contains(ResourceKeys.GetString(44012)) || sName.Contains(ResourceKeys.GetString(44022))) return sName.Contains(ResourceKeys.GetString(22286)) ? ResourceKeys.GetString(190) : ResourceKeys.GetString(220);
             return "";
         }
 
@@ -487,37 +487,37 @@ namespace VFD_Setup
             string result;
             switch (CP)
             {
-                case 437: result = ResourceKeys.ol99ukmDA(44032); return result;
-                case 737: result = ResourceKeys.ol99ukmDA(44056); return result;
-                case 775: result = ResourceKeys.ol99ukmDA(44070); return result;
-                case 850: result = ResourceKeys.ol99ukmDA(44086); return result;
-                case 852: result = ResourceKeys.ol99ukmDA(44164); return result;
-                case 855: result = ResourceKeys.ol99ukmDA(44216); return result;
-                case 857: result = ResourceKeys.ol99ukmDA(44234); return result;
-                case 858: result = ResourceKeys.ol99ukmDA(44252); return result;
-                case 860: result = ResourceKeys.ol99ukmDA(44294); return result;
-                case 861: result = ResourceKeys.ol99ukmDA(44318); return result;
-                case 862: result = ResourceKeys.ol99ukmDA(44340); return result;
-                case 863: result = ResourceKeys.ol99ukmDA(44356); return result;
-                case 864: result = ResourceKeys.ol99ukmDA(44390); return result;
-                case 865: result = ResourceKeys.ol99ukmDA(44432); return result;
-                case 866: result = ResourceKeys.ol99ukmDA(44448); return result;
-                case 874: result = ResourceKeys.ol99ukmDA(44466); return result;
-                case 932: result = ResourceKeys.ol99ukmDA(44478); return result;
-                case 936: result = ResourceKeys.ol99ukmDA(44498); return result;
-                case 949: result = ResourceKeys.ol99ukmDA(44538); return result;
-                case 950: result = ResourceKeys.ol99ukmDA(44554); return result;
-                case 997: result = ResourceKeys.ol99ukmDA(44596); return result;
-                case 1250: result = ResourceKeys.ol99ukmDA(44614); return result;
-                case 1251: result = ResourceKeys.ol99ukmDA(44650); return result;
-                case 1252: result = ResourceKeys.ol99ukmDA(44670); return result;
-                case 1253: result = ResourceKeys.ol99ukmDA(44056); return result;
-                case 1254: result = ResourceKeys.ol99ukmDA(44234); return result;
-                case 1255: result = ResourceKeys.ol99ukmDA(44340); return result;
-                case 1256: result = ResourceKeys.ol99ukmDA(44722); return result;
-                case 1257: result = ResourceKeys.ol99ukmDA(44070); return result;
-                case 1258: result = ResourceKeys.ol99ukmDA(44738); return result;
-                case 9320: result = ResourceKeys.ol99ukmDA(632); return result;
+                case 437: result = ResourceKeys.GetString(44032); return result;
+                case 737: result = ResourceKeys.GetString(44056); return result;
+                case 775: result = ResourceKeys.GetString(44070); return result;
+                case 850: result = ResourceKeys.GetString(44086); return result;
+                case 852: result = ResourceKeys.GetString(44164); return result;
+                case 855: result = ResourceKeys.GetString(44216); return result;
+                case 857: result = ResourceKeys.GetString(44234); return result;
+                case 858: result = ResourceKeys.GetString(44252); return result;
+                case 860: result = ResourceKeys.GetString(44294); return result;
+                case 861: result = ResourceKeys.GetString(44318); return result;
+                case 862: result = ResourceKeys.GetString(44340); return result;
+                case 863: result = ResourceKeys.GetString(44356); return result;
+                case 864: result = ResourceKeys.GetString(44390); return result;
+                case 865: result = ResourceKeys.GetString(44432); return result;
+                case 866: result = ResourceKeys.GetString(44448); return result;
+                case 874: result = ResourceKeys.GetString(44466); return result;
+                case 932: result = ResourceKeys.GetString(44478); return result;
+                case 936: result = ResourceKeys.GetString(44498); return result;
+                case 949: result = ResourceKeys.GetString(44538); return result;
+                case 950: result = ResourceKeys.GetString(44554); return result;
+                case 997: result = ResourceKeys.GetString(44596); return result;
+                case 1250: result = ResourceKeys.GetString(44614); return result;
+                case 1251: result = ResourceKeys.GetString(44650); return result;
+                case 1252: result = ResourceKeys.GetString(44670); return result;
+                case 1253: result = ResourceKeys.GetString(44056); return result;
+                case 1254: result = ResourceKeys.GetString(44234); return result;
+                case 1255: result = ResourceKeys.GetString(44340); return result;
+                case 1256: result = ResourceKeys.GetString(44722); return result;
+                case 1257: result = ResourceKeys.GetString(44070); return result;
+                case 1258: result = ResourceKeys.GetString(44738); return result;
+                case 9320: result = ResourceKeys.GetString(632); return result;
             }
             result = "";
             return result;
@@ -560,45 +560,45 @@ namespace VFD_Setup
         public static int Country2Acp(string Country)
         {
             Country = Country.ToLower();
-            if (Country == ResourceKeys.ol99ukmDA(44762)) return 437;
-            if (Country == ResourceKeys.ol99ukmDA(44786)) return 850;
-            if (Country == ResourceKeys.ol99ukmDA(44864) || Country == ResourceKeys.ol99ukmDA(44880) || Country == ResourceKeys.ol99ukmDA(44900)
-                || Country == ResourceKeys.ol99ukmDA(44922) || Country == ResourceKeys.ol99ukmDA(44938) || Country == ResourceKeys.ol99ukmDA(44958)
-                || Country == ResourceKeys.ol99ukmDA(44976) || Country == ResourceKeys.ol99ukmDA(44992))
+            if (Country == ResourceKeys.GetString(44762)) return 437;
+            if (Country == ResourceKeys.GetString(44786)) return 850;
+            if (Country == ResourceKeys.GetString(44864) || Country == ResourceKeys.GetString(44880) || Country == ResourceKeys.GetString(44900)
+                || Country == ResourceKeys.GetString(44922) || Country == ResourceKeys.GetString(44938) || Country == ResourceKeys.GetString(44958)
+                || Country == ResourceKeys.GetString(44976) || Country == ResourceKeys.GetString(44992))
                 return 852;
-            if (Country == ResourceKeys.ol99ukmDA(45044)) return 855;
-            if (Country == ResourceKeys.ol99ukmDA(45062) || Country == ResourceKeys.ol99ukmDA(45092)) return 858;
-            if (Country == ResourceKeys.ol99ukmDA(45134) || Country == ResourceKeys.ol99ukmDA(45160)) return 863;
-            if (Country == ResourceKeys.ol99ukmDA(45194)) return 864;
-            if (Country == ResourceKeys.ol99ukmDA(45236)) return 865;
-            if (Country == ResourceKeys.ol99ukmDA(45252) || Country == ResourceKeys.ol99ukmDA(45268) || Country == ResourceKeys.ol99ukmDA(45302)) return 866;
-            if (Country == ResourceKeys.ol99ukmDA(45320)) return 874;
-            if (Country == ResourceKeys.ol99ukmDA(22314) || Country == ResourceKeys.ol99ukmDA(45332)) return 932;
-            if (Country == ResourceKeys.ol99ukmDA(45352)) return 936;
-            if (Country == ResourceKeys.ol99ukmDA(22362)) return 949;
-            if (Country == ResourceKeys.ol99ukmDA(45392)) return 950;
-            if (Country == ResourceKeys.ol99ukmDA(45434)) return 997;
-            if (Country == ResourceKeys.ol99ukmDA(45452)) return 1250;
-            if (Country == ResourceKeys.ol99ukmDA(45488)) return 1251;
-            if (Country == ResourceKeys.ol99ukmDA(45508) || Country == ResourceKeys.ol99ukmDA(45538) || Country == ResourceKeys.ol99ukmDA(45558)
-                || Country == ResourceKeys.ol99ukmDA(45572) || Country == ResourceKeys.ol99ukmDA(45594) || Country == ResourceKeys.ol99ukmDA(45618)
-                || Country == ResourceKeys.ol99ukmDA(45634) || Country == ResourceKeys.ol99ukmDA(45648) || Country == ResourceKeys.ol99ukmDA(45666)
-                || Country == ResourceKeys.ol99ukmDA(45684) || Country == ResourceKeys.ol99ukmDA(45702) || Country == ResourceKeys.ol99ukmDA(45718)
-                || Country == ResourceKeys.ol99ukmDA(45734) || Country == ResourceKeys.ol99ukmDA(45752) || Country == ResourceKeys.ol99ukmDA(45768)
-                || Country == ResourceKeys.ol99ukmDA(45790) || Country == ResourceKeys.ol99ukmDA(45814) || Country == ResourceKeys.ol99ukmDA(45828)
-                || Country == ResourceKeys.ol99ukmDA(45846) || Country == ResourceKeys.ol99ukmDA(45862) || Country == ResourceKeys.ol99ukmDA(45884)
-                || Country == ResourceKeys.ol99ukmDA(45908) || Country == ResourceKeys.ol99ukmDA(45922) || Country == ResourceKeys.ol99ukmDA(45940)
-                || Country == ResourceKeys.ol99ukmDA(45956) || Country == ResourceKeys.ol99ukmDA(45974))
+            if (Country == ResourceKeys.GetString(45044)) return 855;
+            if (Country == ResourceKeys.GetString(45062) || Country == ResourceKeys.GetString(45092)) return 858;
+            if (Country == ResourceKeys.GetString(45134) || Country == ResourceKeys.GetString(45160)) return 863;
+            if (Country == ResourceKeys.GetString(45194)) return 864;
+            if (Country == ResourceKeys.GetString(45236)) return 865;
+            if (Country == ResourceKeys.GetString(45252) || Country == ResourceKeys.GetString(45268) || Country == ResourceKeys.GetString(45302)) return 866;
+            if (Country == ResourceKeys.GetString(45320)) return 874;
+            if (Country == ResourceKeys.GetString(22314) || Country == ResourceKeys.GetString(45332)) return 932;
+            if (Country == ResourceKeys.GetString(45352)) return 936;
+            if (Country == ResourceKeys.GetString(22362)) return 949;
+            if (Country == ResourceKeys.GetString(45392)) return 950;
+            if (Country == ResourceKeys.GetString(45434)) return 997;
+            if (Country == ResourceKeys.GetString(45452)) return 1250;
+            if (Country == ResourceKeys.GetString(45488)) return 1251;
+            if (Country == ResourceKeys.GetString(45508) || Country == ResourceKeys.GetString(45538) || Country == ResourceKeys.GetString(45558)
+                || Country == ResourceKeys.GetString(45572) || Country == ResourceKeys.GetString(45594) || Country == ResourceKeys.GetString(45618)
+                || Country == ResourceKeys.GetString(45634) || Country == ResourceKeys.GetString(45648) || Country == ResourceKeys.GetString(45666)
+                || Country == ResourceKeys.GetString(45684) || Country == ResourceKeys.GetString(45702) || Country == ResourceKeys.GetString(45718)
+                || Country == ResourceKeys.GetString(45734) || Country == ResourceKeys.GetString(45752) || Country == ResourceKeys.GetString(45768)
+                || Country == ResourceKeys.GetString(45790) || Country == ResourceKeys.GetString(45814) || Country == ResourceKeys.GetString(45828)
+                || Country == ResourceKeys.GetString(45846) || Country == ResourceKeys.GetString(45862) || Country == ResourceKeys.GetString(45884)
+                || Country == ResourceKeys.GetString(45908) || Country == ResourceKeys.GetString(45922) || Country == ResourceKeys.GetString(45940)
+                || Country == ResourceKeys.GetString(45956) || Country == ResourceKeys.GetString(45974))
                 return 1252;
-            if (Country == ResourceKeys.ol99ukmDA(46026)) return 1253;
-            if (Country == ResourceKeys.ol99ukmDA(46040)) return 1254;
-            if (Country == ResourceKeys.ol99ukmDA(46058)) return 1255;
-            if (Country == ResourceKeys.ol99ukmDA(46074)) return 1256;
-            if (Country == ResourceKeys.ol99ukmDA(46090) || Country == ResourceKeys.ol99ukmDA(46110) || Country == ResourceKeys.ol99ukmDA(46128)
-                || Country == ResourceKeys.ol99ukmDA(46152))
+            if (Country == ResourceKeys.GetString(46026)) return 1253;
+            if (Country == ResourceKeys.GetString(46040)) return 1254;
+            if (Country == ResourceKeys.GetString(46058)) return 1255;
+            if (Country == ResourceKeys.GetString(46074)) return 1256;
+            if (Country == ResourceKeys.GetString(46090) || Country == ResourceKeys.GetString(46110) || Country == ResourceKeys.GetString(46128)
+                || Country == ResourceKeys.GetString(46152))
                 return 1257;
-            if (Country == ResourceKeys.ol99ukmDA(46168)) return 1258;
-            if (Country == ResourceKeys.ol99ukmDA(22294)) return 9320;
+            if (Country == ResourceKeys.GetString(46168)) return 1258;
+            if (Country == ResourceKeys.GetString(22294)) return 9320;
             return 0;
         }
 
@@ -619,41 +619,41 @@ namespace VFD_Setup
             string result;
             switch (CP)
             {
-                case 0: result = ResourceKeys.ol99ukmDA(31452); return result;
-                case 1: result = ResourceKeys.ol99ukmDA(632); return result;
-                case 2: result = ResourceKeys.ol99ukmDA(31466); return result;
-                case 3: result = ResourceKeys.ol99ukmDA(31480); return result;
-                case 4: result = ResourceKeys.ol99ukmDA(31494); return result;
-                case 5: result = ResourceKeys.ol99ukmDA(31508); return result;
-                case 11: result = ResourceKeys.ol99ukmDA(46192); return result;
-                case 12: result = ResourceKeys.ol99ukmDA(46206); return result;
-                case 13: result = ResourceKeys.ol99ukmDA(46220); return result;
-                case 14: result = ResourceKeys.ol99ukmDA(46234); return result;
-                case 16: result = ResourceKeys.ol99ukmDA(31522); return result;
-                case 17: result = ResourceKeys.ol99ukmDA(31538); return result;
-                case 18: result = ResourceKeys.ol99ukmDA(31552); return result;
-                case 19: result = ResourceKeys.ol99ukmDA(31566); return result;
-                case 21: result = ResourceKeys.ol99ukmDA(46248); return result;
-                case 32: result = ResourceKeys.ol99ukmDA(46262); return result;
-                case 33: result = ResourceKeys.ol99ukmDA(46276); return result;
-                case 34: result = ResourceKeys.ol99ukmDA(46290); return result;
-                case 35: result = ResourceKeys.ol99ukmDA(46304); return result;
-                case 36: result = ResourceKeys.ol99ukmDA(46318); return result;
-                case 37: result = ResourceKeys.ol99ukmDA(46332); return result;
-                case 38: result = ResourceKeys.ol99ukmDA(46346); return result;
-                case 45: result = ResourceKeys.ol99ukmDA(46360); return result;
-                case 46: result = ResourceKeys.ol99ukmDA(46376); return result;
-                case 47: result = ResourceKeys.ol99ukmDA(31580); return result;
-                case 48: result = ResourceKeys.ol99ukmDA(46392); return result;
-                case 49: result = ResourceKeys.ol99ukmDA(31596); return result;
-                case 50: result = ResourceKeys.ol99ukmDA(46408); return result;
-                case 51: result = ResourceKeys.ol99ukmDA(31612); return result;
-                case 52: result = ResourceKeys.ol99ukmDA(31628); return result;
-                case 241: result = ResourceKeys.ol99ukmDA(2518); return result;
-                case 242: result = ResourceKeys.ol99ukmDA(2532); return result;
-                case 243: result = ResourceKeys.ol99ukmDA(2546); return result;
-                case 244: result = ResourceKeys.ol99ukmDA(2560); return result;
-                case 255: result = ResourceKeys.ol99ukmDA(3162); return result;
+                case 0: result = ResourceKeys.GetString(31452); return result;
+                case 1: result = ResourceKeys.GetString(632); return result;
+                case 2: result = ResourceKeys.GetString(31466); return result;
+                case 3: result = ResourceKeys.GetString(31480); return result;
+                case 4: result = ResourceKeys.GetString(31494); return result;
+                case 5: result = ResourceKeys.GetString(31508); return result;
+                case 11: result = ResourceKeys.GetString(46192); return result;
+                case 12: result = ResourceKeys.GetString(46206); return result;
+                case 13: result = ResourceKeys.GetString(46220); return result;
+                case 14: result = ResourceKeys.GetString(46234); return result;
+                case 16: result = ResourceKeys.GetString(31522); return result;
+                case 17: result = ResourceKeys.GetString(31538); return result;
+                case 18: result = ResourceKeys.GetString(31552); return result;
+                case 19: result = ResourceKeys.GetString(31566); return result;
+                case 21: result = ResourceKeys.GetString(46248); return result;
+                case 32: result = ResourceKeys.GetString(46262); return result;
+                case 33: result = ResourceKeys.GetString(46276); return result;
+                case 34: result = ResourceKeys.GetString(46290); return result;
+                case 35: result = ResourceKeys.GetString(46304); return result;
+                case 36: result = ResourceKeys.GetString(46318); return result;
+                case 37: result = ResourceKeys.GetString(46332); return result;
+                case 38: result = ResourceKeys.GetString(46346); return result;
+                case 45: result = ResourceKeys.GetString(46360); return result;
+                case 46: result = ResourceKeys.GetString(46376); return result;
+                case 47: result = ResourceKeys.GetString(31580); return result;
+                case 48: result = ResourceKeys.GetString(46392); return result;
+                case 49: result = ResourceKeys.GetString(31596); return result;
+                case 50: result = ResourceKeys.GetString(46408); return result;
+                case 51: result = ResourceKeys.GetString(31612); return result;
+                case 52: result = ResourceKeys.GetString(31628); return result;
+                case 241: result = ResourceKeys.GetString(2518); return result;
+                case 242: result = ResourceKeys.GetString(2532); return result;
+                case 243: result = ResourceKeys.GetString(2546); return result;
+                case 244: result = ResourceKeys.GetString(2560); return result;
+                case 255: result = ResourceKeys.GetString(3162); return result;
                 case 6:
                 case 7:
                 case 8:
@@ -980,72 +980,72 @@ namespace VFD_Setup
         {
             switch (PropIndex)
             {
-                case 1: return ResourceKeys.ol99ukmDA(46424);
-                case 2: return ResourceKeys.ol99ukmDA(46452);
-                case 3: return ResourceKeys.ol99ukmDA(46498);
-                case 4: return ResourceKeys.ol99ukmDA(46538);
-                case 5: return ResourceKeys.ol99ukmDA(46576);
-                case 6: return ResourceKeys.ol99ukmDA(46606);
-                case 7: return ResourceKeys.ol99ukmDA(46640);
-                case 8: return ResourceKeys.ol99ukmDA(46690);
-                case 9: return ResourceKeys.ol99ukmDA(46744);
-                case 10: return ResourceKeys.ol99ukmDA(46768);
-                case 11: return ResourceKeys.ol99ukmDA(46804);
-                case 12: return ResourceKeys.ol99ukmDA(46850);
-                case 13: return ResourceKeys.ol99ukmDA(46882);
-                case 14: return ResourceKeys.ol99ukmDA(46918);
-                case 501: return ResourceKeys.ol99ukmDA(46952);
-                case 502: return ResourceKeys.ol99ukmDA(47000);
-                case 503: return ResourceKeys.ol99ukmDA(47058);
-                case 504: return ResourceKeys.ol99ukmDA(47110);
-                case 505: return ResourceKeys.ol99ukmDA(47174);
-                case 5001: return ResourceKeys.ol99ukmDA(47222);
-                case 5002: return ResourceKeys.ol99ukmDA(47250);
-                case 5003: return ResourceKeys.ol99ukmDA(47268);
-                case 5004: return ResourceKeys.ol99ukmDA(47298);
-                case 5005: return ResourceKeys.ol99ukmDA(47326);
-                case 5006: return ResourceKeys.ol99ukmDA(47348);
-                case 5007: return ResourceKeys.ol99ukmDA(47376);
-                case 5008: return ResourceKeys.ol99ukmDA(47412);
-                case 5009: return ResourceKeys.ol99ukmDA(47442);
-                case 5010: return ResourceKeys.ol99ukmDA(47480);
-                case 5011: return ResourceKeys.ol99ukmDA(47504);
-                case 5012: return ResourceKeys.ol99ukmDA(47534);
-                case 5013: return ResourceKeys.ol99ukmDA(47574);
-                case 5014: return ResourceKeys.ol99ukmDA(47612);
-                case 5015: return ResourceKeys.ol99ukmDA(47638);
-                case 5016: return ResourceKeys.ol99ukmDA(47672);
-                case 5017: return ResourceKeys.ol99ukmDA(47684);
-                case 5018: return ResourceKeys.ol99ukmDA(47714);
-                case 5019: return ResourceKeys.ol99ukmDA(47736);
-                case 5020: return ResourceKeys.ol99ukmDA(47760);
-                case 5021: return ResourceKeys.ol99ukmDA(47786);
-                case 5022: return ResourceKeys.ol99ukmDA(47810);
-                case 5023: return ResourceKeys.ol99ukmDA(47844);
-                case 5024: return ResourceKeys.ol99ukmDA(47864);
-                case 5025: return ResourceKeys.ol99ukmDA(47884);
-                case 5501: return ResourceKeys.ol99ukmDA(47908);
-                case 5502: return ResourceKeys.ol99ukmDA(47928);
-                case 5503: return ResourceKeys.ol99ukmDA(47958);
-                case 5504: return ResourceKeys.ol99ukmDA(47992);
-                case 5505: return ResourceKeys.ol99ukmDA(48024);
-                case 5506: return ResourceKeys.ol99ukmDA(48050);
-                case 5507: return ResourceKeys.ol99ukmDA(48078);
-                case 5508: return ResourceKeys.ol99ukmDA(48104);
-                case 5509: return ResourceKeys.ol99ukmDA(48132);
-                case 5510: return ResourceKeys.ol99ukmDA(48162);
-                case 5511: return ResourceKeys.ol99ukmDA(48194);
-                case 5512: return ResourceKeys.ol99ukmDA(48220);
-                case 5513: return ResourceKeys.ol99ukmDA(48244);
-                case 5514: return ResourceKeys.ol99ukmDA(48266);
-                case 5515: return ResourceKeys.ol99ukmDA(48306);
-                case 1000001: return ResourceKeys.ol99ukmDA(48336);
-                case 1000002: return ResourceKeys.ol99ukmDA(48370);
-                case 1000003: return ResourceKeys.ol99ukmDA(48408);
-                case 1000004: return ResourceKeys.ol99ukmDA(48432);
-                case 1005001: return ResourceKeys.ol99ukmDA(48484);
-                case 1005002: return ResourceKeys.ol99ukmDA(48520);
-                case 1005003: return ResourceKeys.ol99ukmDA(48554);
+                case 1: return ResourceKeys.GetString(46424);
+                case 2: return ResourceKeys.GetString(46452);
+                case 3: return ResourceKeys.GetString(46498);
+                case 4: return ResourceKeys.GetString(46538);
+                case 5: return ResourceKeys.GetString(46576);
+                case 6: return ResourceKeys.GetString(46606);
+                case 7: return ResourceKeys.GetString(46640);
+                case 8: return ResourceKeys.GetString(46690);
+                case 9: return ResourceKeys.GetString(46744);
+                case 10: return ResourceKeys.GetString(46768);
+                case 11: return ResourceKeys.GetString(46804);
+                case 12: return ResourceKeys.GetString(46850);
+                case 13: return ResourceKeys.GetString(46882);
+                case 14: return ResourceKeys.GetString(46918);
+                case 501: return ResourceKeys.GetString(46952);
+                case 502: return ResourceKeys.GetString(47000);
+                case 503: return ResourceKeys.GetString(47058);
+                case 504: return ResourceKeys.GetString(47110);
+                case 505: return ResourceKeys.GetString(47174);
+                case 5001: return ResourceKeys.GetString(47222);
+                case 5002: return ResourceKeys.GetString(47250);
+                case 5003: return ResourceKeys.GetString(47268);
+                case 5004: return ResourceKeys.GetString(47298);
+                case 5005: return ResourceKeys.GetString(47326);
+                case 5006: return ResourceKeys.GetString(47348);
+                case 5007: return ResourceKeys.GetString(47376);
+                case 5008: return ResourceKeys.GetString(47412);
+                case 5009: return ResourceKeys.GetString(47442);
+                case 5010: return ResourceKeys.GetString(47480);
+                case 5011: return ResourceKeys.GetString(47504);
+                case 5012: return ResourceKeys.GetString(47534);
+                case 5013: return ResourceKeys.GetString(47574);
+                case 5014: return ResourceKeys.GetString(47612);
+                case 5015: return ResourceKeys.GetString(47638);
+                case 5016: return ResourceKeys.GetString(47672);
+                case 5017: return ResourceKeys.GetString(47684);
+                case 5018: return ResourceKeys.GetString(47714);
+                case 5019: return ResourceKeys.GetString(47736);
+                case 5020: return ResourceKeys.GetString(47760);
+                case 5021: return ResourceKeys.GetString(47786);
+                case 5022: return ResourceKeys.GetString(47810);
+                case 5023: return ResourceKeys.GetString(47844);
+                case 5024: return ResourceKeys.GetString(47864);
+                case 5025: return ResourceKeys.GetString(47884);
+                case 5501: return ResourceKeys.GetString(47908);
+                case 5502: return ResourceKeys.GetString(47928);
+                case 5503: return ResourceKeys.GetString(47958);
+                case 5504: return ResourceKeys.GetString(47992);
+                case 5505: return ResourceKeys.GetString(48024);
+                case 5506: return ResourceKeys.GetString(48050);
+                case 5507: return ResourceKeys.GetString(48078);
+                case 5508: return ResourceKeys.GetString(48104);
+                case 5509: return ResourceKeys.GetString(48132);
+                case 5510: return ResourceKeys.GetString(48162);
+                case 5511: return ResourceKeys.GetString(48194);
+                case 5512: return ResourceKeys.GetString(48220);
+                case 5513: return ResourceKeys.GetString(48244);
+                case 5514: return ResourceKeys.GetString(48266);
+                case 5515: return ResourceKeys.GetString(48306);
+                case 1000001: return ResourceKeys.GetString(48336);
+                case 1000002: return ResourceKeys.GetString(48370);
+                case 1000003: return ResourceKeys.GetString(48408);
+                case 1000004: return ResourceKeys.GetString(48432);
+                case 1005001: return ResourceKeys.GetString(48484);
+                case 1005002: return ResourceKeys.GetString(48520);
+                case 1005003: return ResourceKeys.GetString(48554);
             }
             return PropIndex.ToString();
         }
@@ -1078,7 +1078,7 @@ namespace VFD_Setup
                 {
                     serial.Close();
                     serial.Open(iPort, iBund);
-                    serial.SendData(ToByteArray(ResourceKeys.ol99ukmDA(24574)));
+                    serial.SendData(ToByteArray(ResourceKeys.GetString(24574)));
                     serial.ClearComPortBuff();
                     // The assignment inside the condition carries the update check's result into O
                     // for the next step.
@@ -1246,7 +1246,7 @@ namespace VFD_Setup
                     serial.Close();
                     if (!serial.Open(iPort, iBund)) return false;
                     if (!serial.Check_return(CK7702Boot, 0x9)) return false;
-                    serial.SendData(ToByteArray(ResourceKeys.ol99ukmDA(1752)));
+                    serial.SendData(ToByteArray(ResourceKeys.GetString(1752)));
                     serial.Close();
                     Thread.Sleep(3000);
                     if (!serial.Open(iPort, 19200)) return false;
@@ -1388,39 +1388,39 @@ namespace VFD_Setup
                 sASetting[2] = ReadByte2Str(tByte);
                 serial.SendData(CMD.GetDeviceName);
                 // The name is requested with two writes back to back and read as one reply.
-                serial.SendData(ToByteArray(ResourceKeys.ol99ukmDA(2338)));
-                sASetting[4] = ReadByte2Str(serial.TransferComplete(0, 999)).Replace(ResourceKeys.ol99ukmDA(2062), "");
+                serial.SendData(ToByteArray(ResourceKeys.GetString(2338)));
+                sASetting[4] = ReadByte2Str(serial.TransferComplete(0, 999)).Replace(ResourceKeys.GetString(2062), "");
                 // Branch order matters: the VID match wins over any name token, and the name
                 // tokens are tested before the description bytes.
-                if (sASetting[0] == ResourceKeys.ol99ukmDA(42672))
+                if (sASetting[0] == ResourceKeys.GetString(42672))
                 {
                     serial.SendData(CMD.GetFirmware);
                     sASetting[5] = ReadByte2Str(serial.TransferComplete(0, 999));
                     iRet = 0;
                 }
-                else if (sASetting[4].Contains(ResourceKeys.ol99ukmDA(278)) || sASetting[4].Contains(ResourceKeys.ol99ukmDA(43812)) || sASetting[4].Contains(ResourceKeys.ol99ukmDA(236)) || sASetting[4].Contains(ResourceKeys.ol99ukmDA(320)) || sASetting[4].Contains(ResourceKeys.ol99ukmDA(334)) || sASetting[4].Contains(ResourceKeys.ol99ukmDA(362)))
+                else if (sASetting[4].Contains(ResourceKeys.GetString(278)) || sASetting[4].Contains(ResourceKeys.GetString(43812)) || sASetting[4].Contains(ResourceKeys.GetString(236)) || sASetting[4].Contains(ResourceKeys.GetString(320)) || sASetting[4].Contains(ResourceKeys.GetString(334)) || sASetting[4].Contains(ResourceKeys.GetString(362)))
                 {
                     iRet = 0;
                     serial.SendData(CMD.GetFirmware_R);
-                    sASetting[5] = ReadByte2Str(serial.TransferComplete(0, 999)).Replace(ResourceKeys.ol99ukmDA(2062), "");
+                    sASetting[5] = ReadByte2Str(serial.TransferComplete(0, 999)).Replace(ResourceKeys.GetString(2062), "");
                 }
-                else if (sASetting[4].Contains(ResourceKeys.ol99ukmDA(264)))
+                else if (sASetting[4].Contains(ResourceKeys.GetString(264)))
                 {
                     iRet = 7;
                     serial.SendData(CMD.GetFirmware_R);
-                    sASetting[5] = ReadByte2Str(serial.TransferComplete(0, 999)).Replace(ResourceKeys.ol99ukmDA(2062), "");
+                    sASetting[5] = ReadByte2Str(serial.TransferComplete(0, 999)).Replace(ResourceKeys.GetString(2062), "");
                 }
-                else if (sASetting[4].Contains(ResourceKeys.ol99ukmDA(250)))
+                else if (sASetting[4].Contains(ResourceKeys.GetString(250)))
                 {
                     iRet = 8;
                     serial.SendData(CMD.GetFirmware_R);
-                    sASetting[5] = ReadByte2Str(serial.TransferComplete(0, 999)).Replace(ResourceKeys.ol99ukmDA(2062), "");
+                    sASetting[5] = ReadByte2Str(serial.TransferComplete(0, 999)).Replace(ResourceKeys.GetString(2062), "");
                 }
-                else if (sASetting[4].Contains(ResourceKeys.ol99ukmDA(348)))
+                else if (sASetting[4].Contains(ResourceKeys.GetString(348)))
                 {
                     iRet = 12;
                     serial.SendData(CMD.GetFirmware_R);
-                    sASetting[5] = ReadByte2Str(serial.TransferComplete(0, 999)).Replace(ResourceKeys.ol99ukmDA(2062), "");
+                    sASetting[5] = ReadByte2Str(serial.TransferComplete(0, 999)).Replace(ResourceKeys.GetString(2062), "");
                 }
                 else if (tByte.Length > 1 && tByte[tByte.Length - 1] != 0xAA)
                 {
@@ -1428,11 +1428,11 @@ namespace VFD_Setup
                     sASetting[3] = ReadByte2Str(serial.TransferComplete(0, 999));
                     // 2 only for an exact match with resource 48586, otherwise 1; the firmware
                     // checks below can still replace it.
-                    iRet = (sASetting[3] == ResourceKeys.ol99ukmDA(48586)) ? 2 : 1;
+                    iRet = (sASetting[3] == ResourceKeys.GetString(48586)) ? 2 : 1;
                     // Firmware is read only when the size has no digits, since ToInt then gives 0,
                     // or when it is longer than two characters and starts with the resource 22286
                     // text.
-                    if (ToInt(sASetting[3]) == 0 || ((sASetting[3].Length > 2) && (sASetting[3].Substring(0, 2) == ResourceKeys.ol99ukmDA(22286))))
+                    if (ToInt(sASetting[3]) == 0 || ((sASetting[3].Length > 2) && (sASetting[3].Substring(0, 2) == ResourceKeys.GetString(22286))))
                     {
                         serial.SendData(CMD.GetFirmware);
                         sASetting[5] = ReadByte2Str(serial.TransferComplete(0, 999));
@@ -1442,8 +1442,8 @@ namespace VFD_Setup
                         // 7700 takes priority over the size checks, and the size checks over the
                         // firmware list. Unlisted firmware keeps the value set from the size.
                         if (iTemp == 7700) iRet = 3;
-                        else if (sASetting[3].Contains(ResourceKeys.ol99ukmDA(22566))) iRet = 1;
-                        else if (sASetting[3].Contains(ResourceKeys.ol99ukmDA(190))) iRet = 5;
+                        else if (sASetting[3].Contains(ResourceKeys.GetString(22566))) iRet = 1;
+                        else if (sASetting[3].Contains(ResourceKeys.GetString(190))) iRet = 5;
                         else switch (iTemp)
                             {
                                 case 117000: case 118000: case 123000: case 127100: case 131000: case 141000: case 627000: case 657300:
@@ -1480,15 +1480,15 @@ namespace VFD_Setup
         public static string FirmwareName(int iFirmware)
         {
             string str = string.Empty;
-            if (iFirmware == -1) str = ResourceKeys.ol99ukmDA(1914);
-            else if (iFirmware == 0) str = ResourceKeys.ol99ukmDA(48600);
-            else if (iFirmware == 1) str = ResourceKeys.ol99ukmDA(48624);
-            else if (iFirmware == 2) str = ResourceKeys.ol99ukmDA(48650);
-            else if (iFirmware == 3) str = ResourceKeys.ol99ukmDA(48676);
-            else if (iFirmware == 4) str = ResourceKeys.ol99ukmDA(48702);
-            else if (iFirmware == 5) str = ResourceKeys.ol99ukmDA(48728);
-            else if (iFirmware == 6) str = ResourceKeys.ol99ukmDA(48754);
-            else if (iFirmware == 7) str = ResourceKeys.ol99ukmDA(48780);
+            if (iFirmware == -1) str = ResourceKeys.GetString(1914);
+            else if (iFirmware == 0) str = ResourceKeys.GetString(48600);
+            else if (iFirmware == 1) str = ResourceKeys.GetString(48624);
+            else if (iFirmware == 2) str = ResourceKeys.GetString(48650);
+            else if (iFirmware == 3) str = ResourceKeys.GetString(48676);
+            else if (iFirmware == 4) str = ResourceKeys.GetString(48702);
+            else if (iFirmware == 5) str = ResourceKeys.GetString(48728);
+            else if (iFirmware == 6) str = ResourceKeys.GetString(48754);
+            else if (iFirmware == 7) str = ResourceKeys.GetString(48780);
             return str;
         }
 
@@ -1536,7 +1536,7 @@ namespace VFD_Setup
                     {
                         // The number byte is formatted with resource 25504 and followed by the
                         // separator, to be read back as hex after the loop.
-                        S0 += string.Format(ResourceKeys.ol99ukmDA(25504), B0) + ResourceKeys.ol99ukmDA(1740);
+                        S0 += string.Format(ResourceKeys.GetString(25504), B0) + ResourceKeys.GetString(1740);
                         iStep++;
                         iA = string.Empty;
                         continue;
@@ -1554,13 +1554,13 @@ namespace VFD_Setup
                         {
                             // A non-empty iA, wrapped in the resource 27676 and 24730 strings, is
                             // appended after the bytes that followed CR.
-                            if (iA.Length > 0 && iA != ResourceKeys.ol99ukmDA(1726)) ST0 += ResourceKeys.ol99ukmDA(27676) + iA + ResourceKeys.ol99ukmDA(24730);
+                            if (iA.Length > 0 && iA != ResourceKeys.GetString(1726)) ST0 += ResourceKeys.GetString(27676) + iA + ResourceKeys.GetString(24730);
                             if (B0 == 0x0B) iStep = 4; else
                             {
-                                iStep = 0; ST0 += ResourceKeys.ol99ukmDA(1740);
+                                iStep = 0; ST0 += ResourceKeys.GetString(1740);
                                 // While FirstTime holds and no byte is waiting, each LF is
                                 // answered with the resource 1752 command before the next read.
-                                if (FirstTime && B0 == 0x0A && serial.BytesToRead < 1) serial.SendData(ToByteArray(ResourceKeys.ol99ukmDA(1752)));
+                                if (FirstTime && B0 == 0x0A && serial.BytesToRead < 1) serial.SendData(ToByteArray(ResourceKeys.GetString(1752)));
                             }
                             continue;
                         }
@@ -1571,12 +1571,12 @@ namespace VFD_Setup
                     }
                 }
             }
-            sT = new string[] { ResourceKeys.ol99ukmDA(1740), };
+            sT = new string[] { ResourceKeys.GetString(1740), };
             // iCodePageList stays null if no number byte arrived.
             iCodePageList = null;
             // Separators are removed so ToByteArray reads the numbers as one hex string, which
             // needs the format to give two hex digits per byte.
-            tBA = ToByteArray(S0.Replace(ResourceKeys.ol99ukmDA(1740), ""));
+            tBA = ToByteArray(S0.Replace(ResourceKeys.GetString(1740), ""));
             if (tBA.Length != 0)
             {
                 iCodePageList = new int[tBA.Length];
@@ -1587,7 +1587,7 @@ namespace VFD_Setup
             }
             // Empty entries are dropped, so the returned array can be shorter than iCodePageList
             // and then can't be paired with it by index.
-            return ST0.Replace(ResourceKeys.ol99ukmDA(1726), "").Split(sT, StringSplitOptions.RemoveEmptyEntries);
+            return ST0.Replace(ResourceKeys.GetString(1726), "").Split(sT, StringSplitOptions.RemoveEmptyEntries);
         }
 
 

@@ -1,13 +1,12 @@
 // Stand-in for the program's hidden string table, which is not part of this project.
-// The code reaches that one table under five spellings (ResourceKeys.GetString,
-// ResourceKeys.ol99ukmDA, OSC.Decode, StringTable.Get, TextTable.GetString); every spelling
-// answers the placeholder "#" + n and nothing else. It holds no strings and decodes nothing.
+// The code reaches that one table under four spellings (ResourceKeys.GetString, OSC.Decode,
+// StringTable.Get, TextTable.GetString); every spelling answers the placeholder "#" + n and
+// nothing else. It holds no strings and decodes nothing.
 namespace Resources2
 {
     public static class ResourceKeys
     {
         public static string GetString(int n) { return "#" + n; }
-        public static string ol99ukmDA(int n) { return GetString(n); }
     }
 }
 
