@@ -138,7 +138,7 @@ namespace VFD_Setup
         public static Byte[] GetSetting_LM930 = { 0x1d, (byte)'I', 0xee };
         public static Byte[] SetSetting_LM930 = { 0x1d, (byte)'I', 0xef };
         /// <summary>
-        /// Hex text, sent through My.ToByteArray: asks an LM930 to take a code-page download
+        /// Hex text, sent through DeviceToolkit.ToByteArray: asks an LM930 to take a code-page download
         /// (answered 0xAA).
         /// </summary>
         public static string GetFWver_LM930 = "1D49F0";

@@ -111,7 +111,7 @@ namespace VFD_Setup
                 {
                     // The port is given as a number and turned into a "COMn" name, so "3" opens
                     // COM3.
-                    string sTemp = "COM" + My.ToInt(sPort).ToString();
+                    string sTemp = "COM" + DeviceToolkit.ToInt(sPort).ToString();
                     serialPort = new SerialPort(sTemp, nBaud);
                     serialPort.Open();
                     // The timeouts are set after Open; a read or write with no answer throws after
@@ -593,8 +593,8 @@ namespace VFD_Setup
                 tcp = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
                 // The IPEndPoint above is built only to parse the values; the connect uses the raw
-                // IP string and My.ToInt on the port.
-                IAsyncResult result = tcp.BeginConnect(IP, My.ToInt(Port), null, null);
+                // IP string and DeviceToolkit.ToInt on the port.
+                IAsyncResult result = tcp.BeginConnect(IP, DeviceToolkit.ToInt(Port), null, null);
                 bool success = result.AsyncWaitHandle.WaitOne(3000);
                 // Gives up after 3 s. The pending connect is not cancelled.
                 if (!success) throw new Exception("PRINT_TEST_14");

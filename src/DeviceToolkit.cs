@@ -14,7 +14,7 @@ namespace VFD_Setup
     /// Static helpers for the display units: number and hex text conversion, model and code page
     /// lookups, firmware detection, and the flash routines.
     /// </summary>
-    internal class My
+    internal class DeviceToolkit
     {
         /// <summary>
         /// Returns a new array with sT2 appended and leaves sT1 unchanged; a null sT1 is treated as

@@ -22,7 +22,7 @@ namespace VFD_Setup
                 Encoding en = null;
                 // A code page the system lacks falls back to 437, as on the Testing tab (Text_show).
                 if (CK_TEXTmode.Checked)
-                    try { en = Encoding.GetEncoding(My.ToInt(Codepage_num.Text)); }
+                    try { en = Encoding.GetEncoding(DeviceToolkit.ToInt(Codepage_num.Text)); }
                     catch
                     {
                         MessageBox.Show("編碼頁" + Codepage_num.Text + " !!!不支持，將顯示英文437!!!");
@@ -32,7 +32,7 @@ namespace VFD_Setup
                 if (CK_AddString.Checked) data += Codepage_String.Text;
                 byte[] reply = Send(data, 1);
                 Record_TX.AppendText(">> " + data + "\r\n<< " + BitConverter.ToString(reply).Replace("-", " ") + "\r\n");
-                for (int waited = 0; CK_Repeatmode.Checked && waited < My.ToInt(RepeatSpeed_num.Text); waited += 10)
+                for (int waited = 0; CK_Repeatmode.Checked && waited < DeviceToolkit.ToInt(RepeatSpeed_num.Text); waited += 10)
                 {
                     Thread.Sleep(10);
                     Application.DoEvents();

@@ -180,7 +180,7 @@ namespace VFD_Setup
                         stream.Close();
                     }
 
-                    Serial.Open(strComdev, My.ToInt(Baudselect_CB.Text));
+                    Serial.Open(strComdev, DeviceToolkit.ToInt(Baudselect_CB.Text));
                     if (sModelname == "LM-930")
                     {
                         if (uiAddress == 0x00 || uiXor == 0x00)
@@ -215,7 +215,7 @@ namespace VFD_Setup
                             Serial.Close();
                             Thread.Sleep(500);
                             Serial.Open(strComdev, 115200);
-                            if (!Serial.Check_return(My.ToByteArray("7E 3D 01 7F"), 0xAA, 1))
+                            if (!Serial.Check_return(DeviceToolkit.ToByteArray("7E 3D 01 7F"), 0xAA, 1))
                             {
                                 bFailed = true;
                                 return;
@@ -223,7 +223,7 @@ namespace VFD_Setup
                         }
                         else if (Firmware_type == 5)//6501
                         {
-                            if (!Serial.Check_return(My.ToByteArray("7E 3D 81 7F"), 0xAA, 1))
+                            if (!Serial.Check_return(DeviceToolkit.ToByteArray("7E 3D 81 7F"), 0xAA, 1))
                             {
                                 bFailed = true;
                                 return;
@@ -235,7 +235,7 @@ namespace VFD_Setup
                         }
                         else
                         {
-                            if (!Serial.Check_return(My.ToByteArray("7E 3D 02 7F"), 0x5F, 1))
+                            if (!Serial.Check_return(DeviceToolkit.ToByteArray("7E 3D 02 7F"), 0x5F, 1))
                             {
                                 bFailed = true;
                                 return;
@@ -353,7 +353,7 @@ namespace VFD_Setup
                 this.AllEnabled(false);
 
                 double dProcess = 0;
-                int iFontWord = My.ToInt(this.textBox06.Text);
+                int iFontWord = DeviceToolkit.ToInt(this.textBox06.Text);
 
                 // The same count is added twice. Only whether it is zero or not affects the test
                 // below.
@@ -387,7 +387,7 @@ namespace VFD_Setup
                 Application.DoEvents();
                 // An entry without a space, such as "Auto", is taken whole and fails to open.
                 string strComdev = this.COMselect_CB.Text.Split(' ')[0];
-                if (!Serial.Open(strComdev, My.ToInt(this.Baudselect_CB.Text)))
+                if (!Serial.Open(strComdev, DeviceToolkit.ToInt(this.Baudselect_CB.Text)))
                 {
                     bFailed = true;
                     return;
@@ -440,7 +440,7 @@ namespace VFD_Setup
                         Serial.Close();
                         Thread.Sleep(300);
                         Serial.Open(strComdev, 115200);
-                        Serial.SendData(My.ToByteArray("7E 3D 01 7F"), false);
+                        Serial.SendData(DeviceToolkit.ToByteArray("7E 3D 01 7F"), false);
                         Serial.ReadByte(1, 40000);
                     }
                     Serial.ReadByte(1, 40000);
@@ -520,7 +520,7 @@ namespace VFD_Setup
             try
             {
                 string strComdev = this.COMselect_CB.Text.Substring(0, this.COMselect_CB.Text.IndexOf(' '));
-                Serial.Open(strComdev, My.ToInt(this.Baudselect_CB.Text));
+                Serial.Open(strComdev, DeviceToolkit.ToInt(this.Baudselect_CB.Text));
                 this.AllEnabled(false);
                 Application.DoEvents();
                 Serial.SendData(bDptr, false);
@@ -589,7 +589,7 @@ namespace VFD_Setup
             {
                 string strComdev = this.COMselect_CB.Text.Substring(0, this.COMselect_CB.Text.IndexOf(' '));
                 label10.Text = "Initial procedure " + sStatus;
-                if (Serial.Open(strComdev, My.ToInt(this.Baudselect_CB.Text)) == false)
+                if (Serial.Open(strComdev, DeviceToolkit.ToInt(this.Baudselect_CB.Text)) == false)
                     return false;
                 Serial.ClearComPortBuff();
                 if (Serial.Check_return(bDptr, 0xAA, 1) == false)
@@ -673,7 +673,7 @@ namespace VFD_Setup
             try
             {
                 string strComdev = this.COMselect_CB.Text.Substring(0, this.COMselect_CB.Text.IndexOf(' '));
-                if (Serial.Open(strComdev, My.ToInt(this.Baudselect_CB.Text)) == false)
+                if (Serial.Open(strComdev, DeviceToolkit.ToInt(this.Baudselect_CB.Text)) == false)
                     return false;
                 Serial.ClearComPortBuff();
                 Serial.SendData(bDptr_LBP_2_LOADER, false);

@@ -123,7 +123,7 @@ namespace VFD_Setup
                         fs.Close();
                     }
 
-                    serialPort.Open(sPort, My.ToInt(Baudselect_CB.Text));
+                    serialPort.Open(sPort, DeviceToolkit.ToInt(Baudselect_CB.Text));
 
                     // The "6 byte" model is reopened at a fixed 115200 baud before the header goes
                     // out, whatever baud rate is chosen.
@@ -151,7 +151,7 @@ namespace VFD_Setup
                     {
                         // Other firmware must answer 0x5F to the query before the header is sent;
                         // the port is then reopened with its last settings.
-                        if (serialPort.Check_return(My.ToByteArray("1CBD9F"), 0x5F, 1) == false)
+                        if (serialPort.Check_return(DeviceToolkit.ToByteArray("1CBD9F"), 0x5F, 1) == false)
                         {
                             bResult = true;
                             return;
@@ -396,12 +396,12 @@ namespace VFD_Setup
 
         private void TX_Gsec_TextChanged(object sender, EventArgs e)
         {
-            int idx = My.ToInt(TX_Gsec.Text);
+            int idx = DeviceToolkit.ToInt(TX_Gsec.Text);
 
             // Keeps TX_Gsec between 1 and the value shown in label8; text that does not parse is
             // treated as out of range and replaced with "1".
-            if (idx > My.ToInt(label8.Text))
-                TX_Gsec.Text = My.ToInt(label8.Text).ToString();
+            if (idx > DeviceToolkit.ToInt(label8.Text))
+                TX_Gsec.Text = DeviceToolkit.ToInt(label8.Text).ToString();
             else if (!(idx > 0))
                 TX_Gsec.Text = "1";
         }

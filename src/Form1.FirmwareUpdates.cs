@@ -31,7 +31,7 @@ namespace VFD_Setup
                 string strCOM = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
                 label10.Text = TextTable.GetString(22860) + sStatus;
 
-                if (oSerial.Open(strCOM, My.ToInt(Baudselect_CB.Text)) == false) return false;
+                if (oSerial.Open(strCOM, DeviceToolkit.ToInt(Baudselect_CB.Text)) == false) return false;
 
                 oSerial.ClearComPortBuff();
                 // If the boot-mode probe succeeds, the device is already in boot mode and the
@@ -189,7 +189,7 @@ namespace VFD_Setup
                 {
                     oSerial.Close();
                     Thread.Sleep(10);
-                    if (oSerial.Open(strCOM, My.ToInt(Baudselect_CB.Text)) == false) return false;
+                    if (oSerial.Open(strCOM, DeviceToolkit.ToInt(Baudselect_CB.Text)) == false) return false;
                     if (ENTER_SB != null) oSerial.SendData(ENTER_SB, false);
                     Thread.Sleep(10);
                     oSerial.Close();
@@ -278,7 +278,7 @@ namespace VFD_Setup
                 {
                     oSerial.Close();
                     Thread.Sleep(10);
-                    if (oSerial.Open(strCOM, My.ToInt(Baudselect_CB.Text)) == false) return false;
+                    if (oSerial.Open(strCOM, DeviceToolkit.ToInt(Baudselect_CB.Text)) == false) return false;
                     if (ENTER_SB != null) oSerial.SendData(ENTER_SB, false);
                     Thread.Sleep(10);
                     oSerial.Close();
@@ -363,7 +363,7 @@ namespace VFD_Setup
                 {
                     oSerial.Close();
                     Thread.Sleep(10);
-                    if (oSerial.Open(strCOM, My.ToInt(Baudselect_CB.Text)) == false) return false;
+                    if (oSerial.Open(strCOM, DeviceToolkit.ToInt(Baudselect_CB.Text)) == false) return false;
                     if (ENTER_SB != null) oSerial.SendData(ENTER_SB, false);
                     Thread.Sleep(10);
                     oSerial.Close();
@@ -464,11 +464,11 @@ namespace VFD_Setup
                 if (SB_READY[0] != 0x55)
                 {
                     oSerial.Close();
-                    if (oSerial.Open(strCOM, My.ToInt(Baudselect_CB.Text)) == false) return false;
+                    if (oSerial.Open(strCOM, DeviceToolkit.ToInt(Baudselect_CB.Text)) == false) return false;
                     // The entry command is sent at the user's baud rate. The port then goes back
                     // to 19200 after a 3-second wait for the restart.
                     if (oSerial.Check_return(ENTER_SB, 2, 1) == false) return false;
-                    oSerial.SendData(My.ToByteArray(TextTable.GetString(1752)), false);
+                    oSerial.SendData(DeviceToolkit.ToByteArray(TextTable.GetString(1752)), false);
                     oSerial.Close();
                     Thread.Sleep(3000);
                     if (oSerial.Open(strCOM, 19200) == false) return false;
@@ -611,8 +611,8 @@ namespace VFD_Setup
                 if (oSerial.Check_return(PassBoot, 170, 1) == false)
                 {
                     oSerial.Close();
-                    oSerial.Open(strCOM, My.ToInt(Baudselect_CB.Text));
-                    oSerial.SendData(My.ToByteArray(TextTable.GetString(24574)), false);
+                    oSerial.Open(strCOM, DeviceToolkit.ToInt(Baudselect_CB.Text));
+                    oSerial.SendData(DeviceToolkit.ToByteArray(TextTable.GetString(24574)), false);
                     oSerial.ClearComPortBuff();
                     // This is an assignment, not a comparison, so BootPass takes the result of the
                     // entry command. If that command fails, the check below returns false.
@@ -744,8 +744,8 @@ namespace VFD_Setup
                 if (oSerial.Check_return(PassBoot, 170, 1) == false)
                 {
                     oSerial.Close();
-                    oSerial.Open(strCOM, My.ToInt(Baudselect_CB.Text));
-                    oSerial.SendData(My.ToByteArray(TextTable.GetString(24574)), false);
+                    oSerial.Open(strCOM, DeviceToolkit.ToInt(Baudselect_CB.Text));
+                    oSerial.SendData(DeviceToolkit.ToByteArray(TextTable.GetString(24574)), false);
                     oSerial.ClearComPortBuff();
                     // This is an assignment, so BootPass holds the entry command's result and the
                     // check below rejects a failure.

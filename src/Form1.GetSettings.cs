@@ -42,12 +42,12 @@ namespace VFD_Setup
                 // The port name is the text before the first space in the combo entry. An entry
                 // without a space makes Substring throw.
                 string port = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
-                my.Open(port, My.ToInt(Baudselect_CB.Text));
+                my.Open(port, DeviceToolkit.ToInt(Baudselect_CB.Text));
                 my.ClearComPortBuff();
                 // Type 0 firmware gets a reset command. Other types get the selected item padded
                 // to 40 characters, with the spaces replaced by NUL characters.
                 if (Firmware_type == 0) my.SendData(CMD.Reset, false);
-                else my.SendData(My.ToByteArray(Principle_CB.SelectedItem.ToString().PadRight(40).Replace(' ', char.MinValue)), false);
+                else my.SendData(DeviceToolkit.ToByteArray(Principle_CB.SelectedItem.ToString().PadRight(40).Replace(' ', char.MinValue)), false);
                 // This gives the display time to handle the previous command before the reads
                 // start.
                 Thread.Sleep(300);
@@ -61,15 +61,15 @@ namespace VFD_Setup
                         {
                             my.SendData(bCmdRead[4], false);
                             my.CheckComPortBuffSize(1, 500);
-                            textBox[4].Text = My.ReadByte2Str(my.TransferComplete(0, 999), false);
+                            textBox[4].Text = DeviceToolkit.ReadByte2Str(my.TransferComplete(0, 999), false);
 
                             my.SendData(bCmdRead[6], false);
                             my.CheckComPortBuffSize(1, 500);
-                            textBox[6].Text = My.ReadByte2Str(my.TransferComplete(0, 999), false);
+                            textBox[6].Text = DeviceToolkit.ReadByte2Str(my.TransferComplete(0, 999), false);
 
                             my.SendData(CMD.GetSerial_R, false);
                             my.CheckComPortBuffSize(1, 500);
-                            textBox[7].Text = My.ReadByte2Str(my.TransferComplete(0, 999), false);
+                            textBox[7].Text = DeviceToolkit.ReadByte2Str(my.TransferComplete(0, 999), false);
                         }
                         else
                         {
@@ -79,7 +79,7 @@ namespace VFD_Setup
                             {
                                 my.SendData(bCmdRead[i], false);
                                 my.CheckComPortBuffSize(1, 1500);
-                                textBox[i].Text = My.ReadByte2Str(my.TransferComplete(0, 999), false);
+                                textBox[i].Text = DeviceToolkit.ReadByte2Str(my.TransferComplete(0, 999), false);
                             }
                         }
                     }
@@ -136,7 +136,7 @@ namespace VFD_Setup
                         // found.
                         int temp2 = temp.LastIndexOf("8003") > 0 ? temp.LastIndexOf("8003") - iMsgL : temp.Length - 6;
                         string temp3 = temp.Substring(temp.IndexOf("8003") + 4, temp2).PadRight(iMsgL * 2, '0');
-                        temp3 = brev ? My.Text2Unicode(temp3) : temp3;
+                        temp3 = brev ? DeviceToolkit.Text2Unicode(temp3) : temp3;
                         textBox[10 + i].Text = temp3;
                     }
                     Msg01_Leave(null, null);
@@ -148,7 +148,7 @@ namespace VFD_Setup
                         // The first reply byte holds the enabled options and the second holds the
                         // supported ones, one bit per checkbox. Unsupported options are shown in
                         // red.
-                        my.SendData(My.ToByteArray("ABF7FF510008000005"), false);
+                        my.SendData(DeviceToolkit.ToByteArray("ABF7FF510008000005"), false);
                         byte[] r = my.TransferComplete(0, 999);
                         if (r.Length > 2)
                         {
@@ -194,7 +194,7 @@ namespace VFD_Setup
                     {
                         my.SendData(bCmdRead[i], false);
                         my.CheckComPortBuffSize(1, 1500);
-                        textBox[i].Text = My.ReadByte2Str(my.TransferComplete(0, 999), false);
+                        textBox[i].Text = DeviceToolkit.ReadByte2Str(my.TransferComplete(0, 999), false);
                     }
 
                     iBaudRateList = iScreenModeList = iInterCharList = iCodePageList = iCommandModeList = null;
@@ -250,7 +250,7 @@ namespace VFD_Setup
                     CheckBox[] _boxAdv = new CheckBox[] { CK_SP01, CK_SP02, CK_SP03, CK_SP04, CK_SP05, CK_SP06, CK_SP07, CK_SP08 };
                     if (RDmode)
                     {
-                        my.SendData(My.ToByteArray("ABF7FF510008000005"), false);
+                        my.SendData(DeviceToolkit.ToByteArray("ABF7FF510008000005"), false);
                         byte[] r = my.TransferComplete(0, 999);
                         if (r.Length > 2)
                         {
@@ -275,7 +275,7 @@ namespace VFD_Setup
                         }
                     }
 
-                    my.SendData(My.ToByteArray("1F281100F0"), false);
+                    my.SendData(DeviceToolkit.ToByteArray("1F281100F0"), false);
                     byte[] tm3 = my.TransferComplete(11, 999);
                     if (tm3.Length == 14)
                     {
@@ -373,10 +373,10 @@ namespace VFD_Setup
                         Scroll_CK2.Checked = iHP[10] == 1;
                         brev = false;
                         string temp3 = temp1.Substring(0, temp1.Length).PadRight(iMsgL * 2, '0');
-                        temp3 = brev ? My.Text2Unicode(temp3) : temp3;
+                        temp3 = brev ? DeviceToolkit.Text2Unicode(temp3) : temp3;
                         textBox[10].Text = temp1;
                         temp3 = temp2.Substring(0, temp2.Length).PadRight(iMsgL * 2, '0');
-                        temp3 = brev ? My.Text2Unicode(temp3) : temp3;
+                        temp3 = brev ? DeviceToolkit.Text2Unicode(temp3) : temp3;
                         textBox[11].Text = temp2;
                     }
                     else if (Firmware_type == 9)
@@ -412,7 +412,7 @@ namespace VFD_Setup
                     {
                         my.SendData(bCmdRead[i], false);
                         my.CheckComPortBuffSize(1, 1500);
-                        textBox[i].Text = My.ReadByte2Str(my.TransferComplete(0, 999), false);
+                        textBox[i].Text = DeviceToolkit.ReadByte2Str(my.TransferComplete(0, 999), false);
                     }
 
                     iBaudRateList = iScreenModeList = iInterCharList = iCodePageList = iCommandModeList = null;
@@ -461,12 +461,12 @@ namespace VFD_Setup
                     ChangeModel("FP306-KM517");
                     SetDef(0);
 
-                    sCodePageList = My.GetCodepage_1D4970(my, ref iCodePageList);
+                    sCodePageList = DeviceToolkit.GetCodepage_1D4970(my, ref iCodePageList);
                     CB_Basic04.Items.Clear();
                     CB_Basic04.Items.AddRange(sCodePageList);
 
                     my.SendData(CMD.AskScreenModeList_LD380_LM300, false);
-                    sScreenModeList = My.ReadByte2Str(my.TransferComplete(0, 999), false).Split(',');
+                    sScreenModeList = DeviceToolkit.ReadByte2Str(my.TransferComplete(0, 999), false).Split(',');
                     iScreenModeList = new int[sScreenModeList.Length];
                     for (int i = 0; i < iScreenModeList.Length; i++) iScreenModeList[i] = i;
                     CB_Basic02.Items.Clear();
@@ -513,7 +513,7 @@ namespace VFD_Setup
                         {
                             my.SendData(bCmdRead[i], false);
                             my.CheckComPortBuffSize(1, 500);
-                            textBox[i].Text = My.ReadByte2Str(my.TransferComplete(0, 999), false);
+                            textBox[i].Text = DeviceToolkit.ReadByte2Str(my.TransferComplete(0, 999), false);
                         }
                     }
                     iBaudRateList = CBsetting(my, CMD.GetBaudRatelist, CB_Basic[0], 11, "USERV1");
@@ -550,7 +550,7 @@ namespace VFD_Setup
                         SetDef(0);
 
                         CB_Basic03.Items.Clear();
-                        sCodePageList = My.GetCodepage_1D4970(my, ref iCodePageList);
+                        sCodePageList = DeviceToolkit.GetCodepage_1D4970(my, ref iCodePageList);
                         CB_Basic04.Items.Clear();
                         CB_Basic04.Items.AddRange(sCodePageList);
                     }
@@ -561,7 +561,7 @@ namespace VFD_Setup
                         ChangeModel("FD309-FL010-K100-FP010-KM510");
                         SetDef(0);
 
-                        my.SendData(My.ToByteArray("1f280b72050100"), false);
+                        my.SendData(DeviceToolkit.ToByteArray("1f280b72050100"), false);
 
                         my.SendData(CMD.GetSetting_LCM, false);
                         iHP = new byte[116];
@@ -569,7 +569,7 @@ namespace VFD_Setup
                         // treated as unreadable and an error is raised.
                         if (my.ReadData(ref iHP, iHP.Length, 5000) > 115)
                         {
-                            my.SendData(My.ToByteArray("1B401F4500"), false);
+                            my.SendData(DeviceToolkit.ToByteArray("1B401F4500"), false);
 
                             CB_Basic01.SelectedIndex = iHP[11] == 0x33 ? 0 : 1;
                         }
@@ -591,7 +591,7 @@ namespace VFD_Setup
                         // characters, which is 40 bytes. Firmware 657300 has two extra bytes
                         // between the lines, so line 2 starts at 84.
                         string mString = BitConverter.ToString(iHP).Replace("-", "").Substring(34 * 2);
-                        int test = My.ToInt(textBox[5].Text);
+                        int test = DeviceToolkit.ToInt(textBox[5].Text);
                         MsgL1_01.Text = mString.Substring(0, 80);
                         if (test == 657300) MsgL2_01.Text = mString.Substring(84, 80);
                         else MsgL2_01.Text = mString.Substring(80, 80);
@@ -601,7 +601,7 @@ namespace VFD_Setup
                         ChangeModel("UD205-FD209-F60A-N30D");
                         SetDef(0);
 
-                        my.SendData(My.ToByteArray("1B401F4300"), false);
+                        my.SendData(DeviceToolkit.ToByteArray("1B401F4300"), false);
                         my.TransferComplete(0, 999);
 
                         my.SendData(CMD.GetSetting_LD, false);
@@ -627,7 +627,7 @@ namespace VFD_Setup
                         // checks both boxes.
                         Scroll_CK1.Checked = iHP[3] == 0x01 || iHP[3] == 0x03;  //Scroll
                         Scroll_CK2.Checked = iHP[3] == 0x02 || iHP[3] == 0x03;  //Overwrite
-                        my.SendData(My.ToByteArray("1F280d00"), false);
+                        my.SendData(DeviceToolkit.ToByteArray("1F280d00"), false);
                     }
                     else
                     {
@@ -642,7 +642,7 @@ namespace VFD_Setup
 
                         // A 40-byte NUL block follows the settings request, matching the padding
                         // used at connection.
-                        my.SendData(My.ToByteArray("".PadRight(40).Replace(' ', char.MinValue)), false);
+                        my.SendData(DeviceToolkit.ToByteArray("".PadRight(40).Replace(' ', char.MinValue)), false);
 
                         CB_Basic06.SelectedIndex = (int)iHP[1];
                         CB_Basic01.SelectedIndex = (int)iHP[2];
@@ -697,7 +697,7 @@ namespace VFD_Setup
 
                 // A firmware number that does not parse to a positive value marks the model as
                 // unable to take a manual upload.
-                int FirNum = My.ToInt(textBox[5].Text);
+                int FirNum = DeviceToolkit.ToInt(textBox[5].Text);
                 // A firmware text containing "V " loses its first character before being shown.
                 if (textBox[5].Text.Contains("V ")) textBox[5].Text = textBox[5].Text.Substring(1);
                 if (FirNum > 0) LB_FW.Text = "Firmware :" + textBox[5].Text;

@@ -44,7 +44,7 @@ namespace VFD_Setup
 				text += Msg[i].Text;
 			}
 			Encoding encoding = (iMsgL != 2) ? Encoding.BigEndianUnicode : Encoding.GetEncoding(acp);
-			return encoding.GetString(My.ToByteArray(text));
+			return encoding.GetString(DeviceToolkit.ToByteArray(text));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -194,7 +194,7 @@ namespace VFD_Setup
 											array4[j] = array3[unchecked(10240 + j + 11)];
 										}
 										s = Encoding.UTF8.GetString(array4).Replace("\0", "").Replace("\"", "");
-										int num = My.ToInt(s);
+										int num = DeviceToolkit.ToInt(s);
 										for (int k = 0; k < array3.Length; k = unchecked(k + 1))
 										{
 											array[k] = array3[k];
@@ -388,7 +388,7 @@ namespace VFD_Setup
 							// between 15800 and 117000, so a file with no such digit run never
 							// triggers the advanced-settings download.
 							code = 4;
-							int num9 = My.ToInt(CP_bytes);
+							int num9 = DeviceToolkit.ToInt(CP_bytes);
 							if (num9 > 15800 && num9 < 117000)
 							{
 								code = 0;
@@ -415,7 +415,7 @@ namespace VFD_Setup
 							}
 							// A number above 100 at that offset sets code to 5: a type-5 display
 							// then takes the V2 update, and no advanced settings are sent.
-							code = ((My.ToInt(CP_bytes) > 100) ? 5 : 0);
+							code = ((DeviceToolkit.ToInt(CP_bytes) > 100) ? 5 : 0);
 							if (Firmware_type == 0)
 							{
 								flag = UpdateLD960(array3);
@@ -555,8 +555,8 @@ namespace VFD_Setup
 						Array.Copy(lCM_Unicode_16x, (int)num3 * 32, array2, 2048 + 4096 * i + l * 32, 32);
 					}
 				}
-				cSerial.Open(portName, My.ToInt(Baudselect_CB.Text));
-				if (cSerial.Check_return(My.ToByteArray(CMD.GetFWver_LM930), 170, 1))
+				cSerial.Open(portName, DeviceToolkit.ToInt(Baudselect_CB.Text));
+				if (cSerial.Check_return(DeviceToolkit.ToByteArray(CMD.GetFWver_LM930), 170, 1))
 				{
 					b = 0;
 					num = 0.0;
@@ -589,7 +589,7 @@ namespace VFD_Setup
 					// bytes) is read back. Byte 7 is then set to the current page index and
 					// written to the device.
 					Thread.Sleep(2500);
-					cSerial.Open(portName, My.ToInt(Baudselect_CB.Text));
+					cSerial.Open(portName, DeviceToolkit.ToInt(Baudselect_CB.Text));
 					cSerial.SendData(CMD.GetSetting_LM930, sendByte: false);
 					byte[] array4 = new byte[257];
 					if (cSerial.ReadData(ref array4, array4.Length, 2000) < 257)

@@ -41,7 +41,7 @@ namespace VFD_Setup
         size.Height = this.oBitmap.Height;
         // CB_fix is an aspect correction in thousandths: 1000 keeps the width, and 1100 turns a
         // 200 pixel wide image into 220.
-        size.Width = this.oBitmap.Width * My.ToInt(this.CB_fix.Text) / 1000;
+        size.Width = this.oBitmap.Width * DeviceToolkit.ToInt(this.CB_fix.Text) / 1000;
         Bitmap scaled = new Bitmap(this.oBitmap, size);
         // Mode 1 stretches to exactly 320x32, mode 2 fits the width to 320, mode 3 fits the height
         // to 32, and any other mode keeps the scaled size.
@@ -272,13 +272,13 @@ namespace VFD_Setup
           // The port name is the text before the first space in the combo entry. The entry must
           // contain a space, or Substring throws.
           string port = this.COMselect_CB.Text.Substring(0, this.COMselect_CB.Text.IndexOf(' '));
-          if (!serial.Open(port, My.ToInt(this.Baudselect_CB.Text)))
+          if (!serial.Open(port, DeviceToolkit.ToInt(this.Baudselect_CB.Text)))
             return;
           serial.ClearComPortBuff();
           if (this.Model_CB.SelectedItem.ToString() == StringTable.Get(190))
-            serial.SendData(My.ToByteArray(StringTable.Get(26276)), false);
+            serial.SendData(DeviceToolkit.ToByteArray(StringTable.Get(26276)), false);
           else
-            serial.SendData(My.ToByteArray(StringTable.Get(26288)), false);
+            serial.SendData(DeviceToolkit.ToByteArray(StringTable.Get(26288)), false);
           // Five writes of 256 bytes send the full 1280-byte frame, with a short pause between
           // chunks.
           for (int offset = 0; offset < 1280; offset += 256)
@@ -286,7 +286,7 @@ namespace VFD_Setup
             serial.ComPortWrite(this.BWcode, offset, 256);
             Thread.Sleep(10);
           }
-          serial.SendData(My.ToByteArray(StringTable.Get(26308)), false);
+          serial.SendData(DeviceToolkit.ToByteArray(StringTable.Get(26308)), false);
           serial.Close();
         }
         catch (Exception ex)
@@ -315,7 +315,7 @@ namespace VFD_Setup
             // Logo slots on the device are numbered from 1, while list indexes start at 0.
             showMsgLogNo[4] = (byte) (this.comboBox8.SelectedIndex + 1);
             string port = this.COMselect_CB.Text.Substring(0, this.COMselect_CB.Text.IndexOf(' '));
-            if (!serial.Open(port, My.ToInt(this.Baudselect_CB.Text)))
+            if (!serial.Open(port, DeviceToolkit.ToInt(this.Baudselect_CB.Text)))
               return;
             serial.ClearComPortBuff();
             serial.SendData(showMsgLogNo, false);
@@ -343,7 +343,7 @@ namespace VFD_Setup
       byte[] getMsgLogoData = CMD.GetMsgLogoData;
       CSerial csSerial = new CSerial();
       string port = this.COMselect_CB.Text.Substring(0, this.COMselect_CB.Text.IndexOf(' '));
-      if (!csSerial.Open(port, My.ToInt(this.Baudselect_CB.Text)))
+      if (!csSerial.Open(port, DeviceToolkit.ToInt(this.Baudselect_CB.Text)))
         return;
       csSerial.ClearComPortBuff();
       for (int index = 0; index < this.comboBox8.Items.Count; ++index)
@@ -351,7 +351,7 @@ namespace VFD_Setup
         // Asks for each logo slot in turn, numbered from 1.
         getMsgLogoData[4] = (byte) (index + 1);
         csSerial.SendData(getMsgLogoData, false);
-        My.Sleep_ms(100);
+        DeviceToolkit.Sleep_ms(100);
         byte[] buffer;
         // A frame reply is expected only when the device has started sending. The trailing single
         // byte read after the frame is its acknowledgement.
@@ -438,7 +438,7 @@ namespace VFD_Setup
       if (this.LxB_G.Items.Count <= 0)
         return;
       // Start and end addresses must each lie in 1 through 127.
-      if (!(My.ToInt(this.Graphic_Start_addr.Text) < 128 && My.ToInt(this.Graphic_Start_addr.Text) >= 1 && My.ToInt(this.Graphic_end_addr.Text) < 128) || My.ToInt(this.Graphic_end_addr.Text) < 1)
+      if (!(DeviceToolkit.ToInt(this.Graphic_Start_addr.Text) < 128 && DeviceToolkit.ToInt(this.Graphic_Start_addr.Text) >= 1 && DeviceToolkit.ToInt(this.Graphic_end_addr.Text) < 128) || DeviceToolkit.ToInt(this.Graphic_end_addr.Text) < 1)
       {
         MessageBox.Show(StringTable.Get(26410));
       }
@@ -451,7 +451,7 @@ namespace VFD_Setup
           try
           {
             string port = this.COMselect_CB.Text.Substring(0, this.COMselect_CB.Text.IndexOf(' '));
-            if (!csSerial.Open(port, My.ToInt(this.Baudselect_CB.Text)))
+            if (!csSerial.Open(port, DeviceToolkit.ToInt(this.Baudselect_CB.Text)))
               return;
             csSerial.ClearComPortBuff();
             if (!this.LogoDown(csSerial, true))
@@ -459,7 +459,7 @@ namespace VFD_Setup
             csSerial.Close();
             // The pause gives the device time to restart before its settings are read back on the
             // other models.
-            My.Sleep_ms(1000);
+            DeviceToolkit.Sleep_ms(1000);
             if (this.Model_CB.SelectedItem.ToString() != StringTable.Get(190))
               this.Get_Bt_Click(null, null);
           }
@@ -487,9 +487,9 @@ namespace VFD_Setup
           serial.ClearComPortBuff();
           // 170 is the acknowledgement byte that every Check_return and ReadByte check in this
           // file expects.
-          serial.Check_return(My.ToByteArray(StringTable.Get(26510)), 170, 1);
+          serial.Check_return(DeviceToolkit.ToByteArray(StringTable.Get(26510)), 170, 1);
           // A fixed wait after the start command, before any logo data is sent.
-          My.Sleep_ms(6000);
+          DeviceToolkit.Sleep_ms(6000);
           serial.ReadByte(1, 800, 0);
           this.logo_progressBar.Maximum = this.LxB_G.Items.Count;
           int itemIndex = 0;
@@ -523,16 +523,16 @@ namespace VFD_Setup
             }
             ++itemIndex;
           }
-          serial.Check_return(My.ToByteArray(StringTable.Get(26522)), 170, 1);
+          serial.Check_return(DeviceToolkit.ToByteArray(StringTable.Get(26522)), 170, 1);
           byte[] setMsgLogo = CMD.SetMsgLogo;
           setMsgLogo[4] = (byte) (this.CK_IScroll03.Checked ? 1 : 0);
           // The user enters addresses starting at 1, and the device takes them starting at 0.
-          setMsgLogo[5] = (byte) (My.ToInt(this.Graphic_Start_addr.Text) - 1);
-          setMsgLogo[6] = (byte) (My.ToInt(this.Graphic_end_addr.Text) - 1);
+          setMsgLogo[5] = (byte) (DeviceToolkit.ToInt(this.Graphic_Start_addr.Text) - 1);
+          setMsgLogo[6] = (byte) (DeviceToolkit.ToInt(this.Graphic_end_addr.Text) - 1);
           if (!serial.Check_return(setMsgLogo, 170, 1))
             throw new Exception(StringTable.Get(1914));
           byte[] setMsgLogoSec = CMD.SetMsgLogoSec;
-          setMsgLogoSec[4] = (byte) My.ToInt(this.TX_Gsec.Text);
+          setMsgLogoSec[4] = (byte) DeviceToolkit.ToInt(this.TX_Gsec.Text);
           if (!serial.Check_return(setMsgLogoSec, 170, 1))
             throw new Exception(StringTable.Get(1914));
           if (bRestart)
@@ -543,7 +543,7 @@ namespace VFD_Setup
           byte[] setLogo = CMD.SetLogo;
           byte[] setMsgLogo = CMD.SetMsgLogo;
           byte[] setMsgLogoSec = CMD.SetMsgLogoSec;
-          setMsgLogoSec[4] = (byte) My.ToInt(this.TX_Gsec.Text);
+          setMsgLogoSec[4] = (byte) DeviceToolkit.ToInt(this.TX_Gsec.Text);
           byte[] setMsgType = CMD.SetMsgType;
           setMsgType[4] = (byte) (this.CK_MsgLogo.Checked ? 1 : 0);
           int itemIndex = 0;
@@ -664,7 +664,7 @@ namespace VFD_Setup
           string[] separator = new string[1] { StringTable.Get(26530) };
           string[] ssplit = sSeting.Split(separator, StringSplitOptions.None);
           string port = this.COMselect_CB.Text.Substring(0, this.COMselect_CB.Text.IndexOf(' '));
-          if (!serial.Open(port, My.ToInt(this.Baudselect_CB.Text)))
+          if (!serial.Open(port, DeviceToolkit.ToInt(this.Baudselect_CB.Text)))
             return false;
           serial.ClearComPortBuff();
           if (ssplit[0].Length > 0)
@@ -672,7 +672,7 @@ namespace VFD_Setup
             serial.SendData(setCMD[0], false);
             byte[] bytes = Encoding.ASCII.GetBytes(ssplit[0]);
             serial.SendData(bytes, false);
-            serial.SendData(My.ToByteArray(StringTable.Get(2264)), false);
+            serial.SendData(DeviceToolkit.ToByteArray(StringTable.Get(2264)), false);
             serial.CheckComPortBuffSize(1, 1000);
             if (serial.ReadByte(1, 800, 0)[0] != 170)
               throw new Exception(StringTable.Get(1914));
@@ -682,7 +682,7 @@ namespace VFD_Setup
             serial.SendData(setCMD[1], false);
             byte[] bytes = Encoding.ASCII.GetBytes(ssplit[1]);
             serial.SendData(bytes, false);
-            serial.SendData(My.ToByteArray(StringTable.Get(2264)), false);
+            serial.SendData(DeviceToolkit.ToByteArray(StringTable.Get(2264)), false);
             serial.CheckComPortBuffSize(1, 1000);
             if (serial.ReadByte(1, 800, 0)[0] != 170)
               throw new Exception(StringTable.Get(1914));
@@ -693,7 +693,7 @@ namespace VFD_Setup
             {
               serial.SendData(setCMD[index], false);
               serial.SendData(Encoding.ASCII.GetBytes(ssplit[index]), false);
-              serial.SendData(My.ToByteArray(StringTable.Get(2264)), false);
+              serial.SendData(DeviceToolkit.ToByteArray(StringTable.Get(2264)), false);
               serial.CheckComPortBuffSize(1, 1000);
               if (serial.ReadByte(1, 800, 0)[0] != 170)
                 throw new Exception(StringTable.Get(1914));
@@ -705,11 +705,11 @@ namespace VFD_Setup
           else
             serial.SendData(CMD.SetSerial, false);
           serial.SendData(Encoding.ASCII.GetBytes(ssplit[4]), false);
-          serial.SendData(My.ToByteArray(StringTable.Get(2264)), false);
+          serial.SendData(DeviceToolkit.ToByteArray(StringTable.Get(2264)), false);
           serial.CheckComPortBuffSize(1, 1000);
           if (serial.ReadByte(1, 800, 0)[0] != 170)
             throw new Exception(StringTable.Get(1914));
-          serial.SendData(My.ToByteArray(StringTable.Get(24574)), false);
+          serial.SendData(DeviceToolkit.ToByteArray(StringTable.Get(24574)), false);
           if (str == StringTable.Get(278) || str == StringTable.Get(292))
             serial.SendData(CMD.ReStart_R, false);
           else

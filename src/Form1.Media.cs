@@ -168,7 +168,7 @@ namespace VFD_Setup
             // The COM combo text is expected to hold the port name followed by a space; without a
             // space Substring throws.
             string serialPort_combit = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
-            int serialPort_combaud = My.ToInt(Baudselect_CB.Text);
+            int serialPort_combaud = DeviceToolkit.ToInt(Baudselect_CB.Text);
             string deleteFile = "USERFILES\\TEMPLATE\\" + mediaList.SelectedItems[0].SubItems[1].Text;
             CSerial serial = new CSerial();
             if (!serial.Open(serialPort_combit, serialPort_combaud))
@@ -210,7 +210,7 @@ namespace VFD_Setup
         private void mediaClear_click(object sender, EventArgs e)
         {
             string serialPort_combit = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
-            int serialPort_combaud = My.ToInt(Baudselect_CB.Text);
+            int serialPort_combaud = DeviceToolkit.ToInt(Baudselect_CB.Text);
             CSerial serial = new CSerial();
             if (!serial.Open(serialPort_combit, serialPort_combaud))
             {
@@ -218,7 +218,7 @@ namespace VFD_Setup
                 return;
             }
             serial.ClearComPortBuff();
-            serial.SendData(My.ToByteArray("USERFILES\\TEMPLATE\r"), false);
+            serial.SendData(DeviceToolkit.ToByteArray("USERFILES\\TEMPLATE\r"), false);
             byte[] step1 = serial.ReadByte(1, 800, 0);
             serial.Close();
 
@@ -313,7 +313,7 @@ namespace VFD_Setup
                     // this method.
                     AllEnabled(false);
                     string serialPort_combit = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
-                    int serialPort_combaud = My.ToInt(Baudselect_CB.Text);
+                    int serialPort_combaud = DeviceToolkit.ToInt(Baudselect_CB.Text);
 
                     List<object> para = new List<object>();
                     para.Add(serialPort_combit);
@@ -491,7 +491,7 @@ namespace VFD_Setup
                             {
                                 // On a failed chunk this command is sent before closing the port,
                                 // the same as on every other failure path in this method.
-                                serial.SendData(My.ToByteArray("USERFILES\\ME\r"), false);
+                                serial.SendData(DeviceToolkit.ToByteArray("USERFILES\\ME\r"), false);
                                 step1 = serial.ReadByte(1, 200, 0);
                                 serial.Close();
                             }
@@ -509,7 +509,7 @@ namespace VFD_Setup
                             step1 = serial.ReadByte(1, delaytime, 0);
                             if (step1[0] != 0x00)
                             {
-                                serial.SendData(My.ToByteArray("USERFILES\\ME\r"), false);
+                                serial.SendData(DeviceToolkit.ToByteArray("USERFILES\\ME\r"), false);
                                 step1 = serial.ReadByte(1, 200, 0);
                                 serial.Close();
                                 MessageBox.Show("添加列表失败,移除后再添加");
@@ -517,7 +517,7 @@ namespace VFD_Setup
                         }
                         else
                         {
-                            serial.SendData(My.ToByteArray("USERFILES\\ME\r"), false);
+                            serial.SendData(DeviceToolkit.ToByteArray("USERFILES\\ME\r"), false);
                             step1 = serial.ReadByte(1, 200, 0);
                             serial.Close();
                         }
@@ -528,7 +528,7 @@ namespace VFD_Setup
             {
                 if (serial.IsOpen)
                 {
-                    serial.SendData(My.ToByteArray("USERFILES\\ME\r"), false);
+                    serial.SendData(DeviceToolkit.ToByteArray("USERFILES\\ME\r"), false);
                     byte[] flush = serial.ReadByte(1, 200, 0);
                     serial.Close();
                 }
@@ -546,7 +546,7 @@ namespace VFD_Setup
             // Stale bytes are cleared first so the single reply byte read belongs to this delete
             // command; the reply itself is not checked.
             serial.ClearComPortBuff();
-            serial.SendData(My.ToByteArray("FILE_OPERA\r"), false);
+            serial.SendData(DeviceToolkit.ToByteArray("FILE_OPERA\r"), false);
             // Same length-prefixed path layout as the playlist path: length byte, UTF-8 path,
             // trailing zero byte.
             serial.SendData(files, false);

@@ -43,7 +43,7 @@ namespace VFD_Setup
             serial.ClearComPortBuff();
             // Switches the device to update mode; the port is closed right after because the
             // device shows up again as a different port.
-            serial.SendData(My.ToByteArray(CMD.IAP), false);
+            serial.SendData(DeviceToolkit.ToByteArray(CMD.IAP), false);
             rdata = serial.ReadByte(1, 200);
             serial.Close();
             string showPortName = "";
@@ -86,7 +86,7 @@ namespace VFD_Setup
                     return;
                 }
                 // The device has to answer 0xaa to this before any delete or upload is sent.
-                serial.SendData(My.ToByteArray(CMD.PlayList), false);
+                serial.SendData(DeviceToolkit.ToByteArray(CMD.PlayList), false);
                 rdata = serial.ReadByte(1, 800);
                 if (rdata[0] != 0xaa)
                 { serial.Close(); MessageBox.Show(pubXMLTable.Tables[0].Rows[4][pubLan].ToString()); System.GC.Collect(); return; }
@@ -172,7 +172,7 @@ namespace VFD_Setup
                                     {
                                         // Sends the abort command before closing, so the device
                                         // leaves the transfer.
-                                        serial.SendData(My.ToByteArray(CMD.cmdX002), false);
+                                        serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdX002), false);
                                         rdata = serial.ReadByte(1, 200);
                                         serial.Close();
                                     }
@@ -197,7 +197,7 @@ namespace VFD_Setup
                                     rdata = serial.ReadByte(1, delaytime);
                                     if (rdata[0] != 0x00)
                                     {
-                                        serial.SendData(My.ToByteArray(CMD.cmdX002), false);
+                                        serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdX002), false);
                                         rdata = serial.ReadByte(1, 200);
                                         serial.Close();
                                         MessageBox.Show(pubXMLTable.Tables[0].Rows[6][pubLan].ToString());
@@ -206,7 +206,7 @@ namespace VFD_Setup
                                 }
                                 else
                                 {
-                                    serial.SendData(My.ToByteArray(CMD.cmdX002), false);
+                                    serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdX002), false);
                                     rdata = serial.ReadByte(1, 200);
                                     serial.Close();
                                     break;
@@ -222,7 +222,7 @@ namespace VFD_Setup
                         {
                             if (serial.IsOpen)
                             {
-                                serial.SendData(My.ToByteArray(CMD.cmdX002), false);
+                                serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdX002), false);
                                 rdata = serial.ReadByte(1, 200);
                                 serial.Close();
                             }
@@ -235,7 +235,7 @@ namespace VFD_Setup
                     {
                         if (serial.IsOpen)
                         {
-                            serial.SendData(My.ToByteArray(CMD.cmdX002), false);
+                            serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdX002), false);
                             rdata = serial.ReadByte(1, 200);
                             serial.Close();
                         }
@@ -318,7 +318,7 @@ namespace VFD_Setup
             File[0] = (byte)(File_R.Length + 1);
 
             serial.ClearComPortBuff();
-            serial.SendData(My.ToByteArray(CMD.cmdOpenFile), false);
+            serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdOpenFile), false);
             serial.SendData(File, false);
             byte[] rdata = serial.ReadByte(1, 800, 0xff);
             byte[] reply = new byte[] { 0xaa };

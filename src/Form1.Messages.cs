@@ -59,11 +59,11 @@ namespace VFD_Setup
                                     // The lists are set to null first so that, if a later parse
                                     // throws, no list is left holding an earlier device's values.
                                     iBaudRateList = iScreenModeList = iInterCharList = iCodePageList = iCommandModeList = null;
-                                    iBaudRateList = My.SplitToInts(strVER[1], fsplitText);
-                                    iScreenModeList = My.SplitToInts(strVER[2], fsplitText);
-                                    iInterCharList = My.SplitToInts(strVER[3], fsplitText);
-                                    iCodePageList = My.SplitToInts(strVER[4], fsplitText);
-                                    iCommandModeList = My.SplitToInts(strVER[5], fsplitText);
+                                    iBaudRateList = DeviceToolkit.SplitToInts(strVER[1], fsplitText);
+                                    iScreenModeList = DeviceToolkit.SplitToInts(strVER[2], fsplitText);
+                                    iInterCharList = DeviceToolkit.SplitToInts(strVER[3], fsplitText);
+                                    iCodePageList = DeviceToolkit.SplitToInts(strVER[4], fsplitText);
+                                    iCommandModeList = DeviceToolkit.SplitToInts(strVER[5], fsplitText);
                                     break;
                                 case "VFD_Flist":
                                     // Each entry starts with a one-character flag followed by one
@@ -82,8 +82,8 @@ namespace VFD_Setup
                                     break;
                                 case "VFD_SandPList":
                                     bAdvSup00 = bAdvSet00 = null;
-                                    bAdvSup00 = My.SplitToInts(strVER[1], fsplitText);
-                                    bAdvSet00 = My.SplitToInts(strVER[2], fsplitText);
+                                    bAdvSup00 = DeviceToolkit.SplitToInts(strVER[1], fsplitText);
+                                    bAdvSet00 = DeviceToolkit.SplitToInts(strVER[2], fsplitText);
                                     CheckBox[] ckAdvSP = { CK_SP01, CK_SP02, CK_SP03, CK_SP04, CK_SP05, CK_SP06, CK_SP07, CK_SP08 };
                                     int iAdvChk = 0;
                                     for (int iAdv = 0; iAdv < ckAdvSP.Length; iAdv++)
@@ -101,7 +101,7 @@ namespace VFD_Setup
                                     break;
                                 case "VFD_Logo":
                                     CK_MsgLogo.Checked = strVER[1][0] == '1';
-                                    TX_Gsec.Text = My.ToInt(strVER[2]).ToString();
+                                    TX_Gsec.Text = DeviceToolkit.ToInt(strVER[2]).ToString();
                                     if (strVER.Length > 3)
                                     {
                                         string[] gV = strVER[3].Replace("\"\"", "").Split(fsplitText, StringSplitOptions.RemoveEmptyEntries);
@@ -140,10 +140,10 @@ namespace VFD_Setup
                                 // null.
                                 case "CD-2000B":
                                     iBaudRateList = iScreenModeList = iInterCharList = iCodePageList = iCommandModeList = null;
-                                    iBaudRateList = My.SplitToInts(strVER[1], fsplitText);
-                                    iInterCharList = My.SplitToInts(strVER[2], fsplitText);
-                                    iCodePageList = My.SplitToInts(strVER[3], fsplitText);
-                                    iCommandModeList = My.SplitToInts(strVER[4], fsplitText);
+                                    iBaudRateList = DeviceToolkit.SplitToInts(strVER[1], fsplitText);
+                                    iInterCharList = DeviceToolkit.SplitToInts(strVER[2], fsplitText);
+                                    iCodePageList = DeviceToolkit.SplitToInts(strVER[3], fsplitText);
+                                    iCommandModeList = DeviceToolkit.SplitToInts(strVER[4], fsplitText);
                                     break;
                                 default:
                                     break;
@@ -265,9 +265,9 @@ namespace VFD_Setup
             int oldBRsel = Baudselect_CB.SelectedIndex;
             // The helper may change the baud index through ref, so its result is written back to
             // the combo.
-            Firmware_type = My.CKBuad_Firmware(BrandR, sADBaudList, ref oldBRsel, ref FW_BS);
+            Firmware_type = DeviceToolkit.CKBuad_Firmware(BrandR, sADBaudList, ref oldBRsel, ref FW_BS);
             Baudselect_CB.SelectedIndex = oldBRsel;
-            Firmware_type_Number = My.ToInt(FW_BS[5]);
+            Firmware_type_Number = DeviceToolkit.ToInt(FW_BS[5]);
 
             if (bShow)
             {
@@ -283,7 +283,7 @@ namespace VFD_Setup
                 badvError = false;
                 // Marks an error unless the first field is one of the two accepted strings and at
                 // least one of the two model checks recognises the reported model.
-                if ((FW_BS[0] != "2 Caldalio Dot matrix --XON/XOFF--" && FW_BS[0] != "0 Caldalio Dot matrix --XON/XOFF--") || (My.CheckDeviceModel(FW_BS[4]) == "" && My.ReCheckDeviceModel(FW_BS[4]) == ""))
+                if ((FW_BS[0] != "2 Caldalio Dot matrix --XON/XOFF--" && FW_BS[0] != "0 Caldalio Dot matrix --XON/XOFF--") || (DeviceToolkit.CheckDeviceModel(FW_BS[4]) == "" && DeviceToolkit.ReCheckDeviceModel(FW_BS[4]) == ""))
                     badvError = true;
             }
             if (FW_BS[3].Contains("SeriesEx"))
@@ -322,8 +322,8 @@ namespace VFD_Setup
                 {
                     // The country name is mapped to a code page first, then the text is tried as a
                     // number, then 437 is used as the default.
-                    acp = My.Country2Acp(CB_Basic03.Text);
-                    if (acp == 0) acp = My.ToInt(CB_Basic03.Text);
+                    acp = DeviceToolkit.Country2Acp(CB_Basic03.Text);
+                    if (acp == 0) acp = DeviceToolkit.ToInt(CB_Basic03.Text);
                     if (acp == 0) acp = 437;
                     if (Model_CB.SelectedItem.ToString() == "850" && Firmware_type > 0) acp = 437;
                     // GetEncoding is called only to check that the code page exists; if it does
@@ -344,7 +344,7 @@ namespace VFD_Setup
                 {
                     // This code page name has no number in it, so 932 is set directly.
                     if (CB_Basic04.Text.ToLower().Contains("shift jis jisx0213")) acp = 932;
-                    else acp = My.ToInt(CB_Basic04.Text);
+                    else acp = DeviceToolkit.ToInt(CB_Basic04.Text);
 
                     int oldNum = CB_Basic03.SelectedIndex;
                     // The country list is moved to match the chosen code page; when several
@@ -382,8 +382,8 @@ namespace VFD_Setup
 
                     // A code page name without a number leaves acp at 0, so the country setting,
                     // and then 437, are tried in turn.
-                    if (acp == 0) acp = My.ToInt(CB_Basic03.Text);
-                    if (acp == 0) acp = My.Country2Acp(CB_Basic03.Text);
+                    if (acp == 0) acp = DeviceToolkit.ToInt(CB_Basic03.Text);
+                    if (acp == 0) acp = DeviceToolkit.Country2Acp(CB_Basic03.Text);
                     if (acp == 0) acp = 437;        //CP437 = 437
                     Encoding ec = Encoding.GetEncoding(acp);
                 }
@@ -400,7 +400,7 @@ namespace VFD_Setup
             if (MsgL1[0].Text == "$1uFF")
                 RDmode = !RDmode;
             else if (MsgL1[0].Text.Contains("FW:"))
-                Firmware_type = My.ToInt(MsgL1[0].Text);
+                Firmware_type = DeviceToolkit.ToInt(MsgL1[0].Text);
             int num = 0;
             for (num = 0; num < MsgL1.Length; num++)
             {

@@ -32,7 +32,7 @@ namespace VFD_Setup
             // doubled separators add no blank items.
             string[] sp_result = { "\0", spr };
 
-            string all_result = My.ReadByte2Str(re);
+            string all_result = DeviceToolkit.ReadByte2Str(re);
             if (!RDmode)
             {
                 // Outside RD mode, copy-mode status strings can arrive mixed into the list reply.
@@ -483,7 +483,7 @@ namespace VFD_Setup
                     if (Firmware_type == 0)
                     {
                         test = test + head0 + "";
-                        int ver = My.ToInt(textBox06.Text);
+                        int ver = DeviceToolkit.ToInt(textBox06.Text);
                         if (ver < 160070) test += ""; else test += "";
                         test += "";
                     }

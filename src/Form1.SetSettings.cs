@@ -76,7 +76,7 @@ namespace VFD_Setup
 					// Port text is expected to look like "<name> <description>". With no space,
 					// IndexOf returns -1 and Substring throws, which lands in the catch.
 					string portName = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
-					cSerial.Open(portName, My.ToInt(Baudselect_CB.Text));
+					cSerial.Open(portName, DeviceToolkit.ToInt(Baudselect_CB.Text));
 					cSerial.ClearComPortBuff();
 					// Type 0 takes a binary reset command. The other types take a text command
 					// padded to 40 characters.
@@ -86,7 +86,7 @@ namespace VFD_Setup
 					}
 					else
 					{
-						cSerial.SendData(My.ToByteArray(OSC.Decode(1718).PadRight(40).Replace(OSC.Decode(1726), OSC.Decode(1732))));
+						cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(1718).PadRight(40).Replace(OSC.Decode(1726), OSC.Decode(1732))));
 					}
 					// Gives the display time to act on the reset before settings are sent.
 					Thread.Sleep(300);
@@ -125,7 +125,7 @@ namespace VFD_Setup
 						// timeout in seconds, low byte first. For example, 5 minutes gives 300 s,
 						// which is 44 low and 1 high.
 						setStandbyMode[4] = (byte)((CB_Basic06.SelectedIndex != 0) ? 1 : 0);
-						int standbySeconds = My.ToInt(CB_Basic06.SelectedItem.ToString()) * 60;
+						int standbySeconds = DeviceToolkit.ToInt(CB_Basic06.SelectedItem.ToString()) * 60;
 						// When the timeout is zero, bytes 5 and 6 keep whatever the template
 						// already holds.
 						if (standbySeconds > 0)
@@ -157,12 +157,12 @@ namespace VFD_Setup
 								trailing = false;
 							}
 						}
-						line1 = ((!brev) ? line1 : My.Text2Unicode(line1));
+						line1 = ((!brev) ? line1 : DeviceToolkit.Text2Unicode(line1));
 						// Byte 5 of the line command is the scroll flag. The line data follows as
 						// a separate write, which must be acknowledged with two 170 bytes.
 						commands[5][5] = (byte)(Scroll_CK1.Checked ? 1 : 0);
 						cSerial.SendData(commands[5]);
-						if (!cSerial.Check_return(My.ToByteArray(line1 + OSC.Decode(2338)), 170, 2))
+						if (!cSerial.Check_return(DeviceToolkit.ToByteArray(line1 + OSC.Decode(2338)), 170, 2))
 						{
 							throw new Exception(OSC.Decode(1914));
 						}
@@ -181,10 +181,10 @@ namespace VFD_Setup
 								trailing = false;
 							}
 						}
-						line2 = ((!brev) ? line2 : My.Text2Unicode(line2));
+						line2 = ((!brev) ? line2 : DeviceToolkit.Text2Unicode(line2));
 						commands[6][5] = (byte)(Scroll_CK2.Checked ? 1 : 0);
 						cSerial.SendData(commands[6]);
-						if (!cSerial.Check_return(My.ToByteArray(line2 + OSC.Decode(2338)), 170, 2))
+						if (!cSerial.Check_return(DeviceToolkit.ToByteArray(line2 + OSC.Decode(2338)), 170, 2))
 						{
 							throw new Exception(OSC.Decode(1914));
 						}
@@ -234,7 +234,7 @@ namespace VFD_Setup
 									spValue[0] |= bitMasks[j];
 								}
 							}
-							cSerial.SendData(My.ToByteArray(OSC.Decode(2350) + BitConverter.ToString(spValue)));
+							cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2350) + BitConverter.ToString(spValue)));
 							cSerial.TransferComplete();
 						}
 						// In RD or download mode with any of these boxes ticked, button2's handler
@@ -249,12 +249,12 @@ namespace VFD_Setup
 						}
 						else if (model == OSC.Decode(278) || model == OSC.Decode(278) || model == OSC.Decode(278))
 						{
-							cSerial.SendData(My.ToByteArray(OSC.Decode(2370)));
+							cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2370)));
 							cSerial.SendData(CMD.ReStart_R);
 						}
 						else
 						{
-							cSerial.SendData(My.ToByteArray(OSC.Decode(2370)));
+							cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2370)));
 							cSerial.SendData(CMD.ReStart);
 						}
 						break;
@@ -264,7 +264,7 @@ namespace VFD_Setup
 					case 3:
 					case 6:
 					{
-						cSerial.SendData(My.ToByteArray(OSC.Decode(2406)));
+						cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2406)));
 						// This family acknowledges with 75 instead of 170.
 						if (cSerial.ReadByte(1, 800)[0] != 75)
 						{
@@ -290,7 +290,7 @@ namespace VFD_Setup
 						// With no extra options, 120 '0' characters fill that block. The whole
 						// frame is then padded to 256 characters.
 						setting = setting + line1 + line2 + ((otherSet == "") ? "".PadRight(120, '0') : otherSet);
-						cSerial.SendData(My.ToByteArray(setting.PadRight(256, '0')));
+						cSerial.SendData(DeviceToolkit.ToByteArray(setting.PadRight(256, '0')));
 						// Model index 4 gets a longer wait before the port is closed.
 						int delay = (Model_CB.SelectedIndex != 4) ? 2000 : 3500;
 						Thread.Sleep(delay);
@@ -333,21 +333,21 @@ namespace VFD_Setup
 						{
 							line2 += MsgL2[n].Text.PadLeft(iMsgL, '0');
 						}
-						int modelNumber = My.ToInt(textBox06.Text);
+						int modelNumber = DeviceToolkit.ToInt(textBox06.Text);
 						// Device 657300 takes a separator between the two lines, and its frame is
 						// padded to a fixed length.
 						setting = ((modelNumber != 657300) ? (setting + line1 + line2 + OSC.Decode(2264)) : (setting + line1 + OSC.Decode(2338) + line2 + OSC.Decode(2264).PadRight(286, '0')));
-						cSerial.SendData(My.ToByteArray(setting));
+						cSerial.SendData(DeviceToolkit.ToByteArray(setting));
 						cSerial.SendData(CMD.LockSetting_LCM);
 						break;
 					}
 					case 5:
 					{
-						cSerial.SendData(My.ToByteArray(OSC.Decode(2706)));
+						cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2706)));
 						cSerial.TransferComplete();
-						cSerial.SendData(My.ToByteArray(OSC.Decode(1752)));
+						cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(1752)));
 						cSerial.TransferComplete();
-						cSerial.SendData(My.ToByteArray(OSC.Decode(2750)));
+						cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2750)));
 						if (cSerial.ReadByte(1, 800)[0] != 170)
 						{
 							throw new Exception(OSC.Decode(1914));
@@ -366,12 +366,12 @@ namespace VFD_Setup
 							line2 += MsgL2[l].Text.PadLeft(iMsgL, '0');
 						}
 						setting = setting + OSC.Decode(2854).PadRight(56, '0') + line1 + line2;
-						cSerial.SendData(My.ToByteArray(setting));
+						cSerial.SendData(DeviceToolkit.ToByteArray(setting));
 						if (cSerial.ReadByte(1, 800)[0] != 170)
 						{
 							throw new Exception(OSC.Decode(1914));
 						}
-						cSerial.SendData(My.ToByteArray(OSC.Decode(2860)));
+						cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2860)));
 						if (cSerial.ReadByte(1, 800)[0] != 170)
 						{
 							throw new Exception(OSC.Decode(1914));
@@ -423,13 +423,13 @@ namespace VFD_Setup
 							string text = msgBoxes[line].Text;
 							hex += BitConverter.ToString(Encoding.GetEncoding(acp).GetBytes(text)).Replace(OSC.Decode(1746), "");
 							scrollFlag[0] = (byte)(scrollBoxes[line].Checked ? 1 : 0);
-							cSerial.SendData(My.ToByteArray(OSC.Decode(2338)));
+							cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2338)));
 							if (!cSerial.Check_return(setMsg, 170, 1))
 							{
 								throw new Exception(OSC.Decode(1914));
 							}
 							cSerial.SendData(scrollFlag);
-							if (!cSerial.Check_return(My.ToByteArray(hex + OSC.Decode(2338)), 170, 1))
+							if (!cSerial.Check_return(DeviceToolkit.ToByteArray(hex + OSC.Decode(2338)), 170, 1))
 							{
 								throw new Exception(OSC.Decode(1914));
 							}
@@ -513,7 +513,7 @@ namespace VFD_Setup
 						commands[5][5] = (byte)(Scroll4_CK1.Checked ? 1 : 0);
 						cSerial.SendData(commands[5]);
 						cSerial.SendData(bytes1);
-						if (!cSerial.Check_return(My.ToByteArray(OSC.Decode(2338)), 170, 2))
+						if (!cSerial.Check_return(DeviceToolkit.ToByteArray(OSC.Decode(2338)), 170, 2))
 						{
 							throw new Exception(OSC.Decode(1914));
 						}
@@ -522,7 +522,7 @@ namespace VFD_Setup
 						commands[6][5] = (byte)(Scroll4_CK2.Checked ? 1 : 0);
 						cSerial.SendData(commands[6]);
 						cSerial.SendData(bytes2);
-						if (!cSerial.Check_return(My.ToByteArray(OSC.Decode(2338)), 170, 2))
+						if (!cSerial.Check_return(DeviceToolkit.ToByteArray(OSC.Decode(2338)), 170, 2))
 						{
 							throw new Exception(OSC.Decode(1914));
 						}
@@ -531,7 +531,7 @@ namespace VFD_Setup
 						commands[7][5] = (byte)(Scroll4_CK3.Checked ? 1 : 0);
 						cSerial.SendData(commands[7]);
 						cSerial.SendData(bytes3);
-						if (!cSerial.Check_return(My.ToByteArray(OSC.Decode(2338)), 170, 2))
+						if (!cSerial.Check_return(DeviceToolkit.ToByteArray(OSC.Decode(2338)), 170, 2))
 						{
 							throw new Exception(OSC.Decode(1914));
 						}
@@ -540,7 +540,7 @@ namespace VFD_Setup
 						commands[8][5] = (byte)(Scroll4_CK4.Checked ? 1 : 0);
 						cSerial.SendData(commands[8]);
 						cSerial.SendData(bytes4);
-						if (!cSerial.Check_return(My.ToByteArray(OSC.Decode(2338)), 170, 2))
+						if (!cSerial.Check_return(DeviceToolkit.ToByteArray(OSC.Decode(2338)), 170, 2))
 						{
 							throw new Exception(OSC.Decode(1914));
 						}
@@ -552,12 +552,12 @@ namespace VFD_Setup
 						}
 						else if (model == OSC.Decode(278) || model == OSC.Decode(278) || model == OSC.Decode(278))
 						{
-							cSerial.SendData(My.ToByteArray(OSC.Decode(2370)));
+							cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2370)));
 							cSerial.SendData(CMD.ReStart_R);
 						}
 						else
 						{
-							cSerial.SendData(My.ToByteArray(OSC.Decode(2370)));
+							cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2370)));
 							cSerial.SendData(CMD.ReStart);
 						}
 						break;
@@ -642,8 +642,8 @@ namespace VFD_Setup
 									setting[9] = (byte)(Scroll_CK2.Checked ? 1 : 0);
 									// line.Length/2 is the byte count, since each pair of hex
 									// digits is one byte.
-									Array.Copy(My.ToByteArray(line1), 0, setting, 16, line1.Length / 2);
-									Array.Copy(My.ToByteArray(line2), 0, setting, 96, line2.Length / 2);
+									Array.Copy(DeviceToolkit.ToByteArray(line1), 0, setting, 16, line1.Length / 2);
+									Array.Copy(DeviceToolkit.ToByteArray(line2), 0, setting, 96, line2.Length / 2);
 								}
 								else
 								{
@@ -673,8 +673,8 @@ namespace VFD_Setup
 										line2 = cell + line2;
 										trailing = false;
 									}
-									Array.Copy(My.ToByteArray(line1), 0, setting, 16, line1.Length / 2);
-									Array.Copy(My.ToByteArray(line2), 0, setting, 96, line2.Length / 2);
+									Array.Copy(DeviceToolkit.ToByteArray(line1), 0, setting, 16, line1.Length / 2);
+									Array.Copy(DeviceToolkit.ToByteArray(line2), 0, setting, 96, line2.Length / 2);
 								}
 								cSerial.SendData(CMD.SetSetting_LM930);
 								if (cSerial.Read(ref buff, 1, 500) > 0)
@@ -688,7 +688,7 @@ namespace VFD_Setup
 									{
 										byte[] standby = CMD.SetStandbyMode;
 										standby[4] = (byte)((CB_Basic06.SelectedIndex != 0) ? 1 : 0);
-										int standbySeconds = My.ToInt(CB_Basic06.SelectedItem.ToString()) * 60;
+										int standbySeconds = DeviceToolkit.ToInt(CB_Basic06.SelectedItem.ToString()) * 60;
 										if (standbySeconds > 0)
 										{
 											standby[5] = (byte)(standbySeconds % 256);
@@ -780,7 +780,7 @@ namespace VFD_Setup
 						}
 						byte[] standby = CMD.SetStandbyMode;
 						standby[4] = (byte)((CB_Basic06.SelectedIndex != 0) ? 1 : 0);
-						int standbySeconds = My.ToInt(CB_Basic06.SelectedItem.ToString()) * 60;
+						int standbySeconds = DeviceToolkit.ToInt(CB_Basic06.SelectedItem.ToString()) * 60;
 						if (standbySeconds > 0)
 						{
 							standby[5] = (byte)(standbySeconds % 256);
@@ -795,7 +795,7 @@ namespace VFD_Setup
 						commands[5][5] = (byte)(Scroll4_CK1.Checked ? 1 : 0);
 						cSerial.SendData(commands[5]);
 						cSerial.SendData(bytes1);
-						if (!cSerial.Check_return(My.ToByteArray(OSC.Decode(2338)), 170, 2))
+						if (!cSerial.Check_return(DeviceToolkit.ToByteArray(OSC.Decode(2338)), 170, 2))
 						{
 							throw new Exception(OSC.Decode(1914));
 						}
@@ -804,7 +804,7 @@ namespace VFD_Setup
 						commands[6][5] = (byte)(Scroll4_CK2.Checked ? 1 : 0);
 						cSerial.SendData(commands[6]);
 						cSerial.SendData(bytes2);
-						if (!cSerial.Check_return(My.ToByteArray(OSC.Decode(2338)), 170, 2))
+						if (!cSerial.Check_return(DeviceToolkit.ToByteArray(OSC.Decode(2338)), 170, 2))
 						{
 							throw new Exception(OSC.Decode(1914));
 						}
@@ -815,7 +815,7 @@ namespace VFD_Setup
 							commands[7][5] = (byte)(Scroll4_CK3.Checked ? 1 : 0);
 							cSerial.SendData(commands[7]);
 							cSerial.SendData(bytes3);
-							if (!cSerial.Check_return(My.ToByteArray(OSC.Decode(2338)), 170, 2))
+							if (!cSerial.Check_return(DeviceToolkit.ToByteArray(OSC.Decode(2338)), 170, 2))
 							{
 								throw new Exception(OSC.Decode(1914));
 							}
@@ -827,7 +827,7 @@ namespace VFD_Setup
 							commands[8][5] = (byte)(Scroll4_CK4.Checked ? 1 : 0);
 							cSerial.SendData(commands[8]);
 							cSerial.SendData(bytes4);
-							if (!cSerial.Check_return(My.ToByteArray(OSC.Decode(2338)), 170, 2))
+							if (!cSerial.Check_return(DeviceToolkit.ToByteArray(OSC.Decode(2338)), 170, 2))
 							{
 								throw new Exception(OSC.Decode(1914));
 							}
@@ -874,12 +874,12 @@ namespace VFD_Setup
 						}
 						else if (model == OSC.Decode(278) || model == OSC.Decode(278) || model == OSC.Decode(278) || model == OSC.Decode(362))
 						{
-							cSerial.SendData(My.ToByteArray(OSC.Decode(2370)));
+							cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2370)));
 							cSerial.SendData(CMD.ReStart_R);
 						}
 						else
 						{
-							cSerial.SendData(My.ToByteArray(OSC.Decode(2370)));
+							cSerial.SendData(DeviceToolkit.ToByteArray(OSC.Decode(2370)));
 							cSerial.SendData(CMD.ReStart);
 						}
 						break;

@@ -59,12 +59,12 @@ namespace VFD_Setup
                     sw1.WriteLine("SetComboList#" + String.Join(",", sBaudRateList,0, cnt) + "#" + String.Join(",", sScreenModeList) + "#" + string.Join(",", sInterCharList) + "#" + string.Join(",", sCodePageList) + "#" + string.Join(",", sCommandModeList)+ "#" + string.Join(",", sStandbyMode)+ "#" + string.Join(",", sUpsideDown));
                     // In this branch the second line also starts with "SetComboList#" and carries
                     // the model text, not "SelectedIndex#".
-                    sw1.WriteLine("SetComboList#" + textBox05.Text + "#" + My.aInt2String(",", iBaudRateList) + "#" + My.aInt2String(",", iInterCharList) + "#" + My.aInt2String(",", iCodePageList) + "#" + My.aInt2String(",", iCommandModeList) + "#" + My.aInt2String(",", iUpsideDown));
+                    sw1.WriteLine("SetComboList#" + textBox05.Text + "#" + DeviceToolkit.aInt2String(",", iBaudRateList) + "#" + DeviceToolkit.aInt2String(",", iInterCharList) + "#" + DeviceToolkit.aInt2String(",", iCodePageList) + "#" + DeviceToolkit.aInt2String(",", iCommandModeList) + "#" + DeviceToolkit.aInt2String(",", iUpsideDown));
                 }
                 else
                 {
                     sw1.WriteLine("SetComboList#" + string.Join(",", sBaudRateList) + "#" + string.Join(",", sScreenModeList) + "#" + string.Join(",", sInterCharList) + "#" + string.Join(",", sCodePageList) + "#" + string.Join(",", sCommandModeList) + "#" + string.Join(",", sStandbyMode)+ "#" + string.Join(",", sUpsideDown));
-                    sw1.WriteLine("SelectedIndex#" + My.aInt2String(",", iBaudRateList) + "#" + My.aInt2String(",", iScreenModeList) + "#" + My.aInt2String(",", iInterCharList) + "#" + My.aInt2String(",", iCodePageList) + "#" + My.aInt2String(",", iCommandModeList));
+                    sw1.WriteLine("SelectedIndex#" + DeviceToolkit.aInt2String(",", iBaudRateList) + "#" + DeviceToolkit.aInt2String(",", iScreenModeList) + "#" + DeviceToolkit.aInt2String(",", iInterCharList) + "#" + DeviceToolkit.aInt2String(",", iCodePageList) + "#" + DeviceToolkit.aInt2String(",", iCommandModeList));
                 }
 
                 if (RDmode)
@@ -80,7 +80,7 @@ namespace VFD_Setup
                         // ADVANCED_S_DOWN line.
                         bAdvSup00[i] = (Cb[i].Enabled) ? 1 : 0;
                     }
-                    sw1.WriteLine("ADVANCED_S_DOWN," + My.aInt2String(",", bAdvSup00) + "," + My.aInt2String(",", bAdvSet00));
+                    sw1.WriteLine("ADVANCED_S_DOWN," + DeviceToolkit.aInt2String(",", bAdvSup00) + "," + DeviceToolkit.aInt2String(",", bAdvSet00));
                     if (Bt_Graphic.Visible)
                     {
                         string strList = string.Empty;

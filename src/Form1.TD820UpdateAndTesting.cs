@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using static VFD_Setup.My;
+using static VFD_Setup.DeviceToolkit;
 
 namespace VFD_Setup
 {

@@ -460,10 +460,10 @@ namespace VFD_Setup
                             }
                             break;
                         case 'P':
-                            // The whole line, including the 'P', is passed to My.ToInt, and the
+                            // The whole line, including the 'P', is passed to DeviceToolkit.ToInt, and the
                             // result is used as milliseconds. Thread.Sleep here blocks the UI
                             // thread for that long.
-                            int delay = My.ToInt(CMDTTT[i]);
+                            int delay = DeviceToolkit.ToInt(CMDTTT[i]);
 
                             Thread.Sleep(delay);
                             break;

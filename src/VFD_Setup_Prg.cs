@@ -354,7 +354,7 @@ namespace VFD_Setup
                 string[] str = pinfstr.Split(StringSeparator, StringSplitOptions.RemoveEmptyEntries);
                 // pnum and str are filled from the same ports in the same order, so index i in one
                 // matches index i in the other; the sort below depends on that.
-                int[] pnum = My.ToInt(numstr.Split(StringSeparator, StringSplitOptions.RemoveEmptyEntries));
+                int[] pnum = DeviceToolkit.ToInt(numstr.Split(StringSeparator, StringSplitOptions.RemoveEmptyEntries));
 
                 // Bubble sort on the numbers parsed from the port names, swapping the display
                 // strings in step so the result lists ports in rising numeric order, e.g. COM10

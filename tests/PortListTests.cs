@@ -27,7 +27,7 @@ namespace VFD_Setup.Tests
                 {
                     ComboBox com = Ui.Find<ComboBox>(f, "COMselect_CB");
                     Assert.Equal(new[] { "COM7-Customer display", "Auto" }, com.Items.Cast<object>().Select(o => o.ToString()));
-                    Assert.Equal(7, My.ToInt(com.Items[0].ToString().Split(' ')[0]));
+                    Assert.Equal(7, DeviceToolkit.ToInt(com.Items[0].ToString().Split(' ')[0]));
                 }
             }
             finally
