@@ -29,7 +29,7 @@ namespace VFD_Setup
             // download twice per click.
             this.DownCW_Bt.Click -= new EventHandler(this.DownLM730CP_Bt_Click);
             this.DownCW_Bt.Click += new EventHandler(this.DownLM730CP_Bt_Click);
-            addGB.Controls.Add((Control)this.DownCW_Bt);
+            addGB.Controls.Add(this.DownCW_Bt);
             int num1 = 0;
             int num2 = 0;
             for (int index = 0; index < 5; ++index)
@@ -105,7 +105,7 @@ namespace VFD_Setup
                 // Each list starts on the option matching its position, from 0 to 4. This needs at
                 // least five items, and forty are present.
                 comboBox.SelectedIndex = index;
-                addGB.Controls.Add((Control)comboBox);
+                addGB.Controls.Add(comboBox);
             }
             addGB.ResumeLayout();
         }
