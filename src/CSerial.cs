@@ -421,12 +421,12 @@ namespace VFD_Setup
             {
                 try
                 {
-                    // Named startTime, but it holds the deadline. Polls every 2 ms and pumps UI
+                    // Polls every 2 ms and pumps UI
                     // messages while waiting, so event handlers may run inside this call.
-                    DateTime startTime = DateTime.Now.AddMilliseconds(TimeOut);
+                    DateTime deadline = DateTime.Now.AddMilliseconds(TimeOut);
                     do
                     {
-                        if (DateTime.Now > startTime)
+                        if (DateTime.Now > deadline)
                             return false;
                         Thread.Sleep(2);
                         Application.DoEvents();
@@ -439,10 +439,10 @@ namespace VFD_Setup
             {
                 try
                 {
-                    DateTime startTime = DateTime.Now.AddMilliseconds(TimeOut);
+                    DateTime deadline = DateTime.Now.AddMilliseconds(TimeOut);
                     do
                     {
-                        if (DateTime.Now > startTime)
+                        if (DateTime.Now > deadline)
                             return false;
                         Thread.Sleep(2);
                         Application.DoEvents();
