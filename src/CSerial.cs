@@ -190,8 +190,7 @@ namespace VFD_Setup
                 catch { return false; }
                 // Waits about 2 ms per byte for packets longer than 12 bytes and a fixed 50 ms
                 // otherwise, e.g. 100 bytes wait 200 ms. This paces the device after each write.
-                int temp = Buff.Length > 12 ? Buff.Length * 2 : 50;
-                Thread.Sleep(temp);
+                Thread.Sleep(Buff.Length > 12 ? Buff.Length * 2 : 50);
                 return true;
             }
             else
@@ -211,8 +210,7 @@ namespace VFD_Setup
                     stream.Write(Buff, 0, Buff.Length);
                 }
                 catch { return false; }
-                int temp = Buff.Length > 12 ? Buff.Length * 2 : 50;
-                Thread.Sleep(temp);
+                Thread.Sleep(Buff.Length > 12 ? Buff.Length * 2 : 50);
                 return true;
             }
             else
@@ -231,8 +229,7 @@ namespace VFD_Setup
                     stream.Write(Buff, 0, Buff.Length);
                 }
                 catch { return false; }
-                int temp = Buff.Length > 12 ? Buff.Length * 2 : 50;
-                Thread.Sleep(temp);
+                Thread.Sleep(Buff.Length > 12 ? Buff.Length * 2 : 50);
                 return true;
             }
             else
