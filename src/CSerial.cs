@@ -477,7 +477,7 @@ namespace VFD_Setup
                         // ms of silence; otherwise it waits up to 500 ms for more. Replies longer
                         // than 65536 bytes overflow the buffer.
                         int temp = !(stop == 0 || byteArray[tot1 - 1] == stop) ? 500 : 25;
-                        bool bResult = CheckComPortBuffSize(1, temp);
+                        CheckComPortBuffSize(1, temp);
                         if (!stream.DataAvailable) dat1 = -1;
                         else dat1 = stream.ReadByte();
 
@@ -527,7 +527,7 @@ namespace VFD_Setup
 
                     return sBuffer;
                 }
-                catch { Byte[] sBuffer = new Byte[1] { 0 }; return sBuffer; }
+                catch { return new Byte[1] { 0 }; }
             }
         }
 
