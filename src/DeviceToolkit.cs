@@ -294,16 +294,14 @@ namespace VFD_Setup
         {
             var i = (b >> 4);
             var j = (b & 0xf);
-            var str = ((char)To16S(i)).ToString() + ((char)To16S(j)).ToString();
-            return str;
+            return ((char)To16S(i)).ToString() + ((char)To16S(j)).ToString();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string ToHexS(byte b)
         {
             var i = (b >> 4);
             var j = (b & 0xf);
-            var str = ((char)To16S(i)).ToString() + ((char)To16S(j)).ToString();
-            return str;
+            return ((char)To16S(i)).ToString() + ((char)To16S(j)).ToString();
         }
         /// <summary>
         /// Uppercase, two characters per byte, no separator: {0x0A, 0xFF} gives "0AFF"; an empty
