@@ -151,7 +151,7 @@ namespace VFD_Setup
 
             for (int i = 0; i < sData.Length; i++)
             {
-                iStr = (int)sData[i];
+                iStr = sData[i];
                 sResult += (iStr + start).ToString() + ResourceKeys.GetString(1740);
             }
             return sResult;

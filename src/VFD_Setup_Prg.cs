@@ -288,7 +288,7 @@ namespace VFD_Setup
             {
 
                 SelectQuery query = new SelectQuery(@"Select * From Win32_PnPEntity");
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(query as ObjectQuery);
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
                 ManagementObjectCollection ports = searcher.Get();
                 foreach (ManagementBaseObject port in ports)
                 {
