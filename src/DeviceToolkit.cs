@@ -1062,11 +1062,11 @@ namespace VFD_Setup
             var CHK7712Boot = new byte[3] { 0x00, 0x55, 0xAA };
             var CHK7712End = new byte[3] { 0x05, 0x55, 0xAA };
             var CK7702Update = new byte[13] { 0x1d, 0x49, 0x80, 0x4c, 0x41, 0x42, 0x41, 0x55, 0x4c, 0x41, 0x42, 0x41, 0x55 };
-            bool O;
+            bool ok;
             try
             {
                 Doing = -2;
-                O = true;
+                ok = true;
                 if (!serial.Open(iPort, 115200)) return false;
                 serial.ClearComPortBuff();
                 // Without a boot reply at 115200, the unit is reached at its working speed iBund
@@ -1078,20 +1078,20 @@ namespace VFD_Setup
                     serial.Open(iPort, iBund);
                     serial.SendData(ToByteArray(ResourceKeys.GetString(24574)));
                     serial.ClearComPortBuff();
-                    // The assignment inside the condition carries the update check's result into O
+                    // The assignment inside the condition carries the update check's result into ok
                     // for the next step.
-                    if (O = serial.Check_return(CK7702Update, 0xAA))
+                    if (ok = serial.Check_return(CK7702Update, 0xAA))
                     {
                         serial.Close();
                         serial.Open(iPort, 115200);
                         Thread.Sleep(2000);
-                        O = serial.Check_return(CHK7702Boot, 0xAA);
+                        ok = serial.Check_return(CHK7702Boot, 0xAA);
                     }
                 }
                 Doing = -1;
-                // && short-circuits, so this boot packet is only sent while O is still true.
-                O = O && serial.Check_return(CHK7712Boot, 0xAA, 5);
-                if (!O) return false;
+                // && short-circuits, so this boot packet is only sent while ok is still true.
+                ok = ok && serial.Check_return(CHK7712Boot, 0xAA, 5);
+                if (!ok) return false;
                 // Packet layout is 01 55 AA, a 24-bit big-endian address, then 256 data bytes, 262
                 // bytes in all.
                 var TmpBin = new byte[262];
@@ -1149,11 +1149,11 @@ namespace VFD_Setup
             var CHK7702Boot = new byte[3] { 0x02, 0x55, 0xAA };
             var CHK7712End = new byte[3] { 0x05, 0x55, 0xAA };
             var CK7702Update = new byte[12] { 0x1b, 0xea, 0x4c, 0x41, 0x42, 0x41, 0x55, 0x4c, 0x41, 0x42, 0x41, 0x55 };
-            bool O;
+            bool ok;
             try
             {
                 Doing = -2;
-                O = true;
+                ok = true;
                 if (!serial.Open(iPort, iBund)) return false;
                 serial.ClearComPortBuff();
                 // Without a boot reply, the update packet is sent and the unit gets 1 s before the
@@ -1162,11 +1162,11 @@ namespace VFD_Setup
                 {
                     serial.SendData(CK7702Update);
                     Thread.Sleep(1000);
-                    O = serial.Check_return(CHK7702Boot, 0xAA);
+                    ok = serial.Check_return(CHK7702Boot, 0xAA);
                 }
                 Doing = -1;
-                O = O && serial.Check_return(CHK7712Boot, 0xAA);
-                if (!O) return false;
+                ok = ok && serial.Check_return(CHK7712Boot, 0xAA);
+                if (!ok) return false;
                 var TmpBin = new byte[262];
                 TmpBin[0] = 0x01;
                 TmpBin[1] = 0x55;
