@@ -1336,12 +1336,12 @@ namespace VFD_Setup
                 else
                 {
                     serial.Close();
-                    int I1 = iBund;
+                    int iConfigured = iBund;
                     // Tries every other entry of sABund in order and stops at the first that
                     // answers, storing its index in iBund.
                     for (int i = 0; i < sABund.Length; i++)
                     {
-                        if (i != I1)
+                        if (i != iConfigured)
                         {
                             serial.Open(sCom, ToInt(sABund[i]));
                             serial.SendData(CMD.GetVID);
