@@ -98,7 +98,7 @@ namespace VFD_Setup
         string[] _sCodePageList = null; //
         string[] sCodePageList { get { return _sCodePageList; } set { _sCodePageList = value; } }
 
-        string[] CMDTTT = null;       //Download Batch Process
+        string[] batchLines = null;       //Download Batch Process
 
         string[] rePortName = null;         //reception port name
         string[] reCOMport = null;          //extraction string of reception port name
@@ -347,8 +347,8 @@ namespace VFD_Setup
                     Downloadbtn.BringToFront();
                     string[] DelData = new string[] { "\r\n" };
                     // Batch lines are split on CRLF only, and empty entries are dropped. So every
-                    // entry has at least one character, and CMDTTT[i][0] cannot fail.
-                    CMDTTT = File.ReadAllText(fileFullName).Split(DelData, System.StringSplitOptions.RemoveEmptyEntries);
+                    // entry has at least one character, and batchLines[i][0] cannot fail.
+                    batchLines = File.ReadAllText(fileFullName).Split(DelData, System.StringSplitOptions.RemoveEmptyEntries);
                 }
 
 
@@ -383,7 +383,7 @@ namespace VFD_Setup
 
             try
             {
-                for (int i = 0; i < CMDTTT.Length; i++)
+                for (int i = 0; i < batchLines.Length; i++)
                 {
                     // The batch stops at the first command that leaves bError set. The reset below
                     // is only reached while bError is already false.
@@ -397,11 +397,11 @@ namespace VFD_Setup
                     // character (G, I, C, F, S, L). A line starting with 'P' is a pause. Any other
                     // first letter is skipped. A 'B' line shorter than three characters throws,
                     // and the catch then ends the batch with the error's message instead of "Done".
-                    switch (CMDTTT[i][0])
+                    switch (batchLines[i][0])
                     {
                         case 'B':
                             
-                            switch (CMDTTT[i][2])
+                            switch (batchLines[i][2])
                             {
                                 case 'G':
 
@@ -463,7 +463,7 @@ namespace VFD_Setup
                             // The whole line, including the 'P', is passed to DeviceToolkit.ToInt, and the
                             // result is used as milliseconds. Thread.Sleep here blocks the UI
                             // thread for that long.
-                            int delay = DeviceToolkit.ToInt(CMDTTT[i]);
+                            int delay = DeviceToolkit.ToInt(batchLines[i]);
 
                             Thread.Sleep(delay);
                             break;
