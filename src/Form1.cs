@@ -73,8 +73,8 @@ namespace VFD_Setup
 
         string[] sUpsideDown = { "Normal", "Upside-down" }; //Options for upside-down
         int Current_CodePage_Set = 0;     //For put proper DotDataA values for new DotDataA.
-        int Firmware_type_Number = 0;    //Reason33 For LM730 USB Connection _Firmware_type wasn't loaded because it's value came from set.txt file
-        int _Firmware_type = 0;           //__Reason33 For LM730 USB Connection _Firmware_type wasn't loaded because it's value came from set.txt file
+        int Firmware_type_Number = 0;    //For LM730 USB Connection _Firmware_type wasn't loaded because it's value came from set.txt file
+        int _Firmware_type = 0;           //For LM730 USB Connection _Firmware_type wasn't loaded because it's value came from set.txt file
         public int Firmware_type         //Firmware type the display reported, or the loaded settings file gave
         {
             get { return _Firmware_type; }
