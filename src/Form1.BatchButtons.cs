@@ -10,20 +10,20 @@ namespace VFD_Setup
         {
 
         /// <summary>
-        /// Forwards this button's click to ButtonClick; sender and event arguments are dropped, so
+        /// Forwards this button's click to RunBatch; sender and event arguments are dropped, so
         /// the work cannot tell callers apart.
         /// </summary>
-        private void ButtonClickHandler(object b, System.EventArgs c)
+        private void RunBatchHandler(object b, System.EventArgs c)
             {
-            ButtonClick ();
+            RunBatch ();
             }
 
         /// <summary>
-        /// Same pattern for the second button, forwarding to ButtonClick2.
+        /// Same pattern for the second button, forwarding to RemoveBatchButtons.
         /// </summary>
-        private void ButtonClick2Handler(object b, System.EventArgs c)
+        private void RemoveBatchButtonsHandler(object b, System.EventArgs c)
             {
-            ButtonClick2 ();
+            RemoveBatchButtons ();
             }
         }
 

@@ -331,7 +331,7 @@ namespace VFD_Setup
                     RGBsetting.Text = "RGB Setting";
                     RGBsetting.Size = new System.Drawing.Size(300, 300);
                     RGBsetting.Location = new System.Drawing.Point(100, 100);
-                    RGBsetting.Click += (s, ev) => ButtonClick2();
+                    RGBsetting.Click += (s, ev) => RemoveBatchButtons();
 
                     Controls.Add(RGBsetting);
                     RGBsetting.BringToFront();
@@ -342,7 +342,7 @@ namespace VFD_Setup
                     Downloadbtn.Text = "Download";
                     Downloadbtn.Size = new System.Drawing.Size(100, 100);
                     Downloadbtn.Location = new System.Drawing.Point(400, 200);
-                    Downloadbtn.Click += (s, ev) => ButtonClick();
+                    Downloadbtn.Click += (s, ev) => RunBatch();
                     Controls.Add(Downloadbtn);
                     Downloadbtn.BringToFront();
                     string[] DelData = new string[] { "\r\n" };
@@ -354,7 +354,7 @@ namespace VFD_Setup
 
             }
         }
-        private void ButtonClick2()
+        private void RemoveBatchButtons()
         {
             // Disposing a control also takes it off its parent, so both dynamic buttons go away
             // whichever collection Remove targets.
@@ -365,7 +365,7 @@ namespace VFD_Setup
                 matches[i].Dispose();
             }
         }
-        private void ButtonClick()
+        private void RunBatch()
         {
 
             Control[] matches = Controls.Find("MyButtonDynamic2", true);
