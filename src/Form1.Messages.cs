@@ -258,14 +258,14 @@ namespace VFD_Setup
         {
             // The port entry is expected to contain a space; the text before it is passed on, and
             // if there is no space Substring throws.
-            string BrandR = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
+            string portName = COMselect_CB.Text.Substring(0, COMselect_CB.Text.IndexOf(' '));
             string[] FW_BS = { "", "", "", "", "", "" };
             TextBox[] _TXT = { textBox01, textBox02, textBox03, textBox04, textBox05, textBox06, textBox07, textBox08 };
 
             int oldBRsel = Baudselect_CB.SelectedIndex;
             // The helper may change the baud index through ref, so its result is written back to
             // the combo.
-            Firmware_type = DeviceToolkit.CKBuad_Firmware(BrandR, sADBaudList, ref oldBRsel, ref FW_BS);
+            Firmware_type = DeviceToolkit.CKBuad_Firmware(portName, sADBaudList, ref oldBRsel, ref FW_BS);
             Baudselect_CB.SelectedIndex = oldBRsel;
             Firmware_type_Number = DeviceToolkit.ToInt(FW_BS[5]);
 
