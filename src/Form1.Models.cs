@@ -186,7 +186,7 @@ namespace VFD_Setup
                 Application.DoEvents();    //將目前已發生的Windows Events處理掉
 
                 // The length before the model switch, used to tell whether a re-layout is needed.
-                int saveIMG = this.iMsgL;
+                int oldMsgL = this.iMsgL;
                 switch (ME)
                 {
                     case "1602CP":
@@ -233,7 +233,7 @@ namespace VFD_Setup
                 // When the model changes the message length, both lines are cleared and the leave
                 // handlers are run. They are then filled back and run again, so the texts are
                 // re-laid out for the new length.
-                if (iMsgL != saveIMG)
+                if (iMsgL != oldMsgL)
                 {
                     string TX01bak = TX_Msg01.Text;
                     string TX02bak = TX_Msg02.Text;
