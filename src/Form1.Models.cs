@@ -518,8 +518,7 @@ namespace VFD_Setup
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void textBox5_TextChanged(object sender, EventArgs e)
         {
-            string VFDme = textBox05.Text;
-            ChangeModel(VFDme);
+            ChangeModel(textBox05.Text);
         }
 
     }
