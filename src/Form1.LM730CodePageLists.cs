@@ -99,9 +99,9 @@ namespace VFD_Setup
                 comboBox.Margin = new Padding(6);
                 // The index in the name and the tag is what tells the five otherwise identical
                 // lists apart.
-                comboBox.Name = UiText.ComboBoxNamePrefix + (object) index;
+                comboBox.Name = UiText.ComboBoxNamePrefix + index;
                 comboBox.Size = new Size(100, 23);
-                comboBox.Tag = (object) index;
+                comboBox.Tag = index;
                 // Each list starts on the option matching its position, from 0 to 4. This needs at
                 // least five items, and forty are present.
                 comboBox.SelectedIndex = index;
