@@ -40,8 +40,8 @@ namespace VFD_Setup
                 // their first field.
                 if (CBtext == "")
                 {
-                    string[] aa = { "<bk>" };
-                    string[] temp = oSet.Split(aa, StringSplitOptions.RemoveEmptyEntries);
+                    string[] bkSplitText = { "<bk>" };
+                    string[] temp = oSet.Split(bkSplitText, StringSplitOptions.RemoveEmptyEntries);
                     if (temp.Length > 1)
                     {
                         oSet = temp[0];
