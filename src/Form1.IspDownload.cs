@@ -90,9 +90,7 @@ namespace VFD_Setup
 					int num2 = 0;
 					while (true)
 					{
-						int num3 = num2;
-						int num4 = byte_match.Length;
-						if (num3 >= num4)
+						if (num2 >= byte_match.Length)
 						{
 							break;
 						}
@@ -301,9 +299,7 @@ namespace VFD_Setup
 								int num2 = 0;
 								while (true)
 								{
-									int num3 = num2;
-									int num4 = array5.Length;
-									if (num3 >= num4)
+									if (num2 >= array5.Length)
 									{
 										break;
 									}
