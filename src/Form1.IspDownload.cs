@@ -86,7 +86,7 @@ namespace VFD_Setup
 			{
 				for (int i = offset; i < num; i++)
 				{
-					bool flag3 = true;
+					bool match = true;
 					int num2 = 0;
 					while (true)
 					{
@@ -96,12 +96,12 @@ namespace VFD_Setup
 						}
 						if (input[i + num2] != byte_match[num2])
 						{
-							flag3 = false;
+							match = false;
 							break;
 						}
 						num2++;
 					}
-					if (flag3)
+					if (match)
 					{
 						return i;
 					}
@@ -357,7 +357,7 @@ namespace VFD_Setup
 							// bytes "PID", then looks 15 to 79 bytes further on for four ASCII
 							// digits in a row and takes the ten bytes from there as CP_bytes.
 							flag = UpdateLCM960(array3);
-							bool flag6 = false;
+							bool found = false;
 							for (int j = 0; j < array3.Length / 2; j++)
 							{
 								if (array3[j] == 80 && array3[j + 1] == 73 && array3[j + 2] == 68)
@@ -370,12 +370,12 @@ namespace VFD_Setup
 											{
 												CP_bytes[num6] = array3[j + k + num6];
 											}
-											flag6 = true;
+											found = true;
 											break;
 										}
 									}
 								}
-								if (flag6)
+								if (found)
 								{
 									break;
 								}
