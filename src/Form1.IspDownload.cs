@@ -366,9 +366,9 @@ namespace VFD_Setup
 									{
 										if (array3[j + k] >= 48 && array3[j + k] <= 57 && array3[j + k + 1] >= 48 && array3[j + k + 1] <= 57 && array3[j + k + 2] >= 48 && array3[j + k + 2] <= 57 && array3[j + k + 3] >= 48 && array3[j + k + 3] <= 57)
 										{
-											for (int num6 = 0; num6 < 10; num6++)
+											for (int n = 0; n < 10; n++)
 											{
-												CP_bytes[num6] = array3[j + k + num6];
+												CP_bytes[n] = array3[j + k + n];
 											}
 											found = true;
 											break;
@@ -403,11 +403,11 @@ namespace VFD_Setup
 						}
 						else if (text == "LD960")
 						{
-							for (int num18 = 0; num18 < 10; num18++)
+							for (int i = 0; i < 10; i++)
 							{
 								// The LD960 image is read as at least 58870 bytes long; a shorter
 								// file throws IndexOutOfRangeException from this loop.
-								CP_bytes[num18] = array3[58860 + num18];
+								CP_bytes[i] = array3[58860 + i];
 							}
 							// A number above 100 at that offset sets code to 5: a type-5 display
 							// then takes the V2 update, and no advanced settings are sent.
