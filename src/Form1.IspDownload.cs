@@ -192,7 +192,7 @@ namespace VFD_Setup
 											array4[j] = array3[unchecked(10240 + j + 11)];
 										}
 										s = Encoding.UTF8.GetString(array4).Replace("\0", "").Replace("\"", "");
-										int num = DeviceToolkit.ToInt(s);
+										int version = DeviceToolkit.ToInt(s);
 										for (int k = 0; k < array3.Length; k = unchecked(k + 1))
 										{
 											array[k] = array3[k];
@@ -202,7 +202,7 @@ namespace VFD_Setup
 										// query at 9600 baud. With no reply the file is flashed as
 										// loaded. If the port cannot be opened, the whole download
 										// stops without a message.
-										if (num < 20503)
+										if (version < 20503)
 										{
 											CSerial cSerial = new CSerial();
 											byte[] versionCmd = new byte[3] { 29, 73, 246 };
@@ -230,7 +230,7 @@ namespace VFD_Setup
 												return;
 											}
 										}
-										else if (num == 20503)
+										else if (version == 20503)
 										{
 											array = Properties.Resources.LM730_LM930_Ver20503;
 										}
