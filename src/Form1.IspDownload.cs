@@ -514,7 +514,7 @@ namespace VFD_Setup
 			{
 				AllEnabled(false);
 				byte b = 0;
-				double num = 0.0;
+				double percent = 0.0;
 				for (int i = 0; i < 5; i++)
 				{
 					ComboBox comboBox = GB_LM730.Controls.Find("CP" + i.ToString(), searchAllChildren: true)[0] as ComboBox;
@@ -555,7 +555,7 @@ namespace VFD_Setup
 				if (cSerial.Check_return(DeviceToolkit.ToByteArray(CMD.GetFWver_LM930), 170, 1))
 				{
 					b = 0;
-					num = 0.0;
+					percent = 0.0;
 					FUprogressBar.Maximum = 88;
 					FUprogressBar.Value = (FUprogressBar.Minimum = 0);
 					for (int m = 0; m < 88; m++)
@@ -574,9 +574,9 @@ namespace VFD_Setup
 							break;
 						}
 						FUprogressBar.Value++;
-						num = FUprogressBar.Value * 100 / FUprogressBar.Maximum;
-						label10.Text = "Downloading codepage... " + num.ToString() + "%" + sStatus;
-						Console.WriteLine(num);
+						percent = FUprogressBar.Value * 100 / FUprogressBar.Maximum;
+						label10.Text = "Downloading codepage... " + percent.ToString() + "%" + sStatus;
+						Console.WriteLine(percent);
 						Application.DoEvents();
 					}
 					cSerial.SendData(CMD.ReStart_R, sendByte: false);
