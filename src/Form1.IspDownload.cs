@@ -544,11 +544,11 @@ namespace VFD_Setup
 					}
 					for (int l = 0; l < 128; l++)
 					{
-						int num2 = l * 2 + selectedIndex * 512;
+						int offset = l * 2 + selectedIndex * 512;
 						// Each page stores 128 big-endian Unicode values. Each value picks a
 						// 32-byte 16x16 glyph, e.g. 0x0041 is taken from offset 0x41*32 = 2080.
-						ushort num3 = (ushort)((int)array[num2] * 256 + array[num2 + 1]);
-						Array.Copy(lCM_Unicode_16x, (int)num3 * 32, array2, 2048 + 4096 * i + l * 32, 32);
+						ushort charCode = (ushort)((int)array[offset] * 256 + array[offset + 1]);
+						Array.Copy(lCM_Unicode_16x, (int)charCode * 32, array2, 2048 + 4096 * i + l * 32, 32);
 					}
 				}
 				cSerial.Open(portName, DeviceToolkit.ToInt(Baudselect_CB.Text));
