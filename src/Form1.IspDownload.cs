@@ -547,8 +547,8 @@ namespace VFD_Setup
 						int offset = l * 2 + selectedIndex * 512;
 						// Each page stores 128 big-endian Unicode values. Each value picks a
 						// 32-byte 16x16 glyph, e.g. 0x0041 is taken from offset 0x41*32 = 2080.
-						ushort charCode = (ushort)((int)array[offset] * 256 + array[offset + 1]);
-						Array.Copy(lCM_Unicode_16x, (int)charCode * 32, array2, 2048 + 4096 * i + l * 32, 32);
+						ushort charCode = (ushort)(array[offset] * 256 + array[offset + 1]);
+						Array.Copy(lCM_Unicode_16x, charCode * 32, array2, 2048 + 4096 * i + l * 32, 32);
 					}
 				}
 				cSerial.Open(portName, DeviceToolkit.ToInt(Baudselect_CB.Text));
