@@ -20,18 +20,18 @@ namespace VFD_Setup
 		{
 			string text = string.Empty;
 			// 40 boxes are read when scrolling, otherwise 20. Msg must hold at least that many.
-			int num = scroll ? 40 : 20;
-			for (int i = 0; i < num; i++)
+			int count = scroll ? 40 : 20;
+			for (int i = 0; i < count; i++)
 			{
-				bool flag2 = true;
+				bool isHex = true;
 				for (int j = 0; j < Msg[i].Text.Length; j = checked(j + 1))
 				{
 					if (!Uri.IsHexDigit(Msg[i].Text[j]))
 					{
-						flag2 = false;
+						isHex = false;
 					}
 				}
-				if (flag2)
+				if (isHex)
 				{
 					// iMsgL is the hex digits per character: 2 means one byte in code page acp,
 					// any other value means UTF-16 big-endian. A non-hex entry becomes a space.
