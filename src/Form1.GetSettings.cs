@@ -591,9 +591,9 @@ namespace VFD_Setup
                         // characters, which is 40 bytes. Firmware 657300 has two extra bytes
                         // between the lines, so line 2 starts at 84.
                         string mString = BitConverter.ToString(iHP).Replace("-", "").Substring(34 * 2);
-                        int test = DeviceToolkit.ToInt(textBox[5].Text);
+                        int firmware = DeviceToolkit.ToInt(textBox[5].Text);
                         MsgL1_01.Text = mString.Substring(0, 80);
-                        if (test == 657300) MsgL2_01.Text = mString.Substring(84, 80);
+                        if (firmware == 657300) MsgL2_01.Text = mString.Substring(84, 80);
                         else MsgL2_01.Text = mString.Substring(80, 80);
                     }
                     else if (Firmware_type == 5)
