@@ -333,10 +333,10 @@ namespace VFD_Setup
 						{
 							line2 += MsgL2[n].Text.PadLeft(iMsgL, '0');
 						}
-						int modelNumber = DeviceToolkit.ToInt(textBox06.Text);
+						int firmware = DeviceToolkit.ToInt(textBox06.Text);
 						// Device 657300 takes a separator between the two lines, and its frame is
 						// padded to a fixed length.
-						setting = ((modelNumber != 657300) ? (setting + line1 + line2 + OSC.Decode(2264)) : (setting + line1 + OSC.Decode(2338) + line2 + OSC.Decode(2264).PadRight(286, '0')));
+						setting = ((firmware != 657300) ? (setting + line1 + line2 + OSC.Decode(2264)) : (setting + line1 + OSC.Decode(2338) + line2 + OSC.Decode(2264).PadRight(286, '0')));
 						cSerial.SendData(DeviceToolkit.ToByteArray(setting));
 						cSerial.SendData(CMD.LockSetting_LCM);
 						break;
