@@ -87,19 +87,19 @@ namespace VFD_Setup
 				for (int i = offset; i < num; i++)
 				{
 					bool match = true;
-					int num2 = 0;
+					int j = 0;
 					while (true)
 					{
-						if (num2 >= byte_match.Length)
+						if (j >= byte_match.Length)
 						{
 							break;
 						}
-						if (input[i + num2] != byte_match[num2])
+						if (input[i + j] != byte_match[j])
 						{
 							match = false;
 							break;
 						}
-						num2++;
+						j++;
 					}
 					if (match)
 					{
