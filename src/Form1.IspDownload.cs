@@ -20,18 +20,18 @@ namespace VFD_Setup
 		{
 			string text = string.Empty;
 			// 40 boxes are read when scrolling, otherwise 20. Msg must hold at least that many.
-			int num = scroll ? 40 : 20;
-			for (int i = 0; i < num; i++)
+			int count = scroll ? 40 : 20;
+			for (int i = 0; i < count; i++)
 			{
-				bool flag2 = true;
+				bool isHex = true;
 				for (int j = 0; j < Msg[i].Text.Length; j = checked(j + 1))
 				{
 					if (!Uri.IsHexDigit(Msg[i].Text[j]))
 					{
-						flag2 = false;
+						isHex = false;
 					}
 				}
-				if (flag2)
+				if (isHex)
 				{
 					// iMsgL is the hex digits per character: 2 means one byte in code page acp,
 					// any other value means UTF-16 big-endian. A non-hex entry becomes a space.
@@ -86,24 +86,22 @@ namespace VFD_Setup
 			{
 				for (int i = offset; i < num; i++)
 				{
-					bool flag3 = true;
-					int num2 = 0;
+					bool match = true;
+					int j = 0;
 					while (true)
 					{
-						int num3 = num2;
-						int num4 = byte_match.Length;
-						if (num3 >= num4)
+						if (j >= byte_match.Length)
 						{
 							break;
 						}
-						if (input[i + num2] != byte_match[num2])
+						if (input[i + j] != byte_match[j])
 						{
-							flag3 = false;
+							match = false;
 							break;
 						}
-						num2++;
+						j++;
 					}
-					if (flag3)
+					if (match)
 					{
 						return i;
 					}
@@ -194,7 +192,7 @@ namespace VFD_Setup
 											array4[j] = array3[unchecked(10240 + j + 11)];
 										}
 										s = Encoding.UTF8.GetString(array4).Replace("\0", "").Replace("\"", "");
-										int num = DeviceToolkit.ToInt(s);
+										int version = DeviceToolkit.ToInt(s);
 										for (int k = 0; k < array3.Length; k = unchecked(k + 1))
 										{
 											array[k] = array3[k];
@@ -204,7 +202,7 @@ namespace VFD_Setup
 										// query at 9600 baud. With no reply the file is flashed as
 										// loaded. If the port cannot be opened, the whole download
 										// stops without a message.
-										if (num < 20503)
+										if (version < 20503)
 										{
 											CSerial cSerial = new CSerial();
 											byte[] versionCmd = new byte[3] { 29, 73, 246 };
@@ -232,7 +230,7 @@ namespace VFD_Setup
 												return;
 											}
 										}
-										else if (num == 20503)
+										else if (version == 20503)
 										{
 											array = Properties.Resources.LM730_LM930_Ver20503;
 										}
@@ -301,9 +299,7 @@ namespace VFD_Setup
 								int num2 = 0;
 								while (true)
 								{
-									int num3 = num2;
-									int num4 = array5.Length;
-									if (num3 >= num4)
+									if (num2 >= array5.Length)
 									{
 										break;
 									}
@@ -361,7 +357,7 @@ namespace VFD_Setup
 							// bytes "PID", then looks 15 to 79 bytes further on for four ASCII
 							// digits in a row and takes the ten bytes from there as CP_bytes.
 							flag = UpdateLCM960(array3);
-							bool flag6 = false;
+							bool found = false;
 							for (int j = 0; j < array3.Length / 2; j++)
 							{
 								if (array3[j] == 80 && array3[j + 1] == 73 && array3[j + 2] == 68)
@@ -370,16 +366,16 @@ namespace VFD_Setup
 									{
 										if (array3[j + k] >= 48 && array3[j + k] <= 57 && array3[j + k + 1] >= 48 && array3[j + k + 1] <= 57 && array3[j + k + 2] >= 48 && array3[j + k + 2] <= 57 && array3[j + k + 3] >= 48 && array3[j + k + 3] <= 57)
 										{
-											for (int num6 = 0; num6 < 10; num6++)
+											for (int n = 0; n < 10; n++)
 											{
-												CP_bytes[num6] = array3[j + k + num6];
+												CP_bytes[n] = array3[j + k + n];
 											}
-											flag6 = true;
+											found = true;
 											break;
 										}
 									}
 								}
-								if (flag6)
+								if (found)
 								{
 									break;
 								}
@@ -407,11 +403,11 @@ namespace VFD_Setup
 						}
 						else if (text == "LD960")
 						{
-							for (int num18 = 0; num18 < 10; num18++)
+							for (int i = 0; i < 10; i++)
 							{
 								// The LD960 image is read as at least 58870 bytes long; a shorter
 								// file throws IndexOutOfRangeException from this loop.
-								CP_bytes[num18] = array3[58860 + num18];
+								CP_bytes[i] = array3[58860 + i];
 							}
 							// A number above 100 at that offset sets code to 5: a type-5 display
 							// then takes the V2 update, and no advanced settings are sent.
@@ -518,7 +514,7 @@ namespace VFD_Setup
 			{
 				AllEnabled(false);
 				byte b = 0;
-				double num = 0.0;
+				double percent = 0.0;
 				for (int i = 0; i < 5; i++)
 				{
 					ComboBox comboBox = GB_LM730.Controls.Find("CP" + i.ToString(), searchAllChildren: true)[0] as ComboBox;
@@ -548,18 +544,18 @@ namespace VFD_Setup
 					}
 					for (int l = 0; l < 128; l++)
 					{
-						int num2 = l * 2 + selectedIndex * 512;
+						int offset = l * 2 + selectedIndex * 512;
 						// Each page stores 128 big-endian Unicode values. Each value picks a
 						// 32-byte 16x16 glyph, e.g. 0x0041 is taken from offset 0x41*32 = 2080.
-						ushort num3 = (ushort)((int)array[num2] * 256 + array[num2 + 1]);
-						Array.Copy(lCM_Unicode_16x, (int)num3 * 32, array2, 2048 + 4096 * i + l * 32, 32);
+						ushort charCode = (ushort)(array[offset] * 256 + array[offset + 1]);
+						Array.Copy(lCM_Unicode_16x, charCode * 32, array2, 2048 + 4096 * i + l * 32, 32);
 					}
 				}
 				cSerial.Open(portName, DeviceToolkit.ToInt(Baudselect_CB.Text));
 				if (cSerial.Check_return(DeviceToolkit.ToByteArray(CMD.GetFWver_LM930), 170, 1))
 				{
 					b = 0;
-					num = 0.0;
+					percent = 0.0;
 					FUprogressBar.Maximum = 88;
 					FUprogressBar.Value = (FUprogressBar.Minimum = 0);
 					for (int m = 0; m < 88; m++)
@@ -578,9 +574,9 @@ namespace VFD_Setup
 							break;
 						}
 						FUprogressBar.Value++;
-						num = FUprogressBar.Value * 100 / FUprogressBar.Maximum;
-						label10.Text = "Downloading codepage... " + num.ToString() + "%" + sStatus;
-						Console.WriteLine(num);
+						percent = FUprogressBar.Value * 100 / FUprogressBar.Maximum;
+						label10.Text = "Downloading codepage... " + percent.ToString() + "%" + sStatus;
+						Console.WriteLine(percent);
 						Application.DoEvents();
 					}
 					cSerial.SendData(CMD.ReStart_R, sendByte: false);
