@@ -143,9 +143,9 @@ namespace VFD_Setup
                 {
                     // Firmware is written in blocks of this size, and the device acknowledges each
                     // block.
-                    int BaudNum = 8192;        // 一次寫入的量
+                    int blockSize = 8192;      // 一次寫入的量
                     // Timeout in ms for the device's final status after the last block.
-                    int buffer = 6000;         // 暫存檔變數
+                    int finishTimeout = 6000;  // 暫存檔變數
                     byte[] data = Bin;
                     // The image length goes in little-endian order, then a zero wait-time byte.
                     // For example, a length of 0x00012345 gives 45 23 01 00 00.
@@ -174,7 +174,7 @@ namespace VFD_Setup
                     // transfer and closes the port, so the update ends as failed.
                     if (reByte[0] == (0))
                     {
-                        byte[] pDataBuffer = new byte[BaudNum];
+                        byte[] pDataBuffer = new byte[blockSize];
                         var fileSize = data.Length;
                         var idx = 0; // 0 based index counter
 
@@ -185,7 +185,7 @@ namespace VFD_Setup
                         // go as 8192, 8192 and 3616.
                         while (idx < fileSize)
                         {
-                            if (fileSize - idx < BaudNum)
+                            if (fileSize - idx < blockSize)
                             {
                                 Array.Copy(data, idx, pDataBuffer, 0, fileSize - idx);
                                 myComPortTool.ComPortWrite(pDataBuffer, 0, fileSize - idx);
@@ -195,7 +195,7 @@ namespace VFD_Setup
                             {
                                 Array.Copy(data, idx, pDataBuffer, 0, pDataBuffer.Length);
                                 myComPortTool.ComPortWrite(pDataBuffer, 0, pDataBuffer.Length);
-                                idx += BaudNum;
+                                idx += blockSize;
                             }
                             // 讀取測試
                             reByte = myComPortTool.ReadByte(1, 2000);
@@ -225,7 +225,7 @@ namespace VFD_Setup
                             {
                                 FUprogressBar.Value = 100;
                                 // 任務完成程式
-                                reByte = myComPortTool.ReadByte(1, buffer);
+                                reByte = myComPortTool.ReadByte(1, finishTimeout);
 
                                 // A final status of 0 means the update succeeded. Any other value
                                 // sends my_CMD[3] and closes the port.
