@@ -48,11 +48,11 @@ namespace VFD_Setup
                 // 沉睡0.5秒
                 Thread.Sleep(500);
                 // 搜尋名稱
-                var yy = OPOSReg.GetPortInf();
+                var portInfo = OPOSReg.GetPortInf();
 
                 // The port arrays are rebuilt on every round, so they only ever reflect the latest
                 // scan.
-                int findindex = yy.Length;
+                int findindex = portInfo.Length;
 
                 rePortName = null;
                 rePortPV = null;
@@ -68,14 +68,14 @@ namespace VFD_Setup
                 {
                     // Each entry is read as PV, then '#', then an 8-character SN, then one
                     // separator, then the port name up to a space.
-                    rePortPV[index] = yy[index].Substring(0, yy[index].IndexOf('#'));
+                    rePortPV[index] = portInfo[index].Substring(0, portInfo[index].IndexOf('#'));
                     // The SN starts just after the '#'. For example, with a 4-character PV the SN
                     // covers indexes 5 to 12.
-                    rePortSN[index] = yy[index].Substring(rePortPV[index].Length + 1, 8);
+                    rePortSN[index] = portInfo[index].Substring(rePortPV[index].Length + 1, 8);
                     // This skips the PV, the '#', the 8 SN characters and one separator, which is
                     // PV length + 10. With a 4-character PV the remainder starts at index 14.
-                    yy[index] = yy[index].Substring(rePortPV[index].Length + 10);
-                    reCOMport[index] = yy[index].Substring(0, yy[index].IndexOf(' '));
+                    portInfo[index] = portInfo[index].Substring(rePortPV[index].Length + 10);
+                    reCOMport[index] = portInfo[index].Substring(0, portInfo[index].IndexOf(' '));
 
                     // The first entry whose PV contains my_CMD[52] is taken as the update port,
                     // and the scan stops there.
