@@ -446,14 +446,14 @@ namespace VFD_Setup
             string RData = string.Empty;
 
             //添加命令字裡
-            string Tool = _sCodePageList != null && _sCodePageList.Length > 1 && codep.Length > 0 ? "1D490B" + codep : "";
+            string codePageCmd = _sCodePageList != null && _sCodePageList.Length > 1 && codep.Length > 0 ? "1D490B" + codep : "";
 
             if (GB_Codepage.Text == my_Text[2])
             {
                 if (Kind_data.Contains("22H") | Kind_data.Contains("41H") | Kind_data.Contains("22A") | Kind_data.Contains("22B"))//*0618
-                    RData = "1F2428000100" + Tool + data.Substring(0, 40) + data.Substring(40, 40); //1F2428000100+X行+X列+CodePage+字串
+                    RData = "1F2428000100" + codePageCmd + data.Substring(0, 40) + data.Substring(40, 40); //1F2428000100+X行+X列+CodePage+字串
                 else
-                    RData = "1F2428000100" + Tool + "010403" + data.Substring(0, 40) + "010402" + data.Substring(40, 40); //1F2428000100+X行+X列+CodePage+字串
+                    RData = "1F2428000100" + codePageCmd + "010403" + data.Substring(0, 40) + "010402" + data.Substring(40, 40); //1F2428000100+X行+X列+CodePage+字串
             }
 
             else
