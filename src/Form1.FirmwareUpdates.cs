@@ -595,7 +595,7 @@ namespace VFD_Setup
             var oSerial = new CSerial();
             var PassBoot = new[] { (byte)0x02, (byte)0x55, (byte)0xAA };
             var PassWord = new[] { (byte)0x00, (byte)0x55, (byte)0xAA };
-            var PassWord_SB = new[] { (byte)0x05, (byte)0x55, (byte)0xAA };
+            var BOOT = new[] { (byte)0x05, (byte)0x55, (byte)0xAA };
             var ENTER_SB = new[] { (byte)0x1D, (byte)0x49, (byte)0x80, (byte)0x4C, (byte)0x41, (byte)0x42, (byte)0x41, (byte)0x55, (byte)0x4C, (byte)0x41, (byte)0x42, (byte)0x41, (byte)0x55 };
             try
             {
@@ -710,7 +710,7 @@ namespace VFD_Setup
 
                 // The final command's acknowledgement decides success after all blocks are
                 // written.
-                return oSerial.Check_return(PassWord_SB, 170, 1);
+                return oSerial.Check_return(BOOT, 170, 1);
             }
             catch
             {
@@ -728,7 +728,7 @@ namespace VFD_Setup
             var oSerial = new CSerial();
             var PassBoot = new[] { (byte)0x02, (byte)0x55, (byte)0xAA };
             var PassWord = new[] { (byte)0x00, (byte)0x55, (byte)0xAA };
-            var PassWord_SB = new[] { (byte)0x05, (byte)0x55, (byte)0xAA };
+            var BOOT = new[] { (byte)0x05, (byte)0x55, (byte)0xAA };
             var ENTER_SB = new[] { (byte)0x1D, (byte)0x49, (byte)0x80, (byte)0x4C, (byte)0x41, (byte)0x42, (byte)0x41, (byte)0x55, (byte)0x4C, (byte)0x41, (byte)0x42, (byte)0x41, (byte)0x55 };
             try
             {
@@ -847,7 +847,7 @@ namespace VFD_Setup
 
                 // The final command's acknowledgement decides success after all blocks are
                 // written.
-                return oSerial.Check_return(PassWord_SB, 170, 1);
+                return oSerial.Check_return(BOOT, 170, 1);
             }
             catch
             {
