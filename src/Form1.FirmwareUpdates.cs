@@ -128,7 +128,7 @@ namespace VFD_Setup
                         while (true)
                         {
                             // Write Data
-                            if (oSerial.Check_return((byte[])Basedata, 170, 1))
+                            if (oSerial.Check_return(Basedata, 170, 1))
                             {
                                 break;
                             }
