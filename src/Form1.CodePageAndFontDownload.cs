@@ -94,7 +94,7 @@ namespace VFD_Setup
                 FUprogressBar.Value = 0;
                 byte[] bDptr = new byte[] { 0x1C, 0xBD, 0xF1 };
                 uint uiAddress = 0x10000;
-                uint uiXor = 0x11000;                
+                uint uiEndAddress = 0x11000;                
                 label10.Text = "Initial procedure ";
 
                 for (int k = 0; k < 5; k++)
@@ -115,7 +115,7 @@ namespace VFD_Setup
                             {
                                 bDptr = new byte[] { 0x1D, (byte)'I', 0xA0, 0x20, 0x00, 0x00, 0x00 };
                                 uiAddress = 0x10000;
-                                uiXor = 0x20000;
+                                uiEndAddress = 0x20000;
                             }
                             sStatus = "CP106...";
                             // When a file is present, bData is left null here and is read from the
@@ -129,7 +129,7 @@ namespace VFD_Setup
                             {
                                 bDptr = new byte[] { 0x1D, (byte)'I', 0xA0, 0x20, 0x00, 0x00, 0x00 };
                                 uiAddress = 0x30000;
-                                uiXor = 0x3C000;
+                                uiEndAddress = 0x3C000;
                             }
                             sStatus = "CP107...";
                             bData = (Filepath[k].Length > 0) ? null : VFD_Setup.Properties.Resources.CP950;
@@ -141,7 +141,7 @@ namespace VFD_Setup
                             {
                                 bDptr = new byte[] { 0x1D, (byte)'I', 0xA0, 0x20, 0x00, 0x00, 0x00 };
                                 uiAddress = 0x3C000;
-                                uiXor = 0x48000;
+                                uiEndAddress = 0x48000;
 
                             }
                             sStatus = "CP134...";
@@ -154,7 +154,7 @@ namespace VFD_Setup
                             {
                                 bDptr = new byte[] { 0x1D, (byte)'I', 0xA0, 0x20, 0x00, 0x00, 0x00 };
                                 uiAddress = 0x48000;
-                                uiXor = 0x54000;
+                                uiEndAddress = 0x54000;
                             }
                             sStatus = "CP126...";
                             bData = (Filepath[k].Length > 0) ? null : VFD_Setup.Properties.Resources.CP949;
@@ -166,7 +166,7 @@ namespace VFD_Setup
                             {
                                 bDptr = new byte[] { 0x1D, (byte)'I', 0xA0, 0x20, 0x00, 0x00, 0x00 };
                                 uiAddress = 0x54000;
-                                uiXor = 0x60000;
+                                uiEndAddress = 0x60000;
                             }
                             sStatus = "CP128...";
                             bData = (Filepath[k].Length > 0) ? null : VFD_Setup.Properties.Resources.CP932;
@@ -183,15 +183,15 @@ namespace VFD_Setup
                     Serial.Open(strComdev, DeviceToolkit.ToInt(Baudselect_CB.Text));
                     if (sModelname == "LM-930")
                     {
-                        if (uiAddress == 0x00 || uiXor == 0x00)
+                        if (uiAddress == 0x00 || uiEndAddress == 0x00)
                         {
                             bFailed = true;
                             return;
                         }
                         // Sends one erase command per 4096-byte sector from uiAddress up to, but
-                        // not including, uiXor. For example, 0x10000 to 0x20000 takes 16 commands,
+                        // not including, uiEndAddress. For example, 0x10000 to 0x20000 takes 16 commands,
                         // and each must be answered with 0xAA within 5 s.
-                        for (uint i = uiAddress; i < uiXor; i += 4096)
+                        for (uint i = uiAddress; i < uiEndAddress; i += 4096)
                         {
                             bDptr[4] = (byte)(i >> 16);
                             bDptr[5] = (byte)(i >> 8);
