@@ -67,17 +67,17 @@ namespace VFD_Setup
                     // file has 16 blocks; if block 6 is all zero the count is 6. The first table
                     // is then sent only up to its used data, not its full length.
                     int iStep256 = bData.Length / 256;
-                    int i4bit = 0;
+                    int iHasData = 0;
                     for (int j = 0; j < iStep256; j += 2)
                     {
-                        i4bit = 0;
+                        iHasData = 0;
                         for (int k = 0; k < 256; k++)
                             if (bData[j * 256 + k] != 0x00)
                             {
-                                i4bit = 1;
+                                iHasData = 1;
                                 break;
                             }
-                        if (i4bit != 0)
+                        if (iHasData != 0)
                             iTotalStep += 2;
                         else
                             break;
