@@ -357,10 +357,10 @@ namespace VFD_Setup
 
                 // The same count is added twice. Only whether it is zero or not affects the test
                 // below.
-                int iFilename = Directory.GetFiles(Application.StartupPath, "*.bin").Length
+                int iFileCount = Directory.GetFiles(Application.StartupPath, "*.bin").Length
                                 + Directory.GetFiles(Application.StartupPath, "*.bin").Length;
                 bool is_Custom_Path = Directory.Exists(Application.StartupPath + @"\Customized");
-                if ((!CK_Auto_C_F.Checked && is_Custom_Path) || (iFilename > 0))
+                if ((!CK_Auto_C_F.Checked && is_Custom_Path) || (iFileCount > 0))
                 {
                     OpenFileDialog openFileDialog1 = new OpenFileDialog();
                     openFileDialog1.InitialDirectory = Application.StartupPath + ((is_Custom_Path) ? "\\Customized" : "");
