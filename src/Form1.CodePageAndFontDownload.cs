@@ -633,12 +633,12 @@ namespace VFD_Setup
                         + (FUprogressBar.Value * 100 / FUprogressBar.Maximum).ToString() + "% " + sStatus;
                     Application.DoEvents();
                 }
-                byte[] byte_255 = new byte[8];
+                byte[] TailData = new byte[8];
                 // The last 8 bytes below offset 7172 are sent in reverse order, from 7171 down to
                 // 7164, with no reply awaited.
                 for (int i = 0; i < 8; i++)
-                    byte_255[i] = Bin[7171 - i];
-                Serial.SendData(byte_255, false);
+                    TailData[i] = Bin[7171 - i];
+                Serial.SendData(TailData, false);
                 return true;
             }
             catch
