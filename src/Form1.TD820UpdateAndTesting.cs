@@ -48,11 +48,11 @@ namespace VFD_Setup
                 // 沉睡0.5秒
                 Thread.Sleep(500);
                 // 搜尋名稱
-                var yy = OPOSReg.GetPortInf();
+                var portInfo = OPOSReg.GetPortInf();
 
                 // The port arrays are rebuilt on every round, so they only ever reflect the latest
                 // scan.
-                int findindex = yy.Length;
+                int findindex = portInfo.Length;
 
                 rePortName = null;
                 rePortPV = null;
@@ -68,14 +68,14 @@ namespace VFD_Setup
                 {
                     // Each entry is read as PV, then '#', then an 8-character SN, then one
                     // separator, then the port name up to a space.
-                    rePortPV[index] = yy[index].Substring(0, yy[index].IndexOf('#'));
+                    rePortPV[index] = portInfo[index].Substring(0, portInfo[index].IndexOf('#'));
                     // The SN starts just after the '#'. For example, with a 4-character PV the SN
                     // covers indexes 5 to 12.
-                    rePortSN[index] = yy[index].Substring(rePortPV[index].Length + 1, 8);
+                    rePortSN[index] = portInfo[index].Substring(rePortPV[index].Length + 1, 8);
                     // This skips the PV, the '#', the 8 SN characters and one separator, which is
                     // PV length + 10. With a 4-character PV the remainder starts at index 14.
-                    yy[index] = yy[index].Substring(rePortPV[index].Length + 10);
-                    reCOMport[index] = yy[index].Substring(0, yy[index].IndexOf(' '));
+                    portInfo[index] = portInfo[index].Substring(rePortPV[index].Length + 10);
+                    reCOMport[index] = portInfo[index].Substring(0, portInfo[index].IndexOf(' '));
 
                     // The first entry whose PV contains my_CMD[52] is taken as the update port,
                     // and the scan stops there.
@@ -143,9 +143,9 @@ namespace VFD_Setup
                 {
                     // Firmware is written in blocks of this size, and the device acknowledges each
                     // block.
-                    int BaudNum = 8192;        // 一次寫入的量
+                    int blockSize = 8192;      // 一次寫入的量
                     // Timeout in ms for the device's final status after the last block.
-                    int buffer = 6000;         // 暫存檔變數
+                    int finishTimeout = 6000;  // 暫存檔變數
                     byte[] data = Bin;
                     // The image length goes in little-endian order, then a zero wait-time byte.
                     // For example, a length of 0x00012345 gives 45 23 01 00 00.
@@ -174,7 +174,7 @@ namespace VFD_Setup
                     // transfer and closes the port, so the update ends as failed.
                     if (reByte[0] == (0))
                     {
-                        byte[] pDataBuffer = new byte[BaudNum];
+                        byte[] pDataBuffer = new byte[blockSize];
                         var fileSize = data.Length;
                         var idx = 0; // 0 based index counter
 
@@ -185,7 +185,7 @@ namespace VFD_Setup
                         // go as 8192, 8192 and 3616.
                         while (idx < fileSize)
                         {
-                            if (fileSize - idx < BaudNum)
+                            if (fileSize - idx < blockSize)
                             {
                                 Array.Copy(data, idx, pDataBuffer, 0, fileSize - idx);
                                 myComPortTool.ComPortWrite(pDataBuffer, 0, fileSize - idx);
@@ -195,7 +195,7 @@ namespace VFD_Setup
                             {
                                 Array.Copy(data, idx, pDataBuffer, 0, pDataBuffer.Length);
                                 myComPortTool.ComPortWrite(pDataBuffer, 0, pDataBuffer.Length);
-                                idx += BaudNum;
+                                idx += blockSize;
                             }
                             // 讀取測試
                             reByte = myComPortTool.ReadByte(1, 2000);
@@ -225,7 +225,7 @@ namespace VFD_Setup
                             {
                                 FUprogressBar.Value = 100;
                                 // 任務完成程式
-                                reByte = myComPortTool.ReadByte(1, buffer);
+                                reByte = myComPortTool.ReadByte(1, finishTimeout);
 
                                 // A final status of 0 means the update succeeded. Any other value
                                 // sends my_CMD[3] and closes the port.
@@ -446,14 +446,14 @@ namespace VFD_Setup
             string RData = string.Empty;
 
             //添加命令字裡
-            string Tool = _sCodePageList != null && _sCodePageList.Length > 1 && codep.Length > 0 ? "1D490B" + codep : "";
+            string codePageCmd = _sCodePageList != null && _sCodePageList.Length > 1 && codep.Length > 0 ? "1D490B" + codep : "";
 
             if (GB_Codepage.Text == my_Text[2])
             {
                 if (Kind_data.Contains("22H") | Kind_data.Contains("41H") | Kind_data.Contains("22A") | Kind_data.Contains("22B"))//*0618
-                    RData = "1F2428000100" + Tool + data.Substring(0, 40) + data.Substring(40, 40); //1F2428000100+X行+X列+CodePage+字串
+                    RData = "1F2428000100" + codePageCmd + data.Substring(0, 40) + data.Substring(40, 40); //1F2428000100+X行+X列+CodePage+字串
                 else
-                    RData = "1F2428000100" + Tool + "010403" + data.Substring(0, 40) + "010402" + data.Substring(40, 40); //1F2428000100+X行+X列+CodePage+字串
+                    RData = "1F2428000100" + codePageCmd + "010403" + data.Substring(0, 40) + "010402" + data.Substring(40, 40); //1F2428000100+X行+X列+CodePage+字串
             }
 
             else
