@@ -493,9 +493,9 @@ namespace VFD_Setup
             var split2 = new[] { "->-" };
             // Saved entries are one per line and their fields are separated by "->-"; the playlist
             // file is read only when the setting holds no entries.
-            string[] MericleFile_List = Properties.Settings.Default.playList.Split(split1, StringSplitOptions.RemoveEmptyEntries);
+            string[] playlistEntries = Properties.Settings.Default.playList.Split(split1, StringSplitOptions.RemoveEmptyEntries);
 
-            if (MericleFile_List.Length == 0)
+            if (playlistEntries.Length == 0)
             {
                 FileInfo fi = new FileInfo(playlistFile);
 
@@ -508,7 +508,7 @@ namespace VFD_Setup
                     fi.Attributes = FileAttributes.Hidden;
 
                     string content = reader.ReadToEnd();
-                    MericleFile_List = content.Split(split1, StringSplitOptions.RemoveEmptyEntries);
+                    playlistEntries = content.Split(split1, StringSplitOptions.RemoveEmptyEntries);
                     reader.Close();
 
                     Properties.Settings.Default.playList = content;
@@ -518,9 +518,9 @@ namespace VFD_Setup
 
             mediaList.Items.Clear();
 
-            for (int i = 0; i < MericleFile_List.Length; i++)
+            for (int i = 0; i < playlistEntries.Length; i++)
             {
-                var arrayitem = MericleFile_List[i].Split(split2, StringSplitOptions.RemoveEmptyEntries);
+                var arrayitem = playlistEntries[i].Split(split2, StringSplitOptions.RemoveEmptyEntries);
                 // An entry is kept only with exactly 4 fields (order, name, duration, size) whose
                 // file exists beside the program, where the media tab keeps its files.
                 if (arrayitem.Length == 4 && System.IO.File.Exists(pubProDir + arrayitem[1]))
