@@ -171,21 +171,21 @@ namespace VFD_Setup
                         // blocks.
                         for (int i = 0, flag1 = (buf.Length / 256); i < flag1; i = i + 2)
                         {
-                            int zeroCount = 0;
+                            int dataFound = 0;
                             for (int j = 0; j < 256; j++)
                             {
                                 if (buf[(i * 256) + j] != 0)
                                 {
-                                    zeroCount = 1;
+                                    dataFound = 1;
                                     break;
                                 }
                             }
 
-                            if (zeroCount == 1)
+                            if (dataFound == 1)
                             {
                                 EndIdx = EndIdx + 2;
                             }
-                            else if (zeroCount == 0)
+                            else if (dataFound == 0)
                             {
                                 break;
                             }
