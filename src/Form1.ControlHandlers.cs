@@ -169,7 +169,7 @@ namespace VFD_Setup
                         // at the first pair whose leading 256 bytes are all zero; EndIdx counts
                         // blocks, so a 4096-byte file with data in its first 1536 bytes sends 6
                         // blocks.
-                        for (int i = 0, flag1 = (buf.Length / 256); i < flag1; i = i + 2)
+                        for (int i = 0, blockCount = (buf.Length / 256); i < blockCount; i = i + 2)
                         {
                             int dataFound = 0;
                             for (int j = 0; j < 256; j++)
