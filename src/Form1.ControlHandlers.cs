@@ -134,14 +134,14 @@ namespace VFD_Setup
                         serialPort.Open(sPort, 115200);
                         serialPort.SendData(Header, false);
                     }
-                    else if (Firmware_type == (int)0)
+                    else if (Firmware_type == 0)
                     {
                         serialPort.SendData(Header, false);
                         serialPort.Close();
                         System.Threading.Thread.Sleep(500);
                         serialPort.Open(sPort, 115200);
 
-                        if (serialPort.Check_return(ACK, (byte)0xAA, 1) == false)
+                        if (serialPort.Check_return(ACK, 0xAA, 1) == false)
                         {
                             bResult = true;
                             return;
@@ -162,7 +162,7 @@ namespace VFD_Setup
                         serialPort.SendData(Header, false);
                     }
 
-                    if (pathidx == (int)0 && Font_Path[0].Length > 0)
+                    if (pathidx == 0 && Font_Path[0].Length > 0)
                     {
                         EndIdx = 0;
                         // Walks the loaded file in 512-byte steps (two 256-byte blocks) and stops
@@ -194,7 +194,7 @@ namespace VFD_Setup
 
                     // The device must answer 0xAA within 5000 ms after the header before any block
                     // is sent; any other byte ends the whole download with the reset message.
-                    if (serialPort.ReadByte(1, 5000)[0] != (byte)0xAA)
+                    if (serialPort.ReadByte(1, 5000)[0] != 0xAA)
                     {
                         bResult = true;
                         return;
@@ -216,7 +216,7 @@ namespace VFD_Setup
                         {
                             break;
                         }
-                        else if (_readBuf != (byte)0xAA)
+                        else if (_readBuf != 0xAA)
                         {
                             bResult = true;
                             return;
@@ -478,8 +478,8 @@ namespace VFD_Setup
 
         private void HideHorizontalScrollBar()
         {
-            ShowScrollBar(mediaList.Handle.ToInt64(), SB_HORZ, (long)0);
-            ShowScrollBar(mediaList.Handle.ToInt64(), SB_VERT, (long)1);
+            ShowScrollBar(mediaList.Handle.ToInt64(), SB_HORZ, 0);
+            ShowScrollBar(mediaList.Handle.ToInt64(), SB_VERT, 1);
         }
 
         private void TP_TDGraphic_Init()
