@@ -182,7 +182,7 @@ namespace VFD_Setup
                                 }
                                 progress++;
                                 // Percent of blocks sent. For example, block 2 of 3 gives 66.
-                                int progress1 = (int)((float)progress / (float)count1 * 100);
+                                int progress1 = (int)((float)progress / count1 * 100);
 
                                 mediaDownload_bgWorker.ReportProgress(progress1);
                             }
