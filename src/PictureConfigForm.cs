@@ -15,7 +15,7 @@ namespace VFD_Setup
     public partial class PictureConfigForm : Form
         {
         private Bitmap oBitmap;
-        private byte[] BWShow;
+        private byte[] frameBuffer;
         private byte[] cloneImage;
         private int WBitmap;
         private int HBitmap;
@@ -47,7 +47,7 @@ namespace VFD_Setup
             returnPicture = new Bitmap (1280, 480);
             // 1280 * 480 * 3 bytes of 24bpp pixels. Each row is 3840 bytes, already a multiple of
             // 4, so it has no stride padding.
-            BWShow = new byte[1843200];
+            frameBuffer = new byte[1843200];
             convertType_Cb.SelectedIndex = 0;
             }
         private void pictureConfigClose(object sender, FormClosingEventArgs e)
@@ -144,8 +144,8 @@ namespace VFD_Setup
 
             // Zeroing first leaves the area outside the image black when the image is smaller than
             // the frame.
-            for (int y = 0; y < BWShow.Length; y++)
-                BWShow[y] = 0;
+            for (int y = 0; y < frameBuffer.Length; y++)
+                frameBuffer[y] = 0;
             copyw = WBitmap < 1280 ? WBitmap : 1280;
             copyh = HBitmap < 480 ? HBitmap : 480;
             // Centres narrower images horizontally. For example, width 1000 gives (1280 - 1000) /
@@ -156,11 +156,11 @@ namespace VFD_Setup
                 {
                 // The source row is (y + showY) times the stride, plus showX pixels. The
                 // destination row starts every 3840 bytes.
-                System.Buffer.BlockCopy (cloneImage, (WBitmap * 3 + skipstride) * (y + showY) + 3 * showX, BWShow, locAdj * 3 + 3840 * y, copyw * 3);
+                System.Buffer.BlockCopy (cloneImage, (WBitmap * 3 + skipstride) * (y + showY) + 3 * showX, frameBuffer, locAdj * 3 + 3840 * y, copyw * 3);
                 }
 
             // Copies the whole 1280x480 buffer so the entire frame is rewritten each time.
-            System.Runtime.InteropServices.Marshal.Copy (BWShow, 0, umbitmapdata2.Scan0, BWShow.Length);
+            System.Runtime.InteropServices.Marshal.Copy (frameBuffer, 0, umbitmapdata2.Scan0, frameBuffer.Length);
             returnPicture.UnlockBits (umbitmapdata2);
 
             PB_Graphic.Image = returnPicture;
