@@ -47,7 +47,7 @@ namespace VFD_Setup
                         if (!System.IO.Directory.Exists("temp")) System.IO.Directory.CreateDirectory("temp");
 
                         string outputpath = "";
-                        Point config = new System.Drawing.Point(this.Location.X + 10, this.Location.Y + 50);
+                        Point startPoint = new System.Drawing.Point(this.Location.X + 10, this.Location.Y + 50);
                         // When the name is already taken, the numbered names name_1 to name_98
                         // are tried beside it, where the list, delete and download look for the
                         // file. If all are taken, outputpath stays empty.
@@ -66,7 +66,7 @@ namespace VFD_Setup
                         {
                             outputpath = Application.StartupPath + "\\" + s_filename + ".bmp";
                         }
-                        PictureConfigForm form2 = new PictureConfigForm(dialog.FileName, s_filename, config);
+                        PictureConfigForm form2 = new PictureConfigForm(dialog.FileName, s_filename, startPoint);
                         form2.StartPosition = FormStartPosition.Manual;
                         form2.ShowInTaskbar = false;
                         DialogResult res = form2.ShowDialog();
@@ -106,7 +106,7 @@ namespace VFD_Setup
                     {
                         if (!System.IO.Directory.Exists("temp")) System.IO.Directory.CreateDirectory("temp");
                         string outputpath = "";
-                        Point config = new System.Drawing.Point(this.Location.X + 10, this.Location.Y + 50);
+                        Point startPoint = new System.Drawing.Point(this.Location.X + 10, this.Location.Y + 50);
                         if (System.IO.File.Exists(Application.StartupPath + "\\" + s_filename + ".mp4"))
                         {
                             for (int i = 1; i < 99; i++)
@@ -122,7 +122,7 @@ namespace VFD_Setup
                         {
                             outputpath = Application.StartupPath + "\\" + s_filename + ".mp4";
                         }
-                        VideoConfigForm form2 = new VideoConfigForm(dialog.FileName, s_filename, outputpath, config);
+                        VideoConfigForm form2 = new VideoConfigForm(dialog.FileName, s_filename, outputpath, startPoint);
                         form2.StartPosition = FormStartPosition.Manual;
                         form2.ShowInTaskbar = false;
                         DialogResult res = form2.ShowDialog();
