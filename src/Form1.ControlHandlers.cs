@@ -436,32 +436,32 @@ namespace VFD_Setup
             if (dragToItem != null && dragToItem.Selected)
                 return;
 
-            var simpleArray = new List<ListViewItem>();
+            var movedItems = new List<ListViewItem>();
             foreach (ListViewItem item in mediaList.SelectedItems)
             {
-                simpleArray.Add(item);
+                movedItems.Add(item);
             }
 
             // Selected items are copied to a list first, because removing them from Items changes
             // the SelectedItems collection being walked.
-            for (int i = 0; i < simpleArray.Count; i++)
-            { mediaList.Items.Remove(simpleArray[i]); }
+            for (int i = 0; i < movedItems.Count; i++)
+            { mediaList.Items.Remove(movedItems[i]); }
 
             if (dragToItem == null)
             {
-                for (int i = 0; i < simpleArray.Count; i++)
+                for (int i = 0; i < movedItems.Count; i++)
                 {
-                    mediaList.Items.Add(simpleArray[i]);
+                    mediaList.Items.Add(movedItems[i]);
                 }
             }
             else
             {
                 // Each item is inserted at the target's current index, which moves the target
                 // down, so the moved items keep their order ahead of it.
-                for (int i = 0; i < simpleArray.Count; i++)
-                    mediaList.Items.Insert(dragToItem.Index, simpleArray[i]);
+                for (int i = 0; i < movedItems.Count; i++)
+                    mediaList.Items.Insert(dragToItem.Index, movedItems[i]);
             }
-            simpleArray.Clear();
+            movedItems.Clear();
 
 
             mediaList.BeginUpdate();
