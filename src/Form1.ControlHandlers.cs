@@ -134,14 +134,14 @@ namespace VFD_Setup
                         serialPort.Open(sPort, 115200);
                         serialPort.SendData(Header, false);
                     }
-                    else if (Firmware_type == (int)0)
+                    else if (Firmware_type == 0)
                     {
                         serialPort.SendData(Header, false);
                         serialPort.Close();
                         System.Threading.Thread.Sleep(500);
                         serialPort.Open(sPort, 115200);
 
-                        if (serialPort.Check_return(ACK, (byte)0xAA, 1) == false)
+                        if (serialPort.Check_return(ACK, 0xAA, 1) == false)
                         {
                             bResult = true;
                             return;
@@ -162,30 +162,30 @@ namespace VFD_Setup
                         serialPort.SendData(Header, false);
                     }
 
-                    if (pathidx == (int)0 && Font_Path[0].Length > 0)
+                    if (pathidx == 0 && Font_Path[0].Length > 0)
                     {
                         EndIdx = 0;
                         // Walks the loaded file in 512-byte steps (two 256-byte blocks) and stops
                         // at the first pair whose leading 256 bytes are all zero; EndIdx counts
                         // blocks, so a 4096-byte file with data in its first 1536 bytes sends 6
                         // blocks.
-                        for (int i = 0, flag1 = (buf.Length / 256); i < flag1; i = i + 2)
+                        for (int i = 0, blockCount = (buf.Length / 256); i < blockCount; i = i + 2)
                         {
-                            int zeroCount = 0;
+                            int dataFound = 0;
                             for (int j = 0; j < 256; j++)
                             {
                                 if (buf[(i * 256) + j] != 0)
                                 {
-                                    zeroCount = 1;
+                                    dataFound = 1;
                                     break;
                                 }
                             }
 
-                            if (zeroCount == 1)
+                            if (dataFound == 1)
                             {
                                 EndIdx = EndIdx + 2;
                             }
-                            else if (zeroCount == 0)
+                            else if (dataFound == 0)
                             {
                                 break;
                             }
@@ -194,7 +194,7 @@ namespace VFD_Setup
 
                     // The device must answer 0xAA within 5000 ms after the header before any block
                     // is sent; any other byte ends the whole download with the reset message.
-                    if (serialPort.ReadByte(1, 5000)[0] != (byte)0xAA)
+                    if (serialPort.ReadByte(1, 5000)[0] != 0xAA)
                     {
                         bResult = true;
                         return;
@@ -216,7 +216,7 @@ namespace VFD_Setup
                         {
                             break;
                         }
-                        else if (_readBuf != (byte)0xAA)
+                        else if (_readBuf != 0xAA)
                         {
                             bResult = true;
                             return;
@@ -436,32 +436,32 @@ namespace VFD_Setup
             if (dragToItem != null && dragToItem.Selected)
                 return;
 
-            var simpleArray = new List<ListViewItem>();
+            var movedItems = new List<ListViewItem>();
             foreach (ListViewItem item in mediaList.SelectedItems)
             {
-                simpleArray.Add(item);
+                movedItems.Add(item);
             }
 
             // Selected items are copied to a list first, because removing them from Items changes
             // the SelectedItems collection being walked.
-            for (int i = 0; i < simpleArray.Count; i++)
-            { mediaList.Items.Remove(simpleArray[i]); }
+            for (int i = 0; i < movedItems.Count; i++)
+            { mediaList.Items.Remove(movedItems[i]); }
 
             if (dragToItem == null)
             {
-                for (int i = 0; i < simpleArray.Count; i++)
+                for (int i = 0; i < movedItems.Count; i++)
                 {
-                    mediaList.Items.Add(simpleArray[i]);
+                    mediaList.Items.Add(movedItems[i]);
                 }
             }
             else
             {
                 // Each item is inserted at the target's current index, which moves the target
                 // down, so the moved items keep their order ahead of it.
-                for (int i = 0; i < simpleArray.Count; i++)
-                    mediaList.Items.Insert(dragToItem.Index, simpleArray[i]);
+                for (int i = 0; i < movedItems.Count; i++)
+                    mediaList.Items.Insert(dragToItem.Index, movedItems[i]);
             }
-            simpleArray.Clear();
+            movedItems.Clear();
 
 
             mediaList.BeginUpdate();
@@ -478,8 +478,8 @@ namespace VFD_Setup
 
         private void HideHorizontalScrollBar()
         {
-            ShowScrollBar(mediaList.Handle.ToInt64(), SB_HORZ, (long)0);
-            ShowScrollBar(mediaList.Handle.ToInt64(), SB_VERT, (long)1);
+            ShowScrollBar(mediaList.Handle.ToInt64(), SB_HORZ, 0);
+            ShowScrollBar(mediaList.Handle.ToInt64(), SB_VERT, 1);
         }
 
         private void TP_TDGraphic_Init()
@@ -493,9 +493,9 @@ namespace VFD_Setup
             var split2 = new[] { "->-" };
             // Saved entries are one per line and their fields are separated by "->-"; the playlist
             // file is read only when the setting holds no entries.
-            string[] MericleFile_List = Properties.Settings.Default.playList.Split(split1, StringSplitOptions.RemoveEmptyEntries);
+            string[] playlistEntries = Properties.Settings.Default.playList.Split(split1, StringSplitOptions.RemoveEmptyEntries);
 
-            if (MericleFile_List.Length == 0)
+            if (playlistEntries.Length == 0)
             {
                 FileInfo fi = new FileInfo(playlistFile);
 
@@ -508,7 +508,7 @@ namespace VFD_Setup
                     fi.Attributes = FileAttributes.Hidden;
 
                     string content = reader.ReadToEnd();
-                    MericleFile_List = content.Split(split1, StringSplitOptions.RemoveEmptyEntries);
+                    playlistEntries = content.Split(split1, StringSplitOptions.RemoveEmptyEntries);
                     reader.Close();
 
                     Properties.Settings.Default.playList = content;
@@ -518,9 +518,9 @@ namespace VFD_Setup
 
             mediaList.Items.Clear();
 
-            for (int i = 0; i < MericleFile_List.Length; i++)
+            for (int i = 0; i < playlistEntries.Length; i++)
             {
-                var arrayitem = MericleFile_List[i].Split(split2, StringSplitOptions.RemoveEmptyEntries);
+                var arrayitem = playlistEntries[i].Split(split2, StringSplitOptions.RemoveEmptyEntries);
                 // An entry is kept only with exactly 4 fields (order, name, duration, size) whose
                 // file exists beside the program, where the media tab keeps its files.
                 if (arrayitem.Length == 4 && System.IO.File.Exists(pubProDir + arrayitem[1]))
