@@ -418,8 +418,8 @@ namespace VFD_Setup
             {
                 try
                 {
-                    // Polls every 2 ms and pumps UI
-                    // messages while waiting, so event handlers may run inside this call.
+                    // Polls every 2 ms and pumps UI messages while waiting, so event handlers may
+                    // run inside this call.
                     DateTime deadline = DateTime.Now.AddMilliseconds(TimeOut);
                     do
                     {
