@@ -151,6 +151,6 @@ namespace VFD_Setup
         public static string IAP = "1D49B000";
         public static string PlayList = "1D49B001";
         public static string cmdOpenFile = "1D49B003";
-        public static string cmdX002 = "1D49B004";
+        public static string cmdAbort = "1D49B004";
     }
 }

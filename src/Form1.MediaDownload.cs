@@ -172,7 +172,7 @@ namespace VFD_Setup
                                     {
                                         // Sends the abort command before closing, so the device
                                         // leaves the transfer.
-                                        serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdX002), false);
+                                        serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdAbort), false);
                                         rdata = serial.ReadByte(1, 200);
                                         serial.Close();
                                     }
@@ -197,7 +197,7 @@ namespace VFD_Setup
                                     rdata = serial.ReadByte(1, delaytime);
                                     if (rdata[0] != 0x00)
                                     {
-                                        serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdX002), false);
+                                        serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdAbort), false);
                                         rdata = serial.ReadByte(1, 200);
                                         serial.Close();
                                         MessageBox.Show(pubXMLTable.Tables[0].Rows[6][pubLan].ToString());
@@ -206,7 +206,7 @@ namespace VFD_Setup
                                 }
                                 else
                                 {
-                                    serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdX002), false);
+                                    serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdAbort), false);
                                     rdata = serial.ReadByte(1, 200);
                                     serial.Close();
                                     break;
@@ -222,7 +222,7 @@ namespace VFD_Setup
                         {
                             if (serial.IsOpen)
                             {
-                                serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdX002), false);
+                                serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdAbort), false);
                                 rdata = serial.ReadByte(1, 200);
                                 serial.Close();
                             }
@@ -235,7 +235,7 @@ namespace VFD_Setup
                     {
                         if (serial.IsOpen)
                         {
-                            serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdX002), false);
+                            serial.SendData(DeviceToolkit.ToByteArray(CMD.cmdAbort), false);
                             rdata = serial.ReadByte(1, 200);
                             serial.Close();
                         }

@@ -764,7 +764,7 @@ namespace Display
                         return Ack();
                     });
                 case "Abort":
-                    return C(len, "cmdX002 (abort)", f =>
+                    return C(len, "Abort", f =>
                     {
                         if (mode == Mode.FileData || mode == Mode.FileRead)
                             mode = Mode.Normal;

@@ -45,7 +45,7 @@ namespace Display
             State = profile.CreateState();
             EraseAcks = profile.EraseAcks;
             // Commands VFD_Setup sends as hex text from CMD.cs (IAP, PlayList, cmdOpenFile,
-            // cmdX002, GetFWver_LM930), set to the values CMD.cs gives them; Delete has no
+            // cmdAbort, GetFWver_LM930), set to the values CMD.cs gives them; Delete has no
             // program value (the program sends non-hex text there), so its bytes are the
             // stand-in's own. SetCommand changes any of them.
             Commands["IAP"] = ParseHex("1D49B000");
@@ -81,7 +81,7 @@ namespace Display
         public int MaxLog = 500000;
 
         /// <summary>
-        /// Configurable command bytes: IAP, PlayList, OpenFile, Abort (cmdX002), Delete and
+        /// Configurable command bytes: IAP, PlayList, OpenFile, Abort (CMD.cmdAbort), Delete and
         /// Lm730CodePage (CMD.GetFWver_LM930). A null entry is off.
         /// </summary>
         public readonly Dictionary<string, byte[]> Commands = new Dictionary<string, byte[]>();
